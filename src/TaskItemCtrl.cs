@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Swift;
+using DraroTia;
+using Game.Config;
+using Swift.Lib;
+
+/// <summary>
+/// Task entry: state 0 in progress, 1 claimable, 2 claimed, with the reward icons.
+/// </summary>
+public class TaskItemCtrl : MonoBehaviour {
+    Text txtName;
+    Slider sdExp;
+    Text txtProgress;
+    Button btnInComplete;
+    Button btnReceive;
+    Transform tfRewardList;
+
+    GameObject goItem;
+
+
+    int taskid;
+    int state;
+
+    /// <summary>
+    /// The claim goes back to the owner; this item does not send it itself.
+    /// </summary>
+    Action <TaskItemCtrl> OnReceive;
+
+    List<Dbase> lstBonus;
+
+    #region 属性
+
+    public int TaskID {
+        get { 
+            return this.taskid; 
+        }
+    }
+
+    /// <summary>
+    /// Filled by ShowReward for the owner to use when showing claimed rewards.
+    /// </summary>
+    public List<Dbase> RewardList {
+        get {
+            return this.lstBonus;
+        }
+    }
+
+    #endregion
+
+	void Awake () {
+        
+        UICtrlPair uiPair = GetComponent<UICtrlPair>();
+        this.txtName            = uiPair.GetCtrlComponent<Text>("taskname");
+        this.sdExp              = uiPair.GetCtrlComponent<Slider>("exp");
+        this.txtProgress        = uiPair.GetCtrlComponent<Text>("txtprogress");
+        this.btnInComplete      = uiPair.GetCtrlComponent<Button>("btnincomplete");
+        this.btnReceive         = uiPair.GetCtrlComponent<Button>("btnreceive");
+        this.tfRewardList       = uiPair.GetCtrlComponent<Transform>("rewardlist");
+
+        this.btnReceive.onClick.AddListener(OnBtnReceive);
+        this.btnInComplete.onClick.AddListener(OnBtnInComplete);
+
+        lstBonus = new List<Dbase>();
+	}
+
+    public void SetData(int tid, int st, Action<TaskItemCtrl> ReceiveEvent){
+        this.taskid = tid;
+        this.state = st;
+        this.OnReceive = ReceiveEvent;
+
+        this.ShowInfo();
+    }
+
+    public void SetState(int st) {
+        this.state = st;
+        ShowState(this.state);
+    }
+	
+	private void ShowInfo(){
+        // A task id without config throws a null reference here.
+        TaskInfo taskInfo = ConfigMgr.Instance.GetTaskInfo(this.taskid);
+        this.txtName.text = taskInfo.task_desc;
+        ShowState(this.state);
+        ShowReward(taskInfo.reward_id);
+   
+    }
+
+    private void ShowState(int task_state) {
+        switch (task_state)
+        {
+            case 0:
+                Game.Config.TaskInfo sinfo = Game.Config.ConfigMgr.Instance.GetTaskInfo(this.taskid);
+                // Progress is a player statistic keyed by the task's effect_para as text.
+                if (PlayerMgr.Instance.Player.GrowProfile.StatisticData.ContainsKey(sinfo.effect_para.ToString()))
+                {
+                    this.txtProgress.text = string.Format("{0} / {1}", (PlayerMgr.Instance.Player.GrowProfile.GetStatisticData(sinfo.effect_para.ToString())), sinfo.task_require);
+                }
+                else {
+                    // With no statistic yet the text reads "0 / 1" whatever task_require is.
+                    this.txtProgress.text = "0 / 1";
+                }
+
+                // The bar stays empty while in progress; it only fills on completion.
+                this.sdExp.value = 0f;
+
+                btnInComplete.gameObject.SetActive(true);
+                btnReceive.gameObject.SetActive(false);
+
+                break;
+            case 1:
+                this.txtProgress.text = "完成";
+                this.sdExp.value = 1f;
+
+                btnInComplete.gameObject.SetActive(false);
+                btnReceive.gameObject.SetActive(true);
+
+                break;
+            case 2:
+                this.txtProgress.text = "已领取";
+                this.sdExp.value = 1f;
+
+                btnInComplete.gameObject.SetActive(false);
+                btnReceive.gameObject.SetActive(false);
+
+                break;
+        }
+    }
+
+    private void ShowReward(int rewardID) { 
+        
+        GameObjectUtil.ClearChildren(this.tfRewardList);
+        
+        List<RewardInfo> lstRewardInfo = ConfigHelper.GetRewardList(rewardID);
+        if (lstRewardInfo.Count > 0)
+			{
+                // Only cleared when the new task has rewards; an empty reward list keeps the old
+                // bonuses.
+                lstBonus.Clear();
+				RewardInfo ri = null;
+				GameObject go = null;
+                GameObject itempObject = ABResMgr.LoadMainAsset<GameObject>("BonusItem");
+				for (int i = 0; i < lstRewardInfo.Count; i++)
+				{
+					ri = lstRewardInfo[i];
+                    go = GameObjectUtil.CreateItem(itempObject, this.tfRewardList);
+                    // Shrinks reward icons to 80% to fit the task row.
+                    go.transform.localScale = new Vector3(0.8f, 0.8f, 1);
+					if (go != null)
+					{                        
+						BonusCtrl ctrl = go.GetComponent<BonusCtrl>();
+
+						Dbase bonusObj = BonusUtil.BuildBonus(ri.reward_type , ri.reward_count, ri.reward_result_id);
+                        lstBonus.Add(bonusObj);
+						
+						ctrl.SetData(bonusObj);
+					}
+				}
+
+			}
+
+    }
+
+    // Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+    private void OnBtnReceive()
+    {
+
+        if (OnReceive == null)
+        {
+            return;
+        }
+        OnReceive(this);
+    }
+
+    private void OnBtnInComplete() {
+        SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage("该任务尚未完成");
+    }
+
+}
