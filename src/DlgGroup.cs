@@ -1,0 +1,22 @@
+/// <summary>
+/// 界面层级：DlgMgr.ShowDlg 把界面放到 UICanvasGroup 的对应画布下。
+/// </summary>
+public enum DlgGroup
+{
+    Bottom,
+    CurBottom,
+    Normal,
+    Middle,
+    Top,
+}
+
+namespace Game
+{
+    /// <summary>
+    /// Some dialogs write Game.DlgGroup.Middle; it is the global DlgGroup's value.
+    /// </summary>
+    public static class DlgGroup
+    {
+        public const global::DlgGroup Middle = global::DlgGroup.Middle;
+    }
+}
