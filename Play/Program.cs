@@ -1,0 +1,41 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Builds the scene Unity would load (the canvas root with UICanvasGroup and its canvases), then runs the player loop
+/// on the console: one command a line (see README).
+/// </summary>
+public static class Program
+{
+    public static void Main()
+    {
+        BuildScene();
+        EngineLoop.Run(Console.In, Console.Out);
+    }
+
+    /// <summary>"UIRoot" stays inactive until UICanvasGroup's canvases are set, so its Awake finds them.</summary>
+    public static void BuildScene()
+    {
+        GameObject root = new GameObject("UIRoot");
+        root.SetActive(false);
+        UICanvasGroup group = root.AddComponent<UICanvasGroup>();
+        group.BottomCanvas = AddCanvas(root, "BottomCanvas");
+        group.CurBottomCanvas = AddCanvas(root, "CurBottomCanvas");
+        group.NormalCanvas = AddCanvas(root, "NormalCanvas");
+        group.MiddleCanvas = AddCanvas(root, "MiddleCanvas");
+        group.TopCanvas = AddCanvas(root, "TopCanvas");
+        group.MapCanvas = AddCanvas(root, "MapCanvas");
+        group.MapBottomCanvas = AddCanvas(root, "MapBottomCanvas");
+        EngineLoop.OpenParent = group.TopCanvas.transform;
+        root.SetActive(true);
+    }
+
+    private static Canvas AddCanvas(GameObject root, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(root.transform);
+        go.AddComponent<CanvasScaler>();
+        return go.AddComponent<Canvas>();
+    }
+}
