@@ -1,0 +1,28 @@
+using UnityEngine;
+using Xunit;
+
+public class DlgMgrTests : SceneTest
+{
+    [Fact]
+    public void ShowDlgBuildsTheLayoutUnderItsCanvasOnceAndReusesIt()
+    {
+        GameObject dlg = DlgMgr.Instance.ShowDlg("AFKDlg");
+        Assert.Same(DlgMgr.Instance.MiddleCanvas, dlg.transform.parent);
+        Assert.Contains("UIRoot/MiddleCanvas/AFKDlg/Title \"AFKDlg\"", EngineLoop.Show());
+
+        DlgMgr.Instance.HideDlg("AFKDlg");
+        Assert.False(dlg.activeSelf);
+        Assert.Same(dlg, DlgMgr.Instance.FindDlg("AFKDlg"));
+        Assert.Same(dlg, DlgMgr.Instance.ShowDlg("AFKDlg"));
+        Assert.True(dlg.activeSelf);
+        Assert.Single(DlgMgr.Instance.MiddleCanvas);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void ANameWithNoLayoutGivesNull()
+    {
+        Assert.Null(DlgMgr.Instance.LoadDlg("NoSuchDlg", DlgMgr.Instance.MiddleCanvas));
+        Assert.Null(DlgMgr.Instance.FindDlg("NoSuchDlg"));
+    }
+}
