@@ -105,6 +105,7 @@ namespace UnityEngine
             return sb.ToString();
         }
 
+        /// <summary>Active objects with their paths; those destroyed at the frame's end are gone already for the player.</summary>
         private static IEnumerable<(GameObject, string)> Paths()
         {
             return Scene.roots.ToArray().SelectMany(r => Paths(r, r.name));
@@ -112,7 +113,7 @@ namespace UnityEngine
 
         private static IEnumerable<(GameObject, string)> Paths(Transform t, string path)
         {
-            if (!t.go.activeSelf) return Enumerable.Empty<(GameObject, string)>();
+            if (!t.go.activeSelf || Scene.doomed.Contains(t.go)) return Enumerable.Empty<(GameObject, string)>();
             return new[] { (t.go, path) }.Concat(t.children.ToArray().SelectMany(c => Paths(c, path + "/" + c.name)));
         }
 

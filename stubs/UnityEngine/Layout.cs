@@ -70,7 +70,7 @@ namespace UnityEngine
             if (!types.ContainsKey(name) && scanned != assemblies.Length)
             {
                 scanned = assemblies.Length;
-                foreach (Assembly a in assemblies.Where(a => a == typeof(Component).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine")))
+                foreach (Assembly a in assemblies.Where(a => a == typeof(Component).Assembly || !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine")))
                     foreach (Type t in a.GetTypes().Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract))
                         types.TryAdd(t.Name, t);
             }
