@@ -48,24 +48,30 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>A coroutine waiting on one that is already done goes on at once, as in Unity; one whose
+        /// nested coroutine finishes goes on in the same frame.</summary>
         private static void Step(Coroutine c)
         {
-            bool more;
-            try { more = c.routine.MoveNext(); }
-            catch (Exception e)
+            do
             {
-                Debug.LogException(e);
-                more = false;
-            }
-            if (!more || c.done)
-            {
-                Finish(c);
-                return;
-            }
-            c.wait = c.routine.Current;
-            c.frame = Time.frameCount;
-            if (c.wait is WaitForSeconds w) c.until = Time.time + w.seconds;
-            else if (c.wait is IEnumerator nested) c.wait = Start(c.owner, nested);
+                bool more;
+                try { more = c.routine.MoveNext(); }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    more = false;
+                }
+                if (!more || c.done)
+                {
+                    Finish(c);
+                    foreach (Coroutine parent in running.ToArray()) if (!parent.done && parent.wait == c) Step(parent);
+                    return;
+                }
+                c.wait = c.routine.Current;
+                c.frame = Time.frameCount;
+                if (c.wait is WaitForSeconds w) c.until = Time.time + w.seconds;
+                else if (c.wait is IEnumerator nested) c.wait = Start(c.owner, nested);
+            } while (c.wait is Coroutine n && n.done);
         }
 
         private static bool Ready(Coroutine c, bool endOfFrame)

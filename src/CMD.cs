@@ -1,0 +1,35 @@
+/// <summary>
+/// Request and push ids of the game server that the scripts name by member.
+/// </summary>
+public enum CMD : ushort
+{
+    CdKey = 3000,
+    GrowQuery = 3010,
+    GetPlus = 3011,
+    Kicked = 1005,
+    SyncData = 1010,
+}
+
+public enum CMDCode
+{
+    ChatCross = 5001,
+}
+
+public enum GameCmd
+{
+    _3950_OneKeyUse = 3950,
+}
+
+public enum GameCode : short
+{
+    Success = 0,
+}
+
+/// <summary>
+/// Kinds of synced objects; a sync routine registered under one of them hears only that kind.
+/// </summary>
+public enum ECComType
+{
+    ST_ALL = 0,
+    ST_PLAYERPROFILE = 1,
+}

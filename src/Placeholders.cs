@@ -1,0 +1,20 @@
+// Namespaces the scripts import but take nothing from; each needs a type to exist.
+namespace Swift.Rpc { static class NamespaceHolder { } }
+namespace Swift.Tools { static class NamespaceHolder { } }
+namespace Swift.Data { static class NamespaceHolder { } }
+namespace Swift.Data.Config { static class NamespaceHolder { } }
+namespace Mer.Net { static class NamespaceHolder { } }
+namespace Mer.Obj { static class NamespaceHolder { } }
+namespace Mer.Distri.Protocol.Parameters { static class NamespaceHolder { } }
+namespace ST.Common { static class NamespaceHolder { } }
+namespace Game.Net { static class NamespaceHolder { } }
+namespace Game.RawRes { static class NamespaceHolder { } }
+namespace Game.Manager { static class NamespaceHolder { } }
+namespace Game.Map { static class NamespaceHolder { } }
+namespace Coding { static class NamespaceHolder { } }
+namespace Ruyi.SDK.Mobile.Model { static class NamespaceHolder { } }
+namespace DraroTia.Protocol { static class NamespaceHolder { } }
+namespace DraroTia.Requester { static class NamespaceHolder { } }
+namespace DraroTia.Common { static class NamespaceHolder { } }
+namespace DraroTia.Utility { static class NamespaceHolder { } }
+namespace DraroTia.config { static class NamespaceHolder { } }
