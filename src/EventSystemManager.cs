@@ -53,7 +53,7 @@ public class EventSystemManager
         }
     }
 
-    public void Execute(string eventId, Dbase db)
+    public void Execute(string eventId, Dbase db = null)
     {
         List<EventListener> lst = null;
         if (listeners.TryGetValue(eventId, out lst))

@@ -159,13 +159,13 @@ public class GameSession
         }, 4000);
     }
 
-    public Request SendAsyn(UInt16 reqID, Dbase args, RpcRequestCallback callback,
-                            bool enableWait = true, long timeout = 4000, bool renewCookie = false)
+    public Request SendAsyn(UInt16 reqID, Dbase args = null, RpcRequestCallback callback = null,
+                            bool enableMask = true, long timeout = 4000, bool autoRetry = false)
     {
         Dbase dbArgs = new Dbase();
         dbArgs["args"] = args;
         Request request = new Request() { ReqID = reqID, Args = dbArgs,
-            Callback = callback, Timeout = timeout, RenewCookie = renewCookie };
+            Callback = callback ?? delegate { }, Timeout = timeout, RenewCookie = autoRetry };
         request.cookie = SendRequest(request);
         return request;
     }
@@ -592,7 +592,7 @@ public class GameSession
                     lastServerProcessCmdCookie = reloginArgs.QueryInt("lastCookie");
                     Dbase loginData = PlayerMgr.Instance.LoginData;
                     loginData.Set("account", relogin.Account);
-                    loginData.Set("tkt", relogin.Ticket);
+                    loginData.Set("ticket", relogin.Ticket);
                     loginData.Set("lsIp", relogin.LSIp);
                     loginData.Set("lsPort", relogin.LSPort);
                     loginData.Set("guid", relogin.Guid);
