@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+
+namespace Game.Config
+{
+    /// <summary>
+    /// Holds the tables. Each table is the JSON array Resources/Configs/&lt;RowClass&gt;, loaded when
+    /// Instance is first used and keyed by the row's id (RankInfo by rank, SkillTreeFloorInfo by floor,
+    /// RouteTypeInfo by route_id, RewardInfo by index). Getters give null for an id not in the table.
+    /// </summary>
+    public class ConfigMgr
+    {
+        public static readonly ConfigMgr Instance = new ConfigMgr();
+
+        private readonly Dictionary<int, PhaseInfo> phases = Load<PhaseInfo>(r => r.id);
+        private readonly Dictionary<int, StageInfo> stages = Load<StageInfo>(r => r.id);
+        private readonly Dictionary<int, RankInfo> ranks = Load<RankInfo>(r => r.rank);
+        private readonly Dictionary<int, NeiliInfo> neilis = Load<NeiliInfo>(r => r.id);
+        private readonly Dictionary<int, ItemInfo> items = Load<ItemInfo>(r => r.id);
+        private readonly Dictionary<int, TaskInfo> tasks = Load<TaskInfo>(r => r.id);
+        private readonly Dictionary<int, TrialInfo> trials = Load<TrialInfo>(r => r.id);
+        private readonly Dictionary<int, RedPointInfo> redPoints = Load<RedPointInfo>(r => r.id);
+        private readonly Dictionary<int, LootTypeInfo> lootTypes = Load<LootTypeInfo>(r => r.id);
+        private readonly Dictionary<int, ExpectInfo> expects = Load<ExpectInfo>(r => r.id);
+        private readonly Dictionary<int, HeroInfo> heroes = Load<HeroInfo>(r => r.id);
+        private readonly Dictionary<int, RouteTypeInfo> routeTypes = Load<RouteTypeInfo>(r => r.route_id);
+        private readonly Dictionary<int, SkillTreeFloorInfo> skillTreeFloors = Load<SkillTreeFloorInfo>(r => r.floor);
+        private readonly Dictionary<int, SkillTreeInfo> skillTrees = Load<SkillTreeInfo>(r => r.id);
+        private readonly Dictionary<int, NpcInfo> npcs = Load<NpcInfo>(r => r.id);
+        private readonly Dictionary<int, FightInfo> fights = Load<FightInfo>(r => r.id);
+        private readonly Dictionary<int, EquipPropInfo> equipProps = Load<EquipPropInfo>(r => r.id);
+        private readonly Dictionary<int, SignInfo> signs = Load<SignInfo>(r => r.id);
+        private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
+        // Tables that only ConfigHelper reads.
+        internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
+        internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
+        internal readonly Dictionary<int, RewardInfo> rewards = Load<RewardInfo>(r => r.index);
+        internal readonly Dictionary<int, AgeTitleInfo> ageTitles = Load<AgeTitleInfo>(r => r.id);
+        internal readonly Dictionary<int, ConditionInfo> conditions = Load<ConditionInfo>(r => r.id);
+
+        /// <summary>
+        /// Reads one table and runs the row's Init() where the row class has one.
+        /// </summary>
+        private static Dictionary<int, T> Load<T>(Func<T, int> key)
+        {
+            var text = Resources.Load<TextAsset>("Configs/" + typeof(T).Name).text;
+            var init = typeof(T).GetMethod("Init", Type.EmptyTypes);
+            var table = new Dictionary<int, T>();
+            foreach (var row in JsonMapper.ToObject<List<T>>(text))
+            {
+                init?.Invoke(row, null);
+                table[key(row)] = row;
+            }
+            return table;
+        }
+
+        private static T Get<T>(Dictionary<int, T> table, int id) where T : class
+        {
+            T row;
+            return table.TryGetValue(id, out row) ? row : null;
+        }
+
+        public PhaseInfo GetPhaseInfo(int id) { return Get(phases, id); }
+        public StageInfo GetStageInfo(int id) { return Get(stages, id); }
+        public RankInfo GetRankInfo(int rank) { return Get(ranks, rank); }
+        public NeiliInfo GetNeiliInfo(int id) { return Get(neilis, id); }
+        public SkillInfo GetSkillInfo(int id) { return Get(skills, id); }
+        public ItemInfo GetItemInfo(int id) { return Get(items, id); }
+        public TaskInfo GetTaskInfo(int id) { return Get(tasks, id); }
+        public TrialInfo GetTrialInfo(int id) { return Get(trials, id); }
+        public CourseInfo GetCourseInfo(int id) { return Get(courses, id); }
+        public RedPointInfo GetRedPointInfo(int id) { return Get(redPoints, id); }
+        public LootTypeInfo GetLootTypeInfo(int id) { return Get(lootTypes, id); }
+        public ExpectInfo GetExpectInfo(int id) { return Get(expects, id); }
+        public HeroInfo GetHeroInfo(int id) { return Get(heroes, id); }
+        public RouteTypeInfo GetRouteTypeInfo(int id) { return Get(routeTypes, id); }
+        public SkillTreeFloorInfo GetSkillTreeFloorInfo(int floor) { return Get(skillTreeFloors, floor); }
+        public NpcInfo GetNpcInfo(int id) { return Get(npcs, id); }
+        public FightInfo GetFightInfo(int id) { return Get(fights, id); }
+        public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
+        public SignInfo GetSignInfo(int id) { return Get(signs, id); }
+
+        public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
+        public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
+        public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
+
+        /// <summary>
+        /// Stage type 1 is the main line and 2 the tower; the stages of one type are chained through
+        /// pre_id, the first one having pre_id 0. The next stage of id is the one whose pre_id is id, so
+        /// the next of 0 is the first stage and the next of the last stage is 0.
+        /// </summary>
+        private int NextStage(int type, int id)
+        {
+            foreach (var info in stages.Values)
+            {
+                if (info.type == type && info.pre_id == id)
+                {
+                    return info.id;
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The stage before id, 0 for the first stage or an id that is not a stage of that type.
+        /// </summary>
+        private int PreStage(int type, int id)
+        {
+            var info = GetStageInfo(id);
+            return info != null && info.type == type ? info.pre_id : 0;
+        }
+
+        public int GetMainNextStage(int id) { return NextStage(1, id); }
+        public int GetMainPreStage(int id) { return PreStage(1, id); }
+        public int GetTowerNextStage(int id) { return NextStage(2, id); }
+        public int GetTowerPreStage(int id) { return PreStage(2, id); }
+
+        /// <summary>
+        /// The neili level at which the shop of type shopType (ShopInfo.page) first offers goods that
+        /// are not on sale at neiliId: the lowest ShopInfo.lower above neiliId; null when there is none.
+        /// </summary>
+        public NeiliInfo GetShopNextStage(int neiliId, int shopType)
+        {
+            int next = 0;
+            foreach (var info in shops.Values)
+            {
+                if (info.page == shopType && info.lower > neiliId && (next == 0 || info.lower < next))
+                {
+                    next = info.lower;
+                }
+            }
+            return GetNeiliInfo(next);
+        }
+    }
+}
