@@ -23,7 +23,7 @@ namespace DraroTia
         {
             Profile = new PlayerProfile() { DirtyQueue = DirtyObjects };
             GrowProfile = new GrowProfile() { DirtyQueue = DirtyObjects };
-            HeroMgr = new HeroMgr() { DirtyQueue = DirtyObjects };
+            HeroMgr = new HeroMgr(this) { DirtyQueue = DirtyObjects };
             StuffMgr = new StuffMgr() { DirtyQueue = DirtyObjects };
             SkillMgr = new SkillMgr() { DirtyQueue = DirtyObjects };
         }
