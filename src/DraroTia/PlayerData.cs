@@ -22,7 +22,7 @@ namespace DraroTia
         public PlayerData()
         {
             Profile = new PlayerProfile() { DirtyQueue = DirtyObjects };
-            GrowProfile = new GrowProfile() { DirtyQueue = DirtyObjects };
+            GrowProfile = new GrowProfile() { DirtyQueue = DirtyObjects, Player = this };
             HeroMgr = new HeroMgr(this) { DirtyQueue = DirtyObjects };
             StuffMgr = new StuffMgr() { DirtyQueue = DirtyObjects };
             SkillMgr = new SkillMgr() { DirtyQueue = DirtyObjects };

@@ -40,5 +40,7 @@ namespace DraroTia
         }
 
         public SkillInfo Info { get { return ConfigMgr.Instance.GetSkillInfo(GetSkillID(0)); } }
+
+        public bool isFullLevel { get { return level >= ConfigHelper.GetHighestLvlInSkillGroup(gid); } }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Game.Config;
 using Swift.Lib;
@@ -14,6 +15,27 @@ namespace DraroTia
                     total += st.Count;
             return total;
         }
+
+        public List<Stuff> GetStuffs(int[] ids)
+        {
+            var lst = new List<Stuff>();
+            foreach (var st in Values)
+                if (Array.IndexOf(ids, st.id) >= 0)
+                    lst.Add(st);
+            return lst;
+        }
+
+        /// <summary>
+        /// The equipment in the bag; with unusedOnly, only what no hero wears.
+        /// </summary>
+        public List<Stuff> GetEquips(bool unusedOnly)
+        {
+            var lst = new List<Stuff>();
+            foreach (var st in Values)
+                if (st.stInfo.type == ItemTypeDefine.Equip && !(unusedOnly && st.Used))
+                    lst.Add(st);
+            return lst;
+        }
     }
 
     /// <summary>
@@ -29,5 +51,22 @@ namespace DraroTia
         public string htoken { get { return Data.QueryString("htoken"); } }
         public bool Used { get { return !string.IsNullOrEmpty(htoken); } }
         public ItemInfo stInfo { get { return ConfigMgr.Instance.GetItemInfo(id); } }
+
+        /// <summary>
+        /// A usable item with as many as one use takes ("once", at least one).
+        /// </summary>
+        public bool CanUse()
+        {
+            return stInfo.usable == 1 && Count >= Math.Max(1, stInfo.once);
+        }
+
+        /// <summary>
+        /// The enhance experience this equipment gives when it is melted into another: a base by rank
+        /// and all the experience put into it.
+        /// </summary>
+        public int GetEnhanceValue()
+        {
+            return 50 * stInfo.rank + Exp;
+        }
     }
 }

@@ -81,6 +81,7 @@ namespace Game.Config
         public FightInfo GetFightInfo(int id) { return Get(fights, id); }
         public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
         public SignInfo GetSignInfo(int id) { return Get(signs, id); }
+        public ConditionInfo GetConditionInfo(int id) { return Get(conditions, id); }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Game.Config;
+using Swift.Lib;
+
+namespace DraroTia.Business
+{
+    /// <summary>
+    /// The game's rules that both the screens and the server apply.
+    /// </summary>
+    public static class bnCommonHelper
+    {
+        /// <summary>
+        /// Enhancing costs one coin of money per point of experience added.
+        /// </summary>
+        private const int MoneyPerEnhanceExp = 1;
+
+        /// <summary>
+        /// A refresh of the money market costs this much more for each one already made today.
+        /// </summary>
+        private const int ShopRefreshPriceStep = 100;
+
+        public static int ForceScoreCalc_Equip(int id)
+        {
+            var item = ConfigMgr.Instance.GetItemInfo(id);
+            var prop = item == null ? null : ConfigMgr.Instance.GetEquipPropInfo(item.relation);
+            return prop == null ? 0 : prop.score;
+        }
+
+        public static int CalcMoneyOnEnhance(int exp)
+        {
+            return exp * MoneyPerEnhanceExp;
+        }
+
+        public static int GetStuffCount(PlayerData p, int itemId)
+        {
+            return p.StuffMgr.GetStuffTotalCount(itemId);
+        }
+
+        /// <summary>
+        /// The reward a course gives now: a skill course pays by the level of the skill it practises.
+        /// </summary>
+        public static int GetCourseReward(PlayerData p, CourseInfo course)
+        {
+            int level = 1;
+            if (course.category == (int)CourseType.ProToSkill)
+            {
+                Skill skill = p.SkillMgr.GetSkill_gid(course.para);
+                if (skill != null)
+                    level = skill.level;
+            }
+            return ConfigHelper.GetCourseReward(course.id, level);
+        }
+
+        /// <summary>
+        /// The enhance level a total experience reaches, capped at the equipment's limit, and the
+        /// experience left over inside that level.
+        /// </summary>
+        public static int EquipLevelCalc(int rank, int levelId, int exp, out int quotient)
+        {
+            int limit = ConfigHelper.GetEquipEnhanceLimit(rank, levelId);
+            int level = 0;
+            while (level < limit && ConfigHelper.GetEquipEnhanceExp_Total(rank, levelId, level + 1) <= exp)
+                level++;
+            quotient = exp - ConfigHelper.GetEquipEnhanceExp_Total(rank, levelId, level);
+            return level;
+        }
+
+        public static int CalcShopRefreshPrice(PlayerData p)
+        {
+            return ShopRefreshPriceStep * (p.GrowProfile.GetStatisticData("33") + 1);
+        }
+
+        /// <summary>
+        /// Every condition of the group holds (a group with no conditions always does).
+        /// </summary>
+        public static bool IsCondGpActive(PlayerData p, int condGroup)
+        {
+            foreach (var cond in ConfigHelper.GetConditionsInGp(condGroup))
+                if (p.GrowProfile.GetCondState(cond.id) != 1)
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// A skill of the tree can be learnt when it is not learnt yet, its floor is open and the
+        /// player holds the pages it takes.
+        /// </summary>
+        public static bool CanSkillLearned(PlayerData p, int gid)
+        {
+            SkillTreeInfo info = ConfigHelper.GetSkillTreeInfo(gid);
+            return info != null && p.SkillMgr.GetSkill_gid(gid) == null
+                && p.GrowProfile.GetSkillFloor(info.floor) == 1
+                && GetStuffCount(p, info.item_id) >= info.item_num;
+        }
+
+        public static string GetRewardStr(List<Dbase> bonusList)
+        {
+            var sb = new StringBuilder();
+            foreach (var bonus in bonusList)
+            {
+                if (sb.Length > 0)
+                    sb.Append("  ");
+                sb.AppendFormat("{0}+{1}", GetBonusName(bonus.QueryInt("type"), bonus.QueryInt("para")), bonus.QueryInt("num"));
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// The name of one reward: an item or hero by its own name, anything else by its type.
+        /// </summary>
+        internal static string GetBonusName(int type, int para)
+        {
+            if (type == BonusType.Item)
+            {
+                var item = ConfigMgr.Instance.GetItemInfo(para);
+                return item == null ? string.Empty : item.name;
+            }
+            if (type == BonusType.Hero)
+                return ConfigHelper.GetHeroName(para, false);
+            return BonusType.GetBonusName(type);
+        }
+    }
+
+    public static class bnRewardHelper
+    {
+        public static string GetRewardDesc(int rewardId, string sep)
+        {
+            var parts = new List<string>();
+            foreach (var r in ConfigHelper.GetRewardList(rewardId))
+                parts.Add(string.Format("{0}+{1}", bnCommonHelper.GetBonusName(r.reward_type, r.reward_result_id), r.reward_count));
+            return string.Join(sep, parts);
+        }
+    }
+}
