@@ -60,9 +60,39 @@ namespace GameServer
         }
 
         /// <summary>
+        /// Statistics that count one day only.
+        /// </summary>
+        private static readonly string[] DailyStatistics = { "25", "31", "33", "103" };
+
+        /// <summary>
+        /// At 8:00 the day's counters start anew: pills taken, breaths left, the daily statistics
+        /// and the daily tasks.
+        /// </summary>
+        private static void DailyReset(Account a)
+        {
+            long now = TimeUtil.GetTime();
+            if (now < a.NextDailyReset)
+                return;
+            a.NextDailyReset = DailyRefreshMgr.NextRefreshTime(now);
+            var pr = a.Player.Profile;
+            pr.Set("drug", 0);
+            pr.Set("tiaoxi", ConfigMgr.Instance.GetNeiliInfo(pr.NeiliID).breath_limit + pr.TiaoxiTimesAdd);
+            var stt = new Dbase();
+            foreach (var kv in a.Player.GrowProfile.StatisticData)
+                if (System.Array.IndexOf(DailyStatistics, kv.Key) < 0)
+                    stt[kv.Key] = kv.Value;
+            a.Player.GrowProfile.Set("stt", stt);
+            int[] tasks = pr.TaskList;
+            for (int i = 0; i < tasks.Length; i++)
+                if (ConfigMgr.Instance.GetTaskInfo(i).task_type == 1)
+                    tasks[i] = 0;
+            pr.Set("task", tasks);
+        }
+
+        /// <summary>
         /// Stacks an item onto the stack the player has, or makes one; equipment is one stack a piece.
         /// </summary>
-        private static void AddItem(PlayerData p, int id, int num)
+        public static void AddItem(PlayerData p, int id, int num)
         {
             if (ConfigMgr.Instance.GetItemInfo(id).type != ItemTypeDefine.Equip)
             {

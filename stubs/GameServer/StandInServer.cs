@@ -41,6 +41,7 @@ namespace GameServer
         public string Seed;
         public PlayerData Player;
         public RpcConnection Link;
+        public long NextDailyReset;
         public int LastCookie = -1;
         public Dbase LastReply;
     }
@@ -200,6 +201,7 @@ namespace GameServer
             int cookie = body.QueryInt("_p1");
             if (body.ContainsKey("_p1") && cookie == a.LastCookie && a.LastReply != null)
                 return a.LastReply;
+            DailyReset(a);
             MethodInfo handler;
             if (!handlers.TryGetValue(id, out handler))
                 return Error(5, "未知请求" + id);
