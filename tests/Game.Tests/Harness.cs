@@ -25,4 +25,25 @@ public static class Harness
         Program.BuildScene();
         EngineLoop.BusyChecks.Add(() => NetworkBehaviour.Busy);
     }
+
+    /// <summary>
+    /// A fresh game with the account logged in and its session up, as DlgLogin leaves them.
+    /// </summary>
+    public static GameSession Login(string account)
+    {
+        NewGame();
+        if (NetworkBehaviour.Instance == null)
+            new GameObject("net").AddComponent<NetworkBehaviour>();
+        bool done = false;
+        var req = new AsynLoginRequest(account, Global.LoginIp, Global.LoginPort, r => done = true);
+        req.Start();
+        EngineLoop.RunUntil(() => done, 15);
+        var loginData = PlayerMgr.Instance.LoginData;
+        loginData.Set("account", req.Account);
+        loginData.Set("ticket", req.Ticket);
+        loginData.Set("guid", req.Guid);
+        loginData.Set("lsIp", req.LSIp);
+        loginData.Set("lsPort", req.LSPort);
+        return new GameSession(req.CurClient);
+    }
 }

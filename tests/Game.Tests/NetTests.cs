@@ -18,20 +18,6 @@ public class NetTests
         return req;
     }
 
-    private static GameSession LoggedIn(string account)
-    {
-        Harness.NewGame();
-        new GameObject("net").AddComponent<NetworkBehaviour>();
-        var req = Login(account, Global.LoginPort);
-        Assert.Equal(AsynLoginRequest.SUCC, req.LoginResult);
-        PlayerMgr.Instance.LoginData.Set("account", req.Account);
-        PlayerMgr.Instance.LoginData.Set("ticket", req.Ticket);
-        PlayerMgr.Instance.LoginData.Set("guid", req.Guid);
-        PlayerMgr.Instance.LoginData.Set("lsIp", req.LSIp);
-        PlayerMgr.Instance.LoginData.Set("lsPort", req.LSPort);
-        return new GameSession(req.CurClient);
-    }
-
     [Fact]
     public void FirstLoginHoldsTheServersPlayerAndFailsWithNoServer()
     {
@@ -56,7 +42,7 @@ public class NetTests
     [Fact]
     public void QueuedRequestsGoOneAtATimeInOrder()
     {
-        var session = LoggedIn("acc2");
+        var session = Harness.Login("acc2");
         var seen = new List<string>();
         foreach (var name in new[] { "甲", "乙", "丙" })
             session.SendAsyn(1008, new Dbase("name", name), res => seen.Add(PlayerMgr.Instance.Player.Profile.NickName));
@@ -70,7 +56,7 @@ public class NetTests
     [Fact]
     public void ADroppedLinkIsReloggedAndTheHeadRequestResent()
     {
-        var session = LoggedIn("acc3");
+        var session = Harness.Login("acc3");
         bool done = false;
         session.SendAsyn(1008, new Dbase("name", "一"), res => done = true);
         Assert.True(EngineLoop.RunUntil(() => done, 10));
