@@ -56,6 +56,9 @@ namespace GameServer
             foreach (var item in new[] { new[] { 7, 20 }, new[] { 101, 3 }, new[] { 201, 5 }, new[] { 202, 1 }, new[] { 401, 1 }, new[] { 1001, 1 }, new[] { 1003, 1 } })
                 AddItem(p, item[0], item[1]);
             p.SkillMgr.Apply(new Dbase("token", NewKey()) { ["gid"] = 1001, ["lv"] = 1, ["exp"] = 0 });
+            pr.Set("lotType", 1);
+            pr.Set("lotTime", now);
+            TimedRefresh(p);
             return p;
         }
 

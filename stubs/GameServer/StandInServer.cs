@@ -202,6 +202,7 @@ namespace GameServer
             if (body.ContainsKey("_p1") && cookie == a.LastCookie && a.LastReply != null)
                 return a.LastReply;
             DailyReset(a);
+            TimedRefresh(a.Player);
             MethodInfo handler;
             if (!handlers.TryGetValue(id, out handler))
                 return Error(5, "未知请求" + id);

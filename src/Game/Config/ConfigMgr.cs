@@ -33,6 +33,9 @@ namespace Game.Config
         private readonly Dictionary<int, EquipPropInfo> equipProps = Load<EquipPropInfo>(r => r.id);
         private readonly Dictionary<int, SignInfo> signs = Load<SignInfo>(r => r.id);
         private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
+        private readonly Dictionary<int, LotteryInfo> lotteries = Load<LotteryInfo>(r => r.id);
+        private readonly Dictionary<int, LotteryRewardsInfo> lotteryRewards = Load<LotteryRewardsInfo>(r => r.id);
+        private readonly Dictionary<int, LootInfo> loots = Load<LootInfo>(r => r.index);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -82,6 +85,11 @@ namespace Game.Config
         public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
         public SignInfo GetSignInfo(int id) { return Get(signs, id); }
         public ConditionInfo GetConditionInfo(int id) { return Get(conditions, id); }
+        public ShopInfo GetShopInfo(int id) { return Get(shops, id); }
+        public Dictionary<int, ShopInfo> GetShopInfos() { return shops; }
+        public LotteryRewardsInfo GetLotteryRewardsInfo(int id) { return Get(lotteryRewards, id); }
+        public Dictionary<int, LotteryInfo> GetLotteryInfos() { return lotteries; }
+        public Dictionary<int, LootInfo> GetLootInfos() { return loots; }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
