@@ -33,6 +33,7 @@ namespace Game.Config
         private readonly Dictionary<int, EquipPropInfo> equipProps = Load<EquipPropInfo>(r => r.id);
         private readonly Dictionary<int, SignInfo> signs = Load<SignInfo>(r => r.id);
         private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
+        private readonly Dictionary<int, SkillComboInfo> skillCombos = Load<SkillComboInfo>(r => r.used * 100 + r.now);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -81,6 +82,10 @@ namespace Game.Config
         public FightInfo GetFightInfo(int id) { return Get(fights, id); }
         public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
         public SignInfo GetSignInfo(int id) { return Get(signs, id); }
+        /// <summary>
+        /// The combo row of a skill of category used followed by one of category now.
+        /// </summary>
+        public SkillComboInfo GetSkillComboInfo(int used, int now) { return Get(skillCombos, used * 100 + now); }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
