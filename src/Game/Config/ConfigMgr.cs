@@ -82,6 +82,7 @@ namespace Game.Config
         public FightInfo GetFightInfo(int id) { return Get(fights, id); }
         public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
         public SignInfo GetSignInfo(int id) { return Get(signs, id); }
+        public ConditionInfo GetConditionInfo(int id) { return Get(conditions, id); }
         /// <summary>
         /// The combo row of a skill of category used followed by one of category now.
         /// </summary>
