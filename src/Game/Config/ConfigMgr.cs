@@ -33,6 +33,7 @@ namespace Game.Config
         private readonly Dictionary<int, EquipPropInfo> equipProps = Load<EquipPropInfo>(r => r.id);
         private readonly Dictionary<int, SignInfo> signs = Load<SignInfo>(r => r.id);
         private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
+        private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -85,6 +86,24 @@ namespace Game.Config
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
         public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
+        public Dictionary<int, RedPointInfo> GetRedPointInfos() { return redPoints; }
+
+        /// <summary>
+        /// The steps of guide group, in id order.
+        /// </summary>
+        public List<GuideInfo> GetGuideInfos(int group)
+        {
+            var steps = new List<GuideInfo>();
+            foreach (var info in guides.Values)
+            {
+                if (info.group == group)
+                {
+                    steps.Add(info);
+                }
+            }
+            steps.Sort((a, b) => a.id.CompareTo(b.id));
+            return steps;
+        }
 
         /// <summary>
         /// Stage type 1 is the main line and 2 the tower; the stages of one type are chained through
