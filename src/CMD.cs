@@ -6,6 +6,7 @@ public enum CMD : ushort
     CdKey = 3000,
     GrowQuery = 3010,
     GetPlus = 3011,
+    ChatOld = 5002,
     Kicked = 1005,
     SyncData = 1010,
 }
