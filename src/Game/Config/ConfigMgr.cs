@@ -36,6 +36,8 @@ namespace Game.Config
         private readonly Dictionary<int, LotteryInfo> lotteries = Load<LotteryInfo>(r => r.id);
         private readonly Dictionary<int, LotteryRewardsInfo> lotteryRewards = Load<LotteryRewardsInfo>(r => r.id);
         private readonly Dictionary<int, LootInfo> loots = Load<LootInfo>(r => r.index);
+        private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
+        private readonly Dictionary<int, SkillComboInfo> skillCombos = Load<SkillComboInfo>(r => r.used * 100 + r.now);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -90,10 +92,32 @@ namespace Game.Config
         public LotteryRewardsInfo GetLotteryRewardsInfo(int id) { return Get(lotteryRewards, id); }
         public Dictionary<int, LotteryInfo> GetLotteryInfos() { return lotteries; }
         public Dictionary<int, LootInfo> GetLootInfos() { return loots; }
+        /// <summary>
+        /// The combo row of a skill of category used followed by one of category now.
+        /// </summary>
+        public SkillComboInfo GetSkillComboInfo(int used, int now) { return Get(skillCombos, used * 100 + now); }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
         public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
+        public Dictionary<int, RedPointInfo> GetRedPointInfos() { return redPoints; }
+
+        /// <summary>
+        /// The steps of guide group, in id order.
+        /// </summary>
+        public List<GuideInfo> GetGuideInfos(int group)
+        {
+            var steps = new List<GuideInfo>();
+            foreach (var info in guides.Values)
+            {
+                if (info.group == group)
+                {
+                    steps.Add(info);
+                }
+            }
+            steps.Sort((a, b) => a.id.CompareTo(b.id));
+            return steps;
+        }
 
         /// <summary>
         /// Stage type 1 is the main line and 2 the tower; the stages of one type are chained through
