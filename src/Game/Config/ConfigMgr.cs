@@ -34,6 +34,9 @@ namespace Game.Config
         private readonly Dictionary<int, SignInfo> signs = Load<SignInfo>(r => r.id);
         private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
         private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaInfo> gongfas = Load<GongfaInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaEffectInfo> gongfaEffects = Load<GongfaEffectInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaKeyPInfo> gongfaKeyPs = Load<GongfaKeyPInfo>(r => r.id);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -88,6 +91,11 @@ namespace Game.Config
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
         public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
         public Dictionary<int, RedPointInfo> GetRedPointInfos() { return redPoints; }
+        public Dictionary<int, CourseInfo> GetCourseInfos() { return courses; }
+        public Dictionary<int, ExpectInfo> GetExpectInfos() { return expects; }
+        public Dictionary<int, GongfaInfo> GetGongfaInfos() { return gongfas; }
+        public Dictionary<int, GongfaEffectInfo> GetGongfaEffectInfos() { return gongfaEffects; }
+        public Dictionary<int, GongfaKeyPInfo> GetGongfaKeyPInfos() { return gongfaKeyPs; }
 
         /// <summary>
         /// The steps of guide group, in id order.
