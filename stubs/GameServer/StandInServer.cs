@@ -209,6 +209,7 @@ namespace GameServer
             try
             {
                 reply = (Dbase)handler.Invoke(this, new object[] { a, body.QueryDbase("args") ?? new Dbase() }) ?? new Dbase();
+                UpdateExpects(a.Player);
             }
             catch (TargetInvocationException e) when (e.InnerException is Refusal)
             {
