@@ -37,6 +37,7 @@ namespace Game.Config
         private readonly Dictionary<int, GongfaInfo> gongfas = Load<GongfaInfo>(r => r.id);
         private readonly Dictionary<int, GongfaEffectInfo> gongfaEffects = Load<GongfaEffectInfo>(r => r.id);
         private readonly Dictionary<int, GongfaKeyPInfo> gongfaKeyPs = Load<GongfaKeyPInfo>(r => r.id);
+        private readonly Dictionary<int, SkillComboInfo> skillCombos = Load<SkillComboInfo>(r => r.used * 100 + r.now);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -86,6 +87,10 @@ namespace Game.Config
         public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
         public SignInfo GetSignInfo(int id) { return Get(signs, id); }
         public ConditionInfo GetConditionInfo(int id) { return Get(conditions, id); }
+        /// <summary>
+        /// The combo row of a skill of category used followed by one of category now.
+        /// </summary>
+        public SkillComboInfo GetSkillComboInfo(int used, int now) { return Get(skillCombos, used * 100 + now); }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
