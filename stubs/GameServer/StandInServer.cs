@@ -82,12 +82,14 @@ namespace GameServer
             gameListener = Listen(gamePort, false);
             LoginPort = ((IPEndPoint)loginListener.LocalEndpoint).Port;
             GamePort = ((IPEndPoint)gameListener.LocalEndpoint).Port;
+            StartNeiliClock();
         }
 
         public void Stop()
         {
             loginListener.Stop();
             gameListener.Stop();
+            neiliClock.Dispose();
             DropLinks();
         }
 
