@@ -71,7 +71,7 @@ public class SkillItemCtrl : MonoBehaviour {
 	}
 
     // 技能ID
-    public void SetData_ID(int skillid, Action<int> clickevent)
+    public void SetData_ID(int skillid, Action<int> clickevent = null)
     {
         CurMode = 1;
 
@@ -100,7 +100,7 @@ public class SkillItemCtrl : MonoBehaviour {
 
  
     //设置技能模板ID
-    public void SetData_Tmp(int tmp_id, int level, Action<int> clickevent)
+    public void SetData_Tmp(int tmp_id, int level, Action<int> clickevent = null)
     {
         CurMode = 2;
 
