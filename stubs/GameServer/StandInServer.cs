@@ -82,12 +82,14 @@ namespace GameServer
             gameListener = Listen(gamePort, false);
             LoginPort = ((IPEndPoint)loginListener.LocalEndpoint).Port;
             GamePort = ((IPEndPoint)gameListener.LocalEndpoint).Port;
+            StartNeiliClock();
         }
 
         public void Stop()
         {
             loginListener.Stop();
             gameListener.Stop();
+            neiliClock.Dispose();
             DropLinks();
         }
 
@@ -210,6 +212,7 @@ namespace GameServer
             try
             {
                 reply = (Dbase)handler.Invoke(this, new object[] { a, body.QueryDbase("args") ?? new Dbase() }) ?? new Dbase();
+                UpdateExpects(a.Player);
             }
             catch (TargetInvocationException e) when (e.InnerException is Refusal)
             {

@@ -37,6 +37,9 @@ namespace Game.Config
         private readonly Dictionary<int, LotteryRewardsInfo> lotteryRewards = Load<LotteryRewardsInfo>(r => r.id);
         private readonly Dictionary<int, LootInfo> loots = Load<LootInfo>(r => r.index);
         private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaInfo> gongfas = Load<GongfaInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaEffectInfo> gongfaEffects = Load<GongfaEffectInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaKeyPInfo> gongfaKeyPs = Load<GongfaKeyPInfo>(r => r.id);
         private readonly Dictionary<int, SkillComboInfo> skillCombos = Load<SkillComboInfo>(r => r.used * 100 + r.now);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
@@ -101,6 +104,11 @@ namespace Game.Config
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
         public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
         public Dictionary<int, RedPointInfo> GetRedPointInfos() { return redPoints; }
+        public Dictionary<int, CourseInfo> GetCourseInfos() { return courses; }
+        public Dictionary<int, ExpectInfo> GetExpectInfos() { return expects; }
+        public Dictionary<int, GongfaInfo> GetGongfaInfos() { return gongfas; }
+        public Dictionary<int, GongfaEffectInfo> GetGongfaEffectInfos() { return gongfaEffects; }
+        public Dictionary<int, GongfaKeyPInfo> GetGongfaKeyPInfos() { return gongfaKeyPs; }
 
         /// <summary>
         /// The steps of guide group, in id order.
