@@ -68,25 +68,34 @@ namespace UnityEngine
             Send(b, want ? "OnEnable" : "OnDisable");
         }
 
-        /// <summary>After a change of active state or parent: Awake/OnEnable or OnDisable down the subtree.</summary>
+        /// <summary>After a change of active state or parent: Awake/OnEnable or OnDisable down the subtree. As in Unity,
+        /// the whole subtree takes its new state before the first message, so a parent's OnEnable sees its children
+        /// active.</summary>
         internal static void Refresh(GameObject go)
+        {
+            List<GameObject> changed = new List<GameObject>();
+            Mark(go, changed);
+            foreach (GameObject g in changed)
+                foreach (Component c in g.components.ToArray())
+                {
+                    if (!(c is MonoBehaviour b) || b.destroyed) continue;
+                    if (g.activeH) Wake(b);
+                    else
+                    {
+                        Notify(b);
+                        Coroutines.StopAll(b);
+                    }
+                }
+        }
+
+        private static void Mark(GameObject go, List<GameObject> changed)
         {
             Transform p = go.transform.m_Parent;
             bool now = go.inScene && go.active && !go.destroyed && (p == null || p.go.activeH);
             if (now == go.activeH) return;
             go.activeH = now;
-            foreach (Component c in go.components.ToArray())
-            {
-                if (go.activeH != now) return;
-                if (!(c is MonoBehaviour b) || b.destroyed) continue;
-                if (now) Wake(b);
-                else
-                {
-                    Notify(b);
-                    Coroutines.StopAll(b);
-                }
-            }
-            foreach (Transform child in go.transform.children.ToArray()) Refresh(child.go);
+            changed.Add(go);
+            foreach (Transform child in go.transform.children) Mark(child.go, changed);
         }
 
         internal static void SetInScene(GameObject go, bool inScene)
