@@ -25,13 +25,11 @@ public class ShopTests
         Harness.Server.Push("shop1", p => p.Profile.Set("money", 10000));
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.Money == 10000, 5));
         DlgMgr.Instance.ShowDlg("ShopDlg", DlgGroup.Bottom);
-        System.Console.WriteLine(EngineLoop.Show());
         Assert.Equal(ServerGoods("shop1", 1), ShownGoods());
         var before = PlayerMgr.Instance.Player.GetShop(1).Values.Select(e => e.Token).ToList();
         EngineLoop.Click("RefreshBtn");
         Assert.Contains("是否花费100银两刷新集市", EngineLoop.Show());
         EngineLoop.Click("btnOK");
-        System.Console.WriteLine(EngineLoop.Show());
         Assert.Equal(9900, PlayerMgr.Instance.Player.Profile.Money);
         Assert.Equal(ServerGoods("shop1", 1), ShownGoods());
         Assert.Empty(PlayerMgr.Instance.Player.GetShop(1).Values.Select(e => e.Token).Intersect(before));
