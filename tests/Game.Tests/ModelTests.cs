@@ -86,4 +86,20 @@ public class ModelTests
         p.SkillMgr.Apply(new Dbase("token", "s") { ["gid"] = 1001, ["lv"] = 1 });
         Assert.False(bnCommonHelper.CanSkillLearned(p, 1001));
     }
+
+    [Fact]
+    public void TrialChecksRankComboAndCategories()
+    {
+        var trial = Game.Config.ConfigMgr.Instance.GetTrialInfo(2);
+        int rankNum, prob2, prob3;
+        List<int> categories;
+        Assert.True(bnCommonHelper.CheckTrial(trial, new[] { 1001, 1002, 1038 }, out rankNum, out prob2, out prob3, out categories));
+        Assert.Equal(2, rankNum);
+        Assert.Equal(4000, prob2);
+        Assert.Equal(new[] { 1, 2, 2 }, categories);
+        Assert.False(bnCommonHelper.CheckTrial(trial, new[] { 1001, 1043, 1002 }, out rankNum, out prob2, out prob3, out categories));
+        Assert.Equal(2000, prob2);
+        Assert.False(bnCommonHelper.CheckTrial(trial, new[] { 1001, 1002, 0 }, out rankNum, out prob2, out prob3, out categories));
+        Assert.Equal(1, rankNum);
+    }
 }

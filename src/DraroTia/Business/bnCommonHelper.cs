@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using DraroTia.Battle;
 using Game.Config;
 using Swift.Lib;
 
@@ -93,6 +94,38 @@ namespace DraroTia.Business
             return info != null && p.SkillMgr.GetSkill_gid(gid) == null
                 && p.GrowProfile.GetSkillFloor(info.floor) == 1
                 && GetStuffCount(p, info.item_id) >= info.item_num;
+        }
+
+        /// <summary>
+        /// Whether three skill groups pass a trial: enough of them of the required rank, the chance
+        /// of the second following the first (prob2) and of the third following the second (prob3)
+        /// high enough, and the required number of skills of each required category. categories
+        /// gets the category of each chosen skill.
+        /// </summary>
+        public static bool CheckTrial(TrialInfo info, int[] skillGids, out int rankNum, out int prob2, out int prob3, out List<int> categories)
+        {
+            rankNum = 0;
+            categories = new List<int>();
+            foreach (int gid in skillGids)
+            {
+                SkillInfo skill = ConfigHelper.GetSkillGroupInfo(gid);
+                if (skill == null)
+                    continue;
+                if (skill.rank >= info.require_rank)
+                    rankNum++;
+                categories.Add(skill.category);
+            }
+            prob2 = BattleCalc.CalcSkillProb_Gid(skillGids[0], skillGids[1], 1.0f);
+            prob3 = BattleCalc.CalcSkillProb_Gid(skillGids[1], skillGids[2], 0.8f);
+            bool pass = rankNum >= info.require_rank_num && prob2 >= info.require_probability_2 && prob3 >= info.require_probability_3;
+            List<int> counts = ConfigHelper.SplitToIntList(info.require_category_num, '#');
+            for (int i = 0; i < info.Categories.Count; i++)
+            {
+                int need = i < counts.Count ? counts[i] : 1;
+                if (categories.FindAll(c => c == info.Categories[i]).Count < need)
+                    pass = false;
+            }
+            return pass;
         }
 
         public static string GetRewardStr(List<Dbase> bonusList)
