@@ -34,6 +34,7 @@ namespace Game.Config
         private readonly Dictionary<int, SignInfo> signs = Load<SignInfo>(r => r.id);
         private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
         private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
+        private readonly Dictionary<int, ItemRouteInfo> itemRoutes = Load<ItemRouteInfo>(r => r.index);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -104,6 +105,23 @@ namespace Game.Config
             }
             steps.Sort((a, b) => a.id.CompareTo(b.id));
             return steps;
+        }
+
+        /// <summary>
+        /// The routes (ItemRouteInfo) of an item's route_group, in index order.
+        /// </summary>
+        public List<ItemRouteInfo> GetItemRouteInfos(int group)
+        {
+            var routes = new List<ItemRouteInfo>();
+            foreach (var info in itemRoutes.Values)
+            {
+                if (info.route_group == group)
+                {
+                    routes.Add(info);
+                }
+            }
+            routes.Sort((a, b) => a.index.CompareTo(b.index));
+            return routes;
         }
 
         /// <summary>
