@@ -86,6 +86,7 @@ namespace Game.Config
         public ConditionInfo GetConditionInfo(int id) { return Get(conditions, id); }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
+        public Dictionary<int, HeroInfo> GetHeroInfos() { return heroes; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
         public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
         public Dictionary<int, RedPointInfo> GetRedPointInfos() { return redPoints; }
