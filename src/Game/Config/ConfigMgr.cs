@@ -35,6 +35,7 @@ namespace Game.Config
         private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
         private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
         private readonly Dictionary<int, ItemRouteInfo> itemRoutes = Load<ItemRouteInfo>(r => r.index);
+        private readonly Dictionary<int, SkillComboInfo> skillCombos = Load<SkillComboInfo>(r => r.used * 100 + r.now);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
         internal readonly Dictionary<int, CourseInfo> courses = Load<CourseInfo>(r => r.id);
@@ -84,6 +85,10 @@ namespace Game.Config
         public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
         public SignInfo GetSignInfo(int id) { return Get(signs, id); }
         public ConditionInfo GetConditionInfo(int id) { return Get(conditions, id); }
+        /// <summary>
+        /// The combo row of a skill of category used followed by one of category now.
+        /// </summary>
+        public SkillComboInfo GetSkillComboInfo(int used, int now) { return Get(skillCombos, used * 100 + now); }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
         public Dictionary<int, HeroInfo> GetHeroInfos() { return heroes; }
