@@ -82,12 +82,14 @@ namespace GameServer
             gameListener = Listen(gamePort, false);
             LoginPort = ((IPEndPoint)loginListener.LocalEndpoint).Port;
             GamePort = ((IPEndPoint)gameListener.LocalEndpoint).Port;
+            StartNeiliClock();
         }
 
         public void Stop()
         {
             loginListener.Stop();
             gameListener.Stop();
+            neiliClock.Dispose();
             DropLinks();
         }
 
@@ -202,6 +204,7 @@ namespace GameServer
             if (body.ContainsKey("_p1") && cookie == a.LastCookie && a.LastReply != null)
                 return a.LastReply;
             DailyReset(a);
+            TimedRefresh(a.Player);
             MethodInfo handler;
             if (!handlers.TryGetValue(id, out handler))
                 return Error(5, "未知请求" + id);
@@ -209,6 +212,7 @@ namespace GameServer
             try
             {
                 reply = (Dbase)handler.Invoke(this, new object[] { a, body.QueryDbase("args") ?? new Dbase() }) ?? new Dbase();
+                UpdateExpects(a.Player);
             }
             catch (TargetInvocationException e) when (e.InnerException is Refusal)
             {
