@@ -1,5 +1,9 @@
 using DraroTia;
 using GameServer;
+using Game.Config;
+using Swift;
+using Swift.Lib;
+using Swift.Server;
 using UnityEngine;
 using Xunit;
 
@@ -14,12 +18,20 @@ public class PracticeTests
     public void ADoneExpectationIsClaimedAndARunningOneShowsItsTimeLeft()
     {
         Harness.Login("expect1");
-        Harness.Server.Push("expect1", p => { StandInServer.AddStatistic(p, "24", 3); StandInServer.UpdateExpects(p); });
-        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.GrowProfile.ExpectList.QueryDbase("2").QueryInt("s") == 2, 5));
+        // three plans done, ten years old (unlocks 初入江湖), 博采众长 begun eight days ago (past its seven)
+        Harness.Server.Push("expect1", p =>
+        {
+            StandInServer.AddStatistic(p, "24", 3);
+            p.Profile.Set("age", 10);
+            p.GrowProfile.ExpectList.QueryDbase("3")["t"] = TimeUtil.GetTime() - 8 * 86400000L;
+            StandInServer.UpdateExpects(p);
+        });
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.GrowProfile.ExpectList.QueryDbase("3").QueryInt("s") == 4, 5));
         Open<ExpectDlg>("ExpectDlg").SetData();
         string screen = EngineLoop.Show();
-        Assert.Contains("txtDesc \"学会武功<color=red>1</color>/3门\"", screen);
-        Assert.Contains("txtTime \"7天\"", screen);
+        Assert.Contains("txtDesc \"通关主线关卡<color=red>0</color>/5\"", screen);
+        Assert.Contains("txtTime \"3天\"", screen);
+        Assert.DoesNotContain("学会武功", screen);
 
         EngineLoop.Click("btnReceive");
         screen = EngineLoop.Show();
@@ -53,5 +65,29 @@ public class PracticeTests
         Assert.Equal(1000, now.Profile.Money);
         Assert.False(PlayerPrefs.HasKey("course"));
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Theory]
+    [InlineData(3800, "cidlist", "1,2,3,4,5", 0, "练功安排数量不足！")]
+    [InlineData(3800, "cidlist", "1,2,3,4,5,11", 0, "没有这门课程")]
+    [InlineData(3800, "cidlist", "1,2,3,4,5,6", 50, "疲劳度已满，请先休息")]
+    [InlineData(3950, null, null, 0, "当前没有疲劳")]
+    [InlineData(3504, "sign", "2", 0, "签到时间未到")]
+    [InlineData(3300, "taskid", "1", 0, "该任务尚未完成")]
+    [InlineData(3920, "id", "3", 0, "期待尚未达成")]
+    [InlineData(9000, "account", "other", 0, "账号不符")]
+    public void TheServerRefusesWhatTheRulesForbidAndChangesNothing(int id, string key, string value, int fatigue, string desc)
+    {
+        GameSession session = Harness.Login("rules1");
+        Harness.Server.Push("rules1", p => p.Profile.Set("fatigue", fatigue));
+        var args = new Dbase();
+        if (key != null)
+            args[key] = key == "cidlist" ? ConfigHelper.SplitToIntList(value, ',') : key == "account" ? value : (object)int.Parse(value);
+        Dbase res = null;
+        session.SendAsyn((ushort)id, args, r => res = r);
+        Assert.True(EngineLoop.RunUntil(() => res != null, 5));
+        Assert.Equal(desc, RpcResponseUtil.Desc(res));
+        PlayerData p = Harness.Server.FindAccount("rules1").Player;
+        Assert.Equal(new[] { fatigue, 1000, 0, 5 }, new[] { p.Profile.Fatigue, p.Profile.Money, p.Profile.Sign, p.StuffMgr.GetStuffTotalCount(201) });
     }
 }
