@@ -38,4 +38,24 @@ public class MainServerTests
         Assert.Equal("{type: 101, num: 4, para: 0}", res.QueryList<Dbase>("lst")[0].ToString());
         Assert.Equal(0, Send(CMD.GrowQuery).Count);
     }
+
+    [Fact]
+    public void AChatLineComesBackToEveryoneWithTheSendersNameAndStaysForLaterLogins()
+    {
+        Harness.Login("chat1");
+        Send((CMD)1008, new Dbase("name", "令狐"));
+        ChatMgr.Instance.Init();
+        var heard = new System.Collections.Generic.List<ChatData>();
+        ChatMgr.Instance.AddChatMsgListener(heard.Add);
+        Send((CMD)CMDCode.ChatCross, new Dbase("msg", "有人吗"));
+        Send((CMD)CMDCode.ChatCross, new Dbase("msg", "在此"));
+        Assert.True(EngineLoop.RunUntil(() => heard.Count == 2, 5));
+        Assert.Equal("令狐", heard[0].name);
+        Assert.Equal("有人吗", heard[0].msg);
+
+        ChatMgr.Instance.Init();
+        ChatMgr.Instance.GetOldMsg();
+        Assert.True(EngineLoop.RunUntil(() => ChatMgr.Instance.GetMsg(20).Count == 2, 5));
+        Assert.Equal("在此", ChatMgr.Instance.GetMsg(1)[0].msg);
+    }
 }
