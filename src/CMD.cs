@@ -7,6 +7,10 @@ public enum CMD : ushort
     GrowQuery = 3010,
     GetPlus = 3011,
     ChatOld = 5002,
+    /// <summary>
+    /// A stage fight's result (stageId, stageType, win); the reply's bonusLst holds its rewards.
+    /// </summary>
+    StageFight = 3600,
     Kicked = 1005,
     SyncData = 1010,
 }
