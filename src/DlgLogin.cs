@@ -167,6 +167,7 @@ public class DlgLogin : MonoBehaviour {
         battle.RunBattle();
         Lib.Dbase dbRet = battle.report.GetData();
         this.ipfMyID.text = dbRet.ToString();
+        this.battleDlg = DlgMgr.Instance.ShowDlg("BattleDlg", DlgGroup.Middle).GetComponent<BattleDlg>();
         this.battleDlg.gameObject.SetActive(true);
         this.battleDlg.SetData(dbRet);
     }

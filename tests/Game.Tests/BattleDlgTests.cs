@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using DraroTia;
+using DraroTia.Battle;
+using Game.Config;
+using Swift;
+using Swift.Lib;
+using Swift.Server;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The fight's playback and its result on the server, as the stage screens start them.
+/// </summary>
+public class BattleDlgTests
+{
+    private static Dbase StageReport(int stageId)
+    {
+        PlayerData player = PlayerMgr.Instance.Player;
+        StageInfo stage = ConfigMgr.Instance.GetStageInfo(stageId);
+        Battle battle = BattleMgr.NewBattle(player, new List<string> { player.HeroMgr.GetHeroToken() }, stage.Npcs.ConvertAll(i => i.ToString()), true, true);
+        battle.RunBattle();
+        Dbase report = battle.report.GetData();
+        report.Add("stageId", stage.id);
+        report.Add("stageType", stage.type);
+        return report;
+    }
+
+    [Fact]
+    public void AWonStageFightPlaysToItsEndAndTheServerMovesTheStageOnWithItsRewards()
+    {
+        Harness.Login("bt1");
+        RandomUtil.Instance = new RandomUtil(3);
+        Dbase report = StageReport(256);
+        Assert.Equal(0, report.QueryInt("winner"));
+        BattleDlg dlg = DlgMgr.Instance.ShowDlg("BattleDlg", DlgGroup.Middle).GetComponent<BattleDlg>();
+        dlg.SetData(report);
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("第1场"), 5));
+        Assert.Contains("BattleDlg/Left/Name_L \"林青云\"", EngineLoop.Show());
+        Assert.Contains("BattleDlg/Right/Name_R \"山贼喽啰\"", EngineLoop.Show());
+        Assert.True(EngineLoop.RunUntil(() => !dlg.gameObject.activeSelf, 30));
+        Assert.Equal(0, dlg.transform.Find("Right/HP_R").GetComponent<UnityEngine.UI.Slider>().value);
+
+        PlayerProfile pr = PlayerMgr.Instance.Player.Profile;
+        Assert.Equal(256, pr.MainStage);
+        Assert.Equal(1100, pr.Money);
+        Assert.Equal(22, PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(7));
+        Assert.Equal(1, PlayerMgr.Instance.Player.GrowProfile.GetStatisticData("101"));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void TheServerTakesAResultOnlyForTheNextStageOfItsLine()
+    {
+        Harness.Login("bt2");
+        Dbase reply = null;
+        System.Func<int, int, bool, Dbase> send = (stageId, stageType, win) =>
+        {
+            reply = null;
+            GameSession.Instance.SendAsyn((ushort)CMD.StageFight, new Dbase("stageId", stageId) { ["stageType"] = stageType, ["win"] = win }, r => reply = r);
+            Assert.True(EngineLoop.RunUntil(() => reply != null, 10));
+            return reply;
+        };
+        Assert.Equal("只能挑战下一关", send(257, 1, true).Desc());
+        Assert.Empty(send(256, 1, false).QueryDbaseList("bonusLst"));
+        Assert.Equal(2, send(10017, 2, true).QueryDbaseList("bonusLst").Count);
+        PlayerProfile pr = PlayerMgr.Instance.Player.Profile;
+        Assert.Equal(new[] { 0, 10017 }, new[] { pr.MainStage, pr.TowerStage });
+        Assert.Equal(1, PlayerMgr.Instance.Player.GrowProfile.GetStatisticData("103"));
+    }
+}
