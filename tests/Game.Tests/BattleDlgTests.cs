@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using DraroTia;
-using DraroTia.Battle;
-using Game.Config;
 using Swift;
 using Swift.Lib;
 using Swift.Server;
@@ -13,31 +10,17 @@ using Xunit;
 /// </summary>
 public class BattleDlgTests
 {
-    private static Dbase StageReport(int stageId)
-    {
-        PlayerData player = PlayerMgr.Instance.Player;
-        StageInfo stage = ConfigMgr.Instance.GetStageInfo(stageId);
-        Battle battle = BattleMgr.NewBattle(player, new List<string> { player.HeroMgr.GetHeroToken() }, stage.Npcs.ConvertAll(i => i.ToString()), true, true);
-        battle.RunBattle();
-        Dbase report = battle.report.GetData();
-        report.Add("stageId", stage.id);
-        report.Add("stageType", stage.type);
-        return report;
-    }
-
     [Fact]
-    public void AWonStageFightPlaysToItsEndAndTheServerMovesTheStageOnWithItsRewards()
+    public void AutoBattleFightsTheNextStageAndAWinMovesItOnWithItsRewards()
     {
         Harness.Login("bt1");
         RandomUtil.Instance = new RandomUtil(3);
-        Dbase report = StageReport(256);
-        Assert.Equal(0, report.QueryInt("winner"));
-        BattleDlg dlg = DlgMgr.Instance.ShowDlg("BattleDlg", DlgGroup.Middle).GetComponent<BattleDlg>();
-        dlg.SetData(report);
+        BattleAutoMgr.Instance.Begin();
+        GameObject dlg = DlgMgr.Instance.FindDlg("BattleDlg");
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("第1场"), 5));
         Assert.Contains("BattleDlg/Left/Name_L \"林青云\"", EngineLoop.Show());
         Assert.Contains("BattleDlg/Right/Name_R \"山贼喽啰\"", EngineLoop.Show());
-        Assert.True(EngineLoop.RunUntil(() => !dlg.gameObject.activeSelf, 30));
+        Assert.True(EngineLoop.RunUntil(() => !dlg.activeSelf, 30));
         Assert.Equal(0, dlg.transform.Find("Right/HP_R").GetComponent<UnityEngine.UI.Slider>().value);
 
         PlayerProfile pr = PlayerMgr.Instance.Player.Profile;
