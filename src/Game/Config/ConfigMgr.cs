@@ -33,7 +33,13 @@ namespace Game.Config
         private readonly Dictionary<int, EquipPropInfo> equipProps = Load<EquipPropInfo>(r => r.id);
         private readonly Dictionary<int, SignInfo> signs = Load<SignInfo>(r => r.id);
         private readonly Dictionary<int, ShopInfo> shops = Load<ShopInfo>(r => r.id);
+        private readonly Dictionary<int, LotteryInfo> lotteries = Load<LotteryInfo>(r => r.id);
+        private readonly Dictionary<int, LotteryRewardsInfo> lotteryRewards = Load<LotteryRewardsInfo>(r => r.id);
+        private readonly Dictionary<int, LootInfo> loots = Load<LootInfo>(r => r.index);
         private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaInfo> gongfas = Load<GongfaInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaEffectInfo> gongfaEffects = Load<GongfaEffectInfo>(r => r.id);
+        private readonly Dictionary<int, GongfaKeyPInfo> gongfaKeyPs = Load<GongfaKeyPInfo>(r => r.id);
         private readonly Dictionary<int, SkillComboInfo> skillCombos = Load<SkillComboInfo>(r => r.used * 100 + r.now);
         // Tables that only ConfigHelper reads.
         internal readonly Dictionary<int, SkillInfo> skills = Load<SkillInfo>(r => r.id);
@@ -84,6 +90,11 @@ namespace Game.Config
         public EquipPropInfo GetEquipPropInfo(int id) { return Get(equipProps, id); }
         public SignInfo GetSignInfo(int id) { return Get(signs, id); }
         public ConditionInfo GetConditionInfo(int id) { return Get(conditions, id); }
+        public ShopInfo GetShopInfo(int id) { return Get(shops, id); }
+        public Dictionary<int, ShopInfo> GetShopInfos() { return shops; }
+        public LotteryRewardsInfo GetLotteryRewardsInfo(int id) { return Get(lotteryRewards, id); }
+        public Dictionary<int, LotteryInfo> GetLotteryInfos() { return lotteries; }
+        public Dictionary<int, LootInfo> GetLootInfos() { return loots; }
         /// <summary>
         /// The combo row of a skill of category used followed by one of category now.
         /// </summary>
@@ -93,6 +104,11 @@ namespace Game.Config
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
         public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
         public Dictionary<int, RedPointInfo> GetRedPointInfos() { return redPoints; }
+        public Dictionary<int, CourseInfo> GetCourseInfos() { return courses; }
+        public Dictionary<int, ExpectInfo> GetExpectInfos() { return expects; }
+        public Dictionary<int, GongfaInfo> GetGongfaInfos() { return gongfas; }
+        public Dictionary<int, GongfaEffectInfo> GetGongfaEffectInfos() { return gongfaEffects; }
+        public Dictionary<int, GongfaKeyPInfo> GetGongfaKeyPInfos() { return gongfaKeyPs; }
 
         /// <summary>
         /// The steps of guide group, in id order.
