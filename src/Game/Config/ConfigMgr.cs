@@ -37,6 +37,7 @@ namespace Game.Config
         private readonly Dictionary<int, LotteryRewardsInfo> lotteryRewards = Load<LotteryRewardsInfo>(r => r.id);
         private readonly Dictionary<int, LootInfo> loots = Load<LootInfo>(r => r.index);
         private readonly Dictionary<int, GuideInfo> guides = Load<GuideInfo>(r => r.id);
+        private readonly Dictionary<int, ItemRouteInfo> itemRoutes = Load<ItemRouteInfo>(r => r.index);
         private readonly Dictionary<int, GongfaInfo> gongfas = Load<GongfaInfo>(r => r.id);
         private readonly Dictionary<int, GongfaEffectInfo> gongfaEffects = Load<GongfaEffectInfo>(r => r.id);
         private readonly Dictionary<int, GongfaKeyPInfo> gongfaKeyPs = Load<GongfaKeyPInfo>(r => r.id);
@@ -101,6 +102,7 @@ namespace Game.Config
         public SkillComboInfo GetSkillComboInfo(int used, int now) { return Get(skillCombos, used * 100 + now); }
 
         public Dictionary<int, StageInfo> GetStageInfos() { return stages; }
+        public Dictionary<int, HeroInfo> GetHeroInfos() { return heroes; }
         public Dictionary<int, SkillTreeFloorInfo> GetSkillTreeFloorInfos() { return skillTreeFloors; }
         public Dictionary<int, SkillTreeInfo> GetSkillTreeInfos() { return skillTrees; }
         public Dictionary<int, RedPointInfo> GetRedPointInfos() { return redPoints; }
@@ -125,6 +127,23 @@ namespace Game.Config
             }
             steps.Sort((a, b) => a.id.CompareTo(b.id));
             return steps;
+        }
+
+        /// <summary>
+        /// The routes (ItemRouteInfo) of an item's route_group, in index order.
+        /// </summary>
+        public List<ItemRouteInfo> GetItemRouteInfos(int group)
+        {
+            var routes = new List<ItemRouteInfo>();
+            foreach (var info in itemRoutes.Values)
+            {
+                if (info.route_group == group)
+                {
+                    routes.Add(info);
+                }
+            }
+            routes.Sort((a, b) => a.index.CompareTo(b.index));
+            return routes;
         }
 
         /// <summary>
