@@ -150,7 +150,7 @@ namespace GameServer
             {
                 case ItemTypeDefine.Consume:
                     if (pr.Fatigue <= 0)
-                        throw new Refusal("没有疲劳，无需服用");
+                        throw new Refusal("当前没有疲劳");
                     result.Add(AddReward(p, 100, -Math.Min(pr.Fatigue, info.relation * times), 0));
                     break;
                 case ItemTypeDefine.RandomHero:
