@@ -13,6 +13,11 @@ namespace GameServer
     {
         private static readonly Random HeroDraw = new Random();
 
+        /// <summary>
+        /// The loot type that shows neili gained (LootTypeInfo 内力).
+        /// </summary>
+        private const int NeiliLootType = 9;
+
         private static Hero FindHero(PlayerData p, string token)
         {
             var h = p.HeroMgr.Query(token);
@@ -122,22 +127,24 @@ namespace GameServer
         [Request(3350)]
         private Dbase UseItem(Account a, Dbase args)
         {
-            return Use(a.Player, args.QueryString("token"), false);
+            return Use(a, args.QueryString("token"), false);
         }
 
         [Request(3351)]
         private Dbase BatchUseItem(Account a, Dbase args)
         {
-            return Use(a.Player, args.QueryString("token"), true);
+            return Use(a, args.QueryString("token"), true);
         }
 
         /// <summary>
         /// One use takes "once" of the stack (at least one); a batch makes as many uses as the stack
         /// holds. 消耗品 (type 2) take off their relation of fatigue; a 英雄随机卡 (type 4) brings a
-        /// hero the player does not have yet.
+        /// hero the player does not have yet; 内力丹药 (type 6) are taken pill by pill as NeiliDlg takes
+        /// them (3811), a batch as many as the day allows.
         /// </summary>
-        private static Dbase Use(PlayerData p, string token, bool all)
+        private Dbase Use(Account a, string token, bool all)
         {
+            PlayerData p = a.Player;
             Stuff st = FindStuff(p, token);
             ItemInfo info = st.stInfo;
             if (!st.CanUse())
@@ -167,6 +174,22 @@ namespace GameServer
                         heroes.Remove(id);
                         result.Add(AddReward(p, 21, 1, id));
                     }
+                    break;
+                case ItemTypeDefine.Drug:
+                    int exp = 0;
+                    for (int i = 0; i < times; i++)
+                    {
+                        try
+                        {
+                            exp += TakeDrug(a, new Dbase("token", token)).QueryInt("exp");
+                        }
+                        catch (Refusal) when (i > 0)
+                        {
+                            break;
+                        }
+                    }
+                    result.Add(BonusUtil.BuildBonus(NeiliLootType, exp, 0));
+                    times = 0;
                     break;
                 default:
                     throw new Refusal("该物品不能在这里使用");
