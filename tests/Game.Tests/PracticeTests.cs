@@ -5,6 +5,7 @@ using Swift;
 using Swift.Lib;
 using Swift.Server;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class PracticeTests
@@ -64,6 +65,51 @@ public class PracticeTests
         Assert.NotSame(old, now);
         Assert.Equal(1000, now.Profile.Money);
         Assert.False(PlayerPrefs.HasKey("course"));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void SigningInTodayBringsItsRewardsOnceAndASecondClaimIsRefused()
+    {
+        Harness.Login("sign1");
+        SignDlg dlg = Open<SignDlg>("SignDlg");
+        dlg.SetData();
+        Assert.Contains("Days/3/LockBtn/TimeTxt \"2天后\"", EngineLoop.Show());
+        Button get = dlg.transform.Find("Days/1/GetBtn").GetComponent<Button>();
+        EngineLoop.Click("Days/1/GetBtn");
+        string screen = EngineLoop.Show();
+        Assert.Contains("BonusDlg/Lst/BonusItem/Name \"强化石\"", screen);
+        Assert.Contains("Days/1/HadGetBtn", screen);
+        Assert.Equal(new[] { 1200, 21 }, new[] { PlayerMgr.Instance.Player.Profile.Money, PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(7) });
+
+        get.onClick.Invoke(); // a second tap before the day shows signed
+        EngineLoop.Settle();
+        Assert.Contains("txtMsg \"今天已经签到过了\"", EngineLoop.Show());
+        Assert.Equal(1200, Harness.Server.FindAccount("sign1").Player.Profile.Money);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void ADoneTaskIsClaimedAndOneNotDoneSaysSo()
+    {
+        Harness.Login("task1");
+        Harness.Server.FindAccount("task1").NextDailyReset = long.MaxValue; // the day's counters began at login
+        Harness.Server.Push("task1", p => StandInServer.AddStatistic(p, "25", 1)); // a plan today
+        EngineLoop.Settle();
+        TaskDlg dlg = Open<TaskDlg>("TaskDlg");
+        dlg.SetData();
+        EngineLoop.Click("btnreceive");
+        Assert.Contains("txtMsg \"银两+300  小还丹+1\"", EngineLoop.Show());
+        Assert.Equal(2, Harness.Server.FindAccount("task1").Player.Profile.GetTaskState(0));
+        Assert.Equal(1300, PlayerMgr.Instance.Player.Profile.Money);
+
+        foreach (Transform t in dlg.transform.Find("tfContainer"))
+            if (t.GetComponent<TaskItemCtrl>().TaskID == 1)
+                t.name = "tower";
+        EngineLoop.Click("tower/btnincomplete");
+        Assert.Contains("txtMsg \"该任务尚未完成\"", EngineLoop.Show());
+        EngineLoop.Click("tgmain");
+        Assert.Contains("TaskDlg/txtpro \"0 / 3\"", EngineLoop.Show());
         Assert.Empty(EngineLoop.Errors);
     }
 
