@@ -14,7 +14,8 @@ public static class Program
         EngineLoop.Run(Console.In, Console.Out);
     }
 
-    /// <summary>"UIRoot" stays inactive until UICanvasGroup's canvases are set, so its Awake finds them.</summary>
+    /// <summary>"UIRoot" stays inactive until UICanvasGroup's canvases are set, so its Awake finds them; then the
+    /// object with GameStart, and the player loop waits while the network is busy.</summary>
     public static void BuildScene()
     {
         GameObject root = new GameObject("UIRoot");
@@ -29,6 +30,8 @@ public static class Program
         group.MapBottomCanvas = AddCanvas(root, "MapBottomCanvas");
         EngineLoop.OpenParent = group.TopCanvas.transform;
         root.SetActive(true);
+        new GameObject("GameStart").AddComponent<GameStart>();
+        EngineLoop.BusyChecks.Add(() => Swift.NetworkBehaviour.Busy);
     }
 
     private static Canvas AddCanvas(GameObject root, string name)

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -15,7 +16,7 @@ public class DlgMgrTests : SceneTest
         Assert.Same(dlg, DlgMgr.Instance.FindDlg("AFKDlg"));
         Assert.Same(dlg, DlgMgr.Instance.ShowDlg("AFKDlg"));
         Assert.True(dlg.activeSelf);
-        Assert.Single(DlgMgr.Instance.MiddleCanvas);
+        Assert.Single(DlgMgr.Instance.MiddleCanvas.Cast<Transform>(), t => t.name == "AFKDlg");
         Assert.Empty(EngineLoop.Errors);
     }
 

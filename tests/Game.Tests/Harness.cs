@@ -12,10 +12,7 @@ public static class Harness
 
     public static void NewGame()
     {
-        if (GameSession.Instance != null)
-            GameSession.Instance.Dispose();
-        EngineLoop.Reset();
-        DlgMgr.Instance.Destroy();
+        Quit();
         PlayerPrefs.DeleteAll();
         if (Server != null)
             Server.Stop();
@@ -23,7 +20,23 @@ public static class Harness
         Server.Start(0, 0);
         Global.LoginPort = Server.LoginPort;
         Program.BuildScene();
-        EngineLoop.BusyChecks.Add(() => NetworkBehaviour.Busy);
+    }
+
+    /// <summary>
+    /// The game started again, with the same server and PlayerPrefs.
+    /// </summary>
+    public static void Relaunch()
+    {
+        Quit();
+        Program.BuildScene();
+    }
+
+    private static void Quit()
+    {
+        if (GameSession.Instance != null)
+            GameSession.Instance.Dispose();
+        EngineLoop.Reset();
+        DlgMgr.Instance.Destroy();
     }
 
     /// <summary>
@@ -32,8 +45,6 @@ public static class Harness
     public static GameSession Login(string account)
     {
         NewGame();
-        if (NetworkBehaviour.Instance == null)
-            new GameObject("net").AddComponent<NetworkBehaviour>();
         bool done = false;
         var req = new AsynLoginRequest(account, Global.LoginIp, Global.LoginPort, r => done = true);
         req.Start();

@@ -22,7 +22,6 @@ public class NetTests
     public void FirstLoginHoldsTheServersPlayerAndFailsWithNoServer()
     {
         Harness.NewGame();
-        new GameObject("net").AddComponent<NetworkBehaviour>();
         var req = Login("acc1", Global.LoginPort);
         Assert.Equal(AsynLoginRequest.SUCC, req.LoginResult);
         Assert.Equal("acc1", req.Account);

@@ -5,15 +5,15 @@ using Xunit;
 public class PlayTests : SceneTest
 {
     [Fact]
-    public void ShowPrintsTheSevenCanvasesAndQuitEndsTheRun()
+    public void ShowPrintsTheSevenCanvasesAndTheLoginScreenAndQuitEndsTheRun()
     {
         StringWriter output = new StringWriter();
         EngineLoop.Run(new StringReader("show\nquit\nshow\n"), output);
 
         string[] lines = output.ToString().Trim().Split('\n');
         string[] canvases = { "Bottom", "CurBottom", "Normal", "Middle", "Top", "Map", "MapBottom" };
-        Assert.Equal(9, lines.Length);
-        for (int i = 0; i < canvases.Length; i++) Assert.Equal("UIRoot/" + canvases[i] + "Canvas [Canvas]", lines[i + 1]);
-        Assert.Equal("> quit", lines[8]);
+        foreach (string canvas in canvases) Assert.Contains("UIRoot/" + canvas + "Canvas [Canvas]", lines);
+        Assert.Contains("UIRoot/MiddleCanvas/DlgLogin/Panel/btnLogin [Button]", lines);
+        Assert.Equal("> quit", lines[lines.Length - 1]);
     }
 }
