@@ -159,7 +159,7 @@ public class DlgSkillInfo : MonoBehaviour {
         }
 
     }
-    public void SetData_ID(int skillid, int index, bool hasFunc = false)
+    public void SetData_ID(int skillid, int index = 0, bool hasFunc = false)
     {
         SkillInfo skillinfo = ConfigMgr.Instance.GetSkillInfo(skillid);
         // Skill id is converted back to group and grade so that all display goes through one path.
