@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using DraroTia;
+using DraroTia.Battle;
 using Swift;
 using Swift.Lib;
 using Swift.Server;
@@ -11,23 +13,45 @@ using Xunit;
 public class BattleDlgTests
 {
     [Fact]
-    public void AutoBattleFightsTheNextStageAndAWinMovesItOnWithItsRewards()
+    public void AutoBattlePlaysTheNextStageAndTheSummaryShowsTheWinAndItsRewards()
     {
         Harness.Login("bt1");
         RandomUtil.Instance = new RandomUtil(3);
         BattleAutoMgr.Instance.Begin();
         GameObject dlg = DlgMgr.Instance.FindDlg("BattleDlg");
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("第1场"), 5));
-        Assert.Contains("BattleDlg/Left/Name_L \"林青云\"", EngineLoop.Show());
-        Assert.Contains("BattleDlg/Right/Name_R \"山贼喽啰\"", EngineLoop.Show());
+        string shown = EngineLoop.Show();
+        Assert.Contains("BattleDlg/Left/Name_L \"林青云\"", shown);
+        Assert.Contains("BattleDlg/Right/Name_R \"山贼喽啰\"", shown);
+        Assert.Contains("BattleDlg/Left/Skill_L/SkillLst/SkillItem/frame/level \"1级\"", shown);
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("太祖长拳"), 5));
         Assert.True(EngineLoop.RunUntil(() => !dlg.activeSelf, 30));
         Assert.Equal(0, dlg.transform.Find("Right/HP_R").GetComponent<UnityEngine.UI.Slider>().value);
 
+        shown = EngineLoop.Show();
+        Assert.Contains("SummaryDlg/Win/Title \"胜利\"", shown);
+        Assert.DoesNotContain("SummaryDlg/Lose", shown);
+        Assert.Contains("SummaryDlg/Win/BonusLst/BonusItem/Name \"银两\"", shown);
+        Assert.Equal(5, DlgMgr.Instance.FindDlg("SummaryDlg").transform.Find("Win/BonusLst").childCount);
         PlayerProfile pr = PlayerMgr.Instance.Player.Profile;
         Assert.Equal(256, pr.MainStage);
         Assert.Equal(1100, pr.Money);
         Assert.Equal(22, PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(7));
         Assert.Equal(1, PlayerMgr.Instance.Player.GrowProfile.GetStatisticData("101"));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void ALostFightEndsOnTheLosePanel()
+    {
+        Harness.Login("bt3");
+        Battle battle = BattleMgr.NewBattle(PlayerMgr.Instance.Player, new List<string> { "2001" }, new List<string> { "1811" }, true, true);
+        battle.RunBattle();
+        DlgMgr.Instance.ShowDlg("BattleDlg", DlgGroup.Middle).GetComponent<BattleDlg>().SetData(battle.report.GetData());
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("SummaryDlg/Lose/Title"), 30));
+        Assert.DoesNotContain("SummaryDlg/Win", EngineLoop.Show());
+        EngineLoop.Click("Lose/BG");
+        Assert.False(DlgMgr.Instance.FindDlg("SummaryDlg").activeSelf);
         Assert.Empty(EngineLoop.Errors);
     }
 
