@@ -16,6 +16,47 @@ public class PracticeTests
     }
 
     [Fact]
+    public void APlanOfSixCoursesGivesWhatItsRowsGiveAndAtTheFatigueCapTheDrugDialogOpens()
+    {
+        Harness.Login("plan1");
+        // a boy of eleven (少年, fatigue cap 150) with 90 fatigue, his fist art 10 exp short of its level 2
+        Harness.Server.Push("plan1", p =>
+        {
+            p.Profile.Set("age", 11);
+            p.Profile.Set("phase", 3);
+            p.Profile.Set("fatigue", 90);
+            p.SkillMgr.GetSkill_gid(1001).Set("exp", 90);
+        });
+        EngineLoop.Settle();
+        PlayerPrefs.SetString("course", "1,2,3,4,5");
+        PlanDlg dlg = Open<PlanDlg>("PlanDlg");
+        dlg.SetData();
+        Assert.Contains("PlanDlg/btnExecute [Button disabled]", EngineLoop.Show());
+        dlg.transform.Find("btnExecute").GetComponent<Button>().onClick.Invoke(); // its handler, were it reached
+        Assert.Contains("txtMsg \"练功安排数量不足！\"", EngineLoop.Show());
+        EngineLoop.Click("btnOK");
+
+        PlayerPrefs.SetString("course", "1,2,3,4,5,21");
+        dlg.SetData();
+        EngineLoop.Click("btnExecute");
+        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("PlanEndTipDlg") != null, 10));
+        string screen = EngineLoop.Show();
+        foreach (string gain in new[] { "气血资质 <color=#cefbde>+2</color>", "银两 <color=#cefbde>+50</color>", "疲劳度 <color=red>+70</color>", "Small/val \"1\"", "Big/val \"2\"" })
+            Assert.Contains(gain, screen);
+        PlayerProfile pr = PlayerMgr.Instance.Player.Profile;
+        Skill fist = PlayerMgr.Instance.Player.SkillMgr.GetSkill_gid(1001);
+        Assert.Equal(new[] { 160, 12, 1050, 2, 30 }, new[] { pr.Fatigue, pr.QiXueZiZhi, pr.Money, fist.level, fist.Exp });
+        Assert.Equal(1, Harness.Server.FindAccount("plan1").Player.GrowProfile.GetStatisticData("24"));
+
+        EngineLoop.Click("btnAgain");
+        EngineLoop.Click("btnExecute");
+        EngineLoop.Click("btnUse");
+        Assert.Contains("BonusDlg/Lst/BonusItem/Num \"-60\"", EngineLoop.Show());
+        Assert.Equal(new[] { 100, 0 }, new[] { pr.Fatigue, PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(202) });
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void ADoneExpectationIsClaimedAndARunningOneShowsItsTimeLeft()
     {
         Harness.Login("expect1");
