@@ -61,7 +61,7 @@ public class LosePanel : MonoBehaviour
                 }
                 else if(stageType == 2)
                 {
-                    stageid = ConfigMgr.Instance.GetMainNextStage(player.Profile.TowerStage);
+                    stageid = ConfigMgr.Instance.GetTowerNextStage(player.Profile.TowerStage);
                 }
                 
                 StageInfo stageInfo = ConfigMgr.Instance.GetStageInfo(stageid);

@@ -42,16 +42,26 @@ public class BattleDlgTests
     }
 
     [Fact]
-    public void ALostFightEndsOnTheLosePanel()
+    public void ALostTowerFightEndsOnTheLosePanelWhoseRetryFightsTheFloorAgain()
     {
         Harness.Login("bt3");
-        Battle battle = BattleMgr.NewBattle(PlayerMgr.Instance.Player, new List<string> { "2001" }, new List<string> { "1811" }, true, true);
+        RandomUtil.Instance = new RandomUtil(1);
+        PlayerData player = PlayerMgr.Instance.Player;
+        Battle battle = BattleMgr.NewBattle(player, new List<string> { player.HeroMgr.GetHeroToken() }, new List<string> { "2004" }, true, true);
         battle.RunBattle();
-        DlgMgr.Instance.ShowDlg("BattleDlg", DlgGroup.Middle).GetComponent<BattleDlg>().SetData(battle.report.GetData());
+        Dbase report = battle.report.GetData();
+        Assert.Equal(1, report.QueryInt("winner"));
+        report.Add("stageId", 10017);
+        report.Add("stageType", 2);
+        GameObject dlg = DlgMgr.Instance.ShowDlg("BattleDlg", DlgGroup.Middle);
+        dlg.GetComponent<BattleDlg>().SetData(report);
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("SummaryDlg/Lose/Title"), 30));
         Assert.DoesNotContain("SummaryDlg/Win", EngineLoop.Show());
-        EngineLoop.Click("Lose/BG");
+        Assert.Equal(0, player.Profile.TowerStage);
+        EngineLoop.Click("AgainBtn");
         Assert.False(DlgMgr.Instance.FindDlg("SummaryDlg").activeSelf);
+        Assert.True(dlg.activeSelf);
+        Assert.Contains("BattleDlg/Right/Name_R \"铜人\"", EngineLoop.Show());
         Assert.Empty(EngineLoop.Errors);
     }
 
