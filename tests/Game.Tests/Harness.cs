@@ -1,4 +1,7 @@
+using System.Collections;
+using System.Reflection;
 using GameServer;
+using Swift.Lib;
 using Swift;
 using UnityEngine;
 
@@ -16,6 +19,8 @@ public static class Harness
             GameSession.Instance.Dispose();
         EngineLoop.Reset();
         DlgMgr.Instance.Destroy();
+        // a new launch: the sync routines of the last game's screens (kept by DlgMgr for good) went with them
+        ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         PlayerPrefs.DeleteAll();
         if (Server != null)
             Server.Stop();
