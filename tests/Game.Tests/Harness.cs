@@ -15,12 +15,7 @@ public static class Harness
 
     public static void NewGame()
     {
-        if (GameSession.Instance != null)
-            GameSession.Instance.Dispose();
-        EngineLoop.Reset();
-        DlgMgr.Instance.Destroy();
-        // a new launch: the sync routines of the last game's screens (kept by DlgMgr for good) went with them
-        ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        Quit();
         PlayerPrefs.DeleteAll();
         if (Server != null)
             Server.Stop();
@@ -28,7 +23,25 @@ public static class Harness
         Server.Start(0, 0);
         Global.LoginPort = Server.LoginPort;
         Program.BuildScene();
-        EngineLoop.BusyChecks.Add(() => NetworkBehaviour.Busy);
+    }
+
+    /// <summary>
+    /// The game started again, with the same server and PlayerPrefs.
+    /// </summary>
+    public static void Relaunch()
+    {
+        Quit();
+        Program.BuildScene();
+    }
+
+    private static void Quit()
+    {
+        if (GameSession.Instance != null)
+            GameSession.Instance.Dispose();
+        EngineLoop.Reset();
+        DlgMgr.Instance.Destroy();
+        // the sync routines of the last launch's screens (kept by DlgMgr for good) went with them
+        ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     /// <summary>
@@ -37,8 +50,6 @@ public static class Harness
     public static GameSession Login(string account)
     {
         NewGame();
-        if (NetworkBehaviour.Instance == null)
-            new GameObject("net").AddComponent<NetworkBehaviour>();
         bool done = false;
         var req = new AsynLoginRequest(account, Global.LoginIp, Global.LoginPort, r => done = true);
         req.Start();
