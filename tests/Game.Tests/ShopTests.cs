@@ -1,12 +1,24 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Linq;
 using DraroTia;
 using GameServer;
+using Swift;
+using Swift.Lib;
 using UnityEngine;
 using Xunit;
 
 public class ShopTests
 {
+    public static void LoginNamed(string account, string name)
+    {
+        Harness.Login(account);
+        Harness.Server.Push(account, p => p.Profile.Set("name", name));
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.NickName == name, 5));
+    }
+
     private static List<string> ServerGoods(string account, int type)
     {
         var shop = Harness.Server.FindAccount(account).Player.GetShop(type).Values.Cast<ShopData>();
@@ -43,6 +55,158 @@ public class ShopTests
         EngineLoop.Click("RefreshBtn");
         Assert.Contains("银两集市每日最多手动刷新10次", EngineLoop.Show());
         Assert.Equal(10, Harness.Server.FindAccount("shop1").Player.GrowProfile.GetStatisticData("33"));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void TheShopAndTheCampPoolTurnOnTimeAndARefreshNeedsItsPrice()
+    {
+        Harness.Login("shop2");
+        var player = PlayerMgr.Instance.Player;
+        var before = player.GetShop(1).Values.Select(e => e.Token).ToList();
+        long now = TimeUtil.GetTime();
+        Harness.Server.Push("shop2", p =>
+        {
+            p.Profile.Set("money", 50);
+            p.Profile.Set("mShopTime", now - 10800000L - 1000);
+            p.Profile.Set("lotTime", now - 2 * 86400000L - 1000);
+        });
+        DlgMgr.Instance.ShowDlg("ShopDlg", DlgGroup.Bottom);
+        EngineLoop.Click("RefreshBtn");
+        EngineLoop.Click("btnOK");
+        Assert.Contains("txtMsg \"银两不足\"", EngineLoop.Show());
+        Assert.Equal(50, player.Profile.Money);
+        Assert.Empty(player.GetShop(1).Values.Select(e => e.Token).Intersect(before));
+        Assert.InRange(player.Profile.LastMoneyShopRefreshTime, now, now + 10000);
+        Assert.Equal(3, player.Profile.LotteryType);
+        Assert.Equal(now - 1000, player.Profile.LotterySwitchTime);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    /// <summary>
+    /// A second player, on links of its own that hand pushes to nobody: logs in and says a line.
+    /// </summary>
+    private static void OtherPlayerSays(string account, string name, string msg)
+    {
+        var replies = new BlockingCollection<Dbase>();
+        System.Func<int, RpcConnection> connect = port =>
+        {
+            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            socket.Connect(IPAddress.Loopback, port);
+            var c = new RpcConnection(socket) { MaxRecvPktLen = 65536, onPacket = (id, serial, body) => { if (serial != 0) replies.Add(body); } };
+            c.StartReceive();
+            return c;
+        };
+        connect(Harness.Server.LoginPort).Send(1000, 1, new Dbase("account", account));
+        Dbase ls = replies.Take();
+        RpcConnection gs = connect(ls.QueryInt("port"));
+        gs.Send(1002, 1, new Dbase("account", account) { ["logincookie"] = ls.QueryString("logincookie"), ["seed"] = ls.QueryString("seed") });
+        replies.Take();
+        gs.Send(1008, 2, new Dbase("args", new Dbase("name", name)) { ["_p1"] = 1 });
+        replies.Take();
+        gs.Send((ushort)CMDCode.ChatCross, 3, new Dbase("args", new Dbase("msg", msg)) { ["_p1"] = 2 });
+        replies.Take();
+    }
+
+    [Fact]
+    public void AnotherPlayersLineShowsOnTheChatScreenWithTheSendersName()
+    {
+        LoginNamed("chat1", "甲");
+        ChatMgr.Instance.Init();
+        DlgMgr.Instance.ShowDlg("ChatDlg", DlgGroup.Bottom).GetComponent<ChatBigDlg>().ShowData();
+        OtherPlayerSays("chat2", "乙", "有人吗");
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("OtherItem/InfoTxt \"有人吗\""), 5));
+        Assert.Contains("OtherItem/NameTxt \"乙\"", EngineLoop.Show());
+        EngineLoop.Type("InputBox", "在");
+        EngineLoop.Click("btnSend");
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("MyItem/InfoTxt \"在\""), 5));
+        Assert.Contains("MyItem/NameTxt \"甲\"", EngineLoop.Show());
+        Assert.Equal(2, ChatMgr.Instance.GetMsg(20).Count);
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
+
+public class NeiliFightTests
+{
+    private static List<Dbase> Side(params int[] idAndNeili)
+    {
+        var lst = new List<Dbase>();
+        for (int i = 0; i < idAndNeili.Length; i += 2)
+            lst.Add(new Dbase("id", idAndNeili[i]) { ["lvl"] = 1, ["nl"] = idAndNeili[i + 1] });
+        return lst;
+    }
+
+    [Fact]
+    public void AFightPlaysToItsEndAndSkipEndsItAtOnce()
+    {
+        ShopTests.LoginNamed("nlfight1", "甲");
+        var dlg = DlgMgr.Instance.ShowDlg("NeiliFightDlg", DlgGroup.Middle).GetComponent<NeiliFightDlg>();
+        int done = 0;
+        dlg.SetData(Side(1111, 500), Side(2001, 300, 2002, 100), () => done++);
+        EngineLoop.Wait(1.5f);
+        string screen = EngineLoop.Show();
+        Assert.Contains("Hero_L/Name \"甲\"", screen);
+        Assert.Contains("tfRHeroList/Hero_R/Name \"山贼喽啰\"", screen);
+        Assert.Contains("tfRHeroList/Hero_R/Name \"山贼头目\"", screen);
+        Assert.True(EngineLoop.RunUntil(() => done == 1, 15));
+        Assert.False(dlg.gameObject.activeSelf);
+        Assert.Equal("92/500", dlg.transform.Find("HP_L/Num").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("0/400", dlg.transform.Find("HP_R/Num").GetComponent<UnityEngine.UI.Text>().text);
+
+        dlg.gameObject.SetActive(true);
+        dlg.SetData(Side(1111, 500), Side(2001, 300), () => done++);
+        EngineLoop.Click("btnSkip");
+        Assert.Equal(2, done);
+        Assert.False(dlg.gameObject.activeSelf);
+        EngineLoop.Wait(1.5f);
+        Assert.Equal(2, done);
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
+
+public class LotteryTests
+{
+    [Fact]
+    public void TenDrawsArePaidShownAndInTheBagOrRefusedWithoutGems()
+    {
+        Harness.Login("lot1");
+        var player = PlayerMgr.Instance.Player;
+        DlgMgr.Instance.ShowDlg("LotteryDlg", DlgGroup.Middle);
+        EngineLoop.Click("TenPanel/TenBtn");
+        Assert.Contains("txtMsg \"元宝不足\"", EngineLoop.Show());
+        Harness.Server.Push("lot1", p => p.Profile.Set("gem", 3000));
+        var before = player.StuffMgr.Values.GroupBy(st => st.id).ToDictionary(g => g.Key, g => g.Sum(st => st.Count));
+        EngineLoop.Click("TenPanel/TenBtn");
+        Assert.Equal(200, player.Profile.Gem);
+        var shown = EngineLoop.Show().Split('\n').Where(l => l.Contains("/Slots/")).ToList();
+        var names = shown.Where(l => l.Contains("BonusItem/Name")).Select(l => l.Split('"')[1]).ToList();
+        var nums = shown.Where(l => l.Contains("BonusItem/Num")).Select(l => int.Parse(l.Split('"')[1])).ToList();
+        Assert.Equal(10, names.Count);
+        var cfg = Game.Config.ConfigMgr.Instance;
+        foreach (int id in new[] { 7, 101, 201, 401, 402, 403 })
+        {
+            int got = Enumerable.Range(0, 10).Where(i => names[i] == cfg.GetItemInfo(id).name).Sum(i => nums[i]);
+            Assert.Equal((before.ContainsKey(id) ? before[id] : 0) + got, player.StuffMgr.GetStuffTotalCount(id));
+        }
+        foreach (int id in new[] { 1111, 1211, 1411, 1511, 1711, 1811 })
+            Assert.Equal(names.Contains(cfg.GetHeroInfo(id).name) || id == 1111, player.HeroMgr.Values.Any(h => h.id == id));
+        // Every tenth draw comes from the heroes' loot.
+        Assert.Contains(names[9], new[] { "林青云", "沈飞霜", "顾长风", "柳如烟" });
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void SwitchingThePoolShowsTheNewCamp()
+    {
+        Harness.Login("lot2");
+        DlgMgr.Instance.ShowDlg("LotteryDlg", DlgGroup.Middle);
+        EngineLoop.Click("West/GrayOb");
+        EngineLoop.Click("btnOK");
+        string screen = EngineLoop.Show();
+        Assert.Contains("CampTxt \"— 当前卡池：【西】\"", screen);
+        Assert.Contains("East/GrayOb [Button]", screen);
+        Assert.DoesNotContain("West/GrayOb", screen);
+        Assert.Equal(2, Harness.Server.FindAccount("lot2").Player.Profile.LotteryType);
         Assert.Empty(EngineLoop.Errors);
     }
 }
