@@ -95,6 +95,8 @@ public class BattleDlg : MonoBehaviour
             dmgTxts[1 - side].text = act.QueryBoolean("dodge") ? "闪避" : "-" + damage;
             dmgTxts[side].text = heal > 0 ? "+" + heal : string.Empty;
         }
+        // the last blow stays a moment before the result
+        yield return new WaitForSeconds(1f);
         bool win = report.QueryInt("winner") == 0;
         if (!report.ContainsKey("stageId"))
         {
