@@ -210,3 +210,35 @@ public class LotteryTests
         Assert.Empty(EngineLoop.Errors);
     }
 }
+
+public class SectTests
+{
+    [Fact]
+    public void ALockedButtonShowsItsTipAndAnOpenOneItsScreen()
+    {
+        Harness.Login("sect1");
+        var sect = DlgMgr.Instance.ShowDlg("DlgMenpai", DlgGroup.Middle).GetComponent<DlgMenpai>();
+        sect.SetData();
+        EngineLoop.Click("btnMarket");
+        string screen = EngineLoop.Show();
+        Assert.Contains("txtMsg \"完成第一章 第二关可解锁【集市】\"", screen);
+        Assert.DoesNotContain("ShopDlg", screen);
+        Assert.DoesNotContain("btnJoinResearch", screen);
+        EngineLoop.Click("btnSkill");
+        Assert.Contains("SkillListDlg/List/tfContainer/Ctrl/SkillItem/frame/head [Image Icons/Skill/1001]", EngineLoop.Show());
+        EngineLoop.Click("SkillItem/frame");
+        Assert.Contains("DlgSkillInfo", EngineLoop.Show());
+        Assert.All(PlayerMgr.Instance.Player.SkillMgr.Values, sk => Assert.True(sk.IsCheck));
+
+        Harness.Server.Push("sect1", p => p.Profile.Set("mstage", GlobalConst.ResearchUnlock));
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == GlobalConst.ResearchUnlock, 5));
+        sect.SetData();
+        EngineLoop.Click("btnMarket");
+        Assert.Contains("ShopDlg/Tabs/Tg1 [Toggle on]", EngineLoop.Show());
+        EngineLoop.Click("btnJoinResearch");
+        Assert.Equal(1, Harness.Server.FindAccount("sect1").Player.Profile.Data.QueryInt("survey"));
+        EngineLoop.Click("btnJoinResearch");
+        Assert.Contains("txtMsg \"已参与过问卷调查\"", EngineLoop.Show());
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
