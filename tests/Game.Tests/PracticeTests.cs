@@ -5,6 +5,7 @@ using Swift;
 using Swift.Lib;
 using Swift.Server;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class PracticeTests
@@ -12,6 +13,47 @@ public class PracticeTests
     private static T Open<T>(string dlg) where T : Component
     {
         return DlgMgr.Instance.ShowDlg(dlg, DlgGroup.Middle).GetComponent<T>();
+    }
+
+    [Fact]
+    public void APlanOfSixCoursesGivesWhatItsRowsGiveAndAtTheFatigueCapTheDrugDialogOpens()
+    {
+        Harness.Login("plan1");
+        // a boy of eleven (少年, fatigue cap 150) with 90 fatigue, his fist art 10 exp short of its level 2
+        Harness.Server.Push("plan1", p =>
+        {
+            p.Profile.Set("age", 11);
+            p.Profile.Set("phase", 3);
+            p.Profile.Set("fatigue", 90);
+            p.SkillMgr.GetSkill_gid(1001).Set("exp", 90);
+        });
+        EngineLoop.Settle();
+        PlayerPrefs.SetString("course", "1,2,3,4,5");
+        PlanDlg dlg = Open<PlanDlg>("PlanDlg");
+        dlg.SetData();
+        Assert.Contains("PlanDlg/btnExecute [Button disabled]", EngineLoop.Show());
+        dlg.transform.Find("btnExecute").GetComponent<Button>().onClick.Invoke(); // its handler, were it reached
+        Assert.Contains("txtMsg \"练功安排数量不足！\"", EngineLoop.Show());
+        EngineLoop.Click("btnOK");
+
+        PlayerPrefs.SetString("course", "1,2,3,4,5,21");
+        dlg.SetData();
+        EngineLoop.Click("btnExecute");
+        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("PlanEndTipDlg") != null, 10));
+        string screen = EngineLoop.Show();
+        foreach (string gain in new[] { "气血资质 <color=#cefbde>+2</color>", "银两 <color=#cefbde>+50</color>", "疲劳度 <color=red>+70</color>", "Small/val \"1\"", "Big/val \"2\"" })
+            Assert.Contains(gain, screen);
+        PlayerProfile pr = PlayerMgr.Instance.Player.Profile;
+        Skill fist = PlayerMgr.Instance.Player.SkillMgr.GetSkill_gid(1001);
+        Assert.Equal(new[] { 160, 12, 1050, 2, 30 }, new[] { pr.Fatigue, pr.QiXueZiZhi, pr.Money, fist.level, fist.Exp });
+        Assert.Equal(1, Harness.Server.FindAccount("plan1").Player.GrowProfile.GetStatisticData("24"));
+
+        EngineLoop.Click("btnAgain");
+        EngineLoop.Click("btnExecute");
+        EngineLoop.Click("btnUse");
+        Assert.Contains("BonusDlg/Lst/BonusItem/Num \"-60\"", EngineLoop.Show());
+        Assert.Equal(new[] { 100, 0 }, new[] { pr.Fatigue, PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(202) });
+        Assert.Empty(EngineLoop.Errors);
     }
 
     [Fact]
@@ -64,6 +106,51 @@ public class PracticeTests
         Assert.NotSame(old, now);
         Assert.Equal(1000, now.Profile.Money);
         Assert.False(PlayerPrefs.HasKey("course"));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void SigningInTodayBringsItsRewardsOnceAndASecondClaimIsRefused()
+    {
+        Harness.Login("sign1");
+        SignDlg dlg = Open<SignDlg>("SignDlg");
+        dlg.SetData();
+        Assert.Contains("Days/3/LockBtn/TimeTxt \"2天后\"", EngineLoop.Show());
+        Button get = dlg.transform.Find("Days/1/GetBtn").GetComponent<Button>();
+        EngineLoop.Click("Days/1/GetBtn");
+        string screen = EngineLoop.Show();
+        Assert.Contains("BonusDlg/Lst/BonusItem/Name \"强化石\"", screen);
+        Assert.Contains("Days/1/HadGetBtn", screen);
+        Assert.Equal(new[] { 1200, 21 }, new[] { PlayerMgr.Instance.Player.Profile.Money, PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(7) });
+
+        get.onClick.Invoke(); // a second tap before the day shows signed
+        EngineLoop.Settle();
+        Assert.Contains("txtMsg \"今天已经签到过了\"", EngineLoop.Show());
+        Assert.Equal(1200, Harness.Server.FindAccount("sign1").Player.Profile.Money);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void ADoneTaskIsClaimedAndOneNotDoneSaysSo()
+    {
+        Harness.Login("task1");
+        Harness.Server.FindAccount("task1").NextDailyReset = long.MaxValue; // the day's counters began at login
+        Harness.Server.Push("task1", p => StandInServer.AddStatistic(p, "25", 1)); // a plan today
+        EngineLoop.Settle();
+        TaskDlg dlg = Open<TaskDlg>("TaskDlg");
+        dlg.SetData();
+        EngineLoop.Click("btnreceive");
+        Assert.Contains("txtMsg \"银两+300  小还丹+1\"", EngineLoop.Show());
+        Assert.Equal(2, Harness.Server.FindAccount("task1").Player.Profile.GetTaskState(0));
+        Assert.Equal(1300, PlayerMgr.Instance.Player.Profile.Money);
+
+        foreach (Transform t in dlg.transform.Find("tfContainer"))
+            if (t.GetComponent<TaskItemCtrl>().TaskID == 1)
+                t.name = "tower";
+        EngineLoop.Click("tower/btnincomplete");
+        Assert.Contains("txtMsg \"该任务尚未完成\"", EngineLoop.Show());
+        EngineLoop.Click("tgmain");
+        Assert.Contains("TaskDlg/txtpro \"0 / 3\"", EngineLoop.Show());
         Assert.Empty(EngineLoop.Errors);
     }
 
