@@ -1,4 +1,7 @@
+using System.Collections;
+using System.Reflection;
 using GameServer;
+using Swift.Lib;
 using Swift;
 using UnityEngine;
 
@@ -37,6 +40,8 @@ public static class Harness
             GameSession.Instance.Dispose();
         EngineLoop.Reset();
         DlgMgr.Instance.Destroy();
+        // the sync routines of the last launch's screens (kept by DlgMgr for good) went with them
+        ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     /// <summary>
