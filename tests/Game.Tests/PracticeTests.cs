@@ -10,15 +10,27 @@ using Xunit;
 
 public class PracticeTests
 {
-    private static T Open<T>(string dlg) where T : Component
+    /// <summary>
+    /// Logged in, on the practice tab as the main screen opens it.
+    /// </summary>
+    private static void Practice(string account)
     {
-        return DlgMgr.Instance.ShowDlg(dlg, DlgGroup.Middle).GetComponent<T>();
+        Harness.Login(account);
+        ProjectS.Game.Player.Instance.PlayerID = account;
+        FuncActivateMgr.Instance.Init();
+        RedPointMgr.Instance.Init();
+        DlgMgr.Instance.ShowDlg("DlgPractice", DlgGroup.Bottom).GetComponent<DlgPractice>().SetData();
+    }
+
+    private static Transform Find(string dlg, string path)
+    {
+        return DlgMgr.Instance.FindDlg(dlg).transform.Find(path);
     }
 
     [Fact]
     public void APlanOfSixCoursesGivesWhatItsRowsGiveAndAtTheFatigueCapTheDrugDialogOpens()
     {
-        Harness.Login("plan1");
+        Practice("plan1");
         // a boy of eleven (少年, fatigue cap 150) with 90 fatigue, his fist art 10 exp short of its level 2
         Harness.Server.Push("plan1", p =>
         {
@@ -28,16 +40,19 @@ public class PracticeTests
             p.SkillMgr.GetSkill_gid(1001).Set("exp", 90);
         });
         EngineLoop.Settle();
+        string tab = EngineLoop.Show();
+        foreach (string shown in new[] { "txtPhase \"总角\"", "剩余9年", "tfQiXueZiZhi/Now \"10\"", "sdFatigue/progressTxt \"90 / 150\"" })
+            Assert.Contains(shown, tab);
         PlayerPrefs.SetString("course", "1,2,3,4,5");
-        PlanDlg dlg = Open<PlanDlg>("PlanDlg");
-        dlg.SetData();
+        EngineLoop.Click("btnPlan");
         Assert.Contains("PlanDlg/btnExecute [Button disabled]", EngineLoop.Show());
-        dlg.transform.Find("btnExecute").GetComponent<Button>().onClick.Invoke(); // its handler, were it reached
+        Find("PlanDlg", "btnExecute").GetComponent<Button>().onClick.Invoke(); // its handler, were it reached
         Assert.Contains("txtMsg \"练功安排数量不足！\"", EngineLoop.Show());
         EngineLoop.Click("btnOK");
 
         PlayerPrefs.SetString("course", "1,2,3,4,5,21");
-        dlg.SetData();
+        EngineLoop.Click("btnClose");
+        EngineLoop.Click("btnPlan");
         EngineLoop.Click("btnExecute");
         Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("PlanEndTipDlg") != null, 10));
         string screen = EngineLoop.Show();
@@ -51,7 +66,9 @@ public class PracticeTests
         EngineLoop.Click("btnAgain");
         EngineLoop.Click("btnExecute");
         EngineLoop.Click("btnUse");
-        Assert.Contains("BonusDlg/Lst/BonusItem/Num \"-60\"", EngineLoop.Show());
+        screen = EngineLoop.Show();
+        Assert.Contains("BonusDlg/Lst/BonusItem/Num \"-60\"", screen);
+        Assert.Contains("sdFatigue/progressTxt \"100 / 150\"", screen);
         Assert.Equal(new[] { 100, 0 }, new[] { pr.Fatigue, PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(202) });
         Assert.Empty(EngineLoop.Errors);
     }
@@ -59,7 +76,7 @@ public class PracticeTests
     [Fact]
     public void ADoneExpectationIsClaimedAndARunningOneShowsItsTimeLeft()
     {
-        Harness.Login("expect1");
+        Practice("expect1");
         // three plans done, ten years old (unlocks 初入江湖), 博采众长 begun eight days ago (past its seven)
         Harness.Server.Push("expect1", p =>
         {
@@ -69,7 +86,7 @@ public class PracticeTests
             StandInServer.UpdateExpects(p);
         });
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.GrowProfile.ExpectList.QueryDbase("3").QueryInt("s") == 4, 5));
-        Open<ExpectDlg>("ExpectDlg").SetData();
+        EngineLoop.Click("btnExpect");
         string screen = EngineLoop.Show();
         Assert.Contains("txtDesc \"通关主线关卡<color=red>0</color>/5\"", screen);
         Assert.Contains("txtTime \"3天\"", screen);
@@ -88,12 +105,11 @@ public class PracticeTests
     [Fact]
     public void TheRuleDialogsResetAskedAndConfirmedStartsTheAccountAnew()
     {
-        Harness.Login("reset1");
-        ProjectS.Game.Player.Instance.PlayerID = "reset1";
+        Practice("reset1");
         PlayerData old = Harness.Server.FindAccount("reset1").Player;
         Harness.Server.Push("reset1", p => StandInServer.AddReward(p, 3, 500, 0));
         PlayerPrefs.SetString("course", "1,2,3,4,5,6");
-        Open<RuleDlg>("RuleDlg").SetData((int)RuleType.Practice);
+        EngineLoop.Click("btnInfo");
         Assert.DoesNotContain("RuleDlg/Tower", EngineLoop.Show());
 
         EngineLoop.Click("ResetBtn");
@@ -112,11 +128,10 @@ public class PracticeTests
     [Fact]
     public void SigningInTodayBringsItsRewardsOnceAndASecondClaimIsRefused()
     {
-        Harness.Login("sign1");
-        SignDlg dlg = Open<SignDlg>("SignDlg");
-        dlg.SetData();
+        Practice("sign1");
+        EngineLoop.Click("btnSign");
         Assert.Contains("Days/3/LockBtn/TimeTxt \"2天后\"", EngineLoop.Show());
-        Button get = dlg.transform.Find("Days/1/GetBtn").GetComponent<Button>();
+        Button get = Find("SignDlg", "Days/1/GetBtn").GetComponent<Button>();
         EngineLoop.Click("Days/1/GetBtn");
         string screen = EngineLoop.Show();
         Assert.Contains("BonusDlg/Lst/BonusItem/Name \"强化石\"", screen);
@@ -133,18 +148,17 @@ public class PracticeTests
     [Fact]
     public void ADoneTaskIsClaimedAndOneNotDoneSaysSo()
     {
-        Harness.Login("task1");
+        Practice("task1");
         Harness.Server.FindAccount("task1").NextDailyReset = long.MaxValue; // the day's counters began at login
         Harness.Server.Push("task1", p => StandInServer.AddStatistic(p, "25", 1)); // a plan today
         EngineLoop.Settle();
-        TaskDlg dlg = Open<TaskDlg>("TaskDlg");
-        dlg.SetData();
+        EngineLoop.Click("btnGift");
         EngineLoop.Click("btnreceive");
         Assert.Contains("txtMsg \"银两+300  小还丹+1\"", EngineLoop.Show());
         Assert.Equal(2, Harness.Server.FindAccount("task1").Player.Profile.GetTaskState(0));
         Assert.Equal(1300, PlayerMgr.Instance.Player.Profile.Money);
 
-        foreach (Transform t in dlg.transform.Find("tfContainer"))
+        foreach (Transform t in Find("TaskDlg", "tfContainer"))
             if (t.GetComponent<TaskItemCtrl>().TaskID == 1)
                 t.name = "tower";
         EngineLoop.Click("tower/btnincomplete");
