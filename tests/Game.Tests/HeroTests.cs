@@ -1,5 +1,6 @@
 using System.Linq;
 using DraroTia;
+using GameServer;
 using Swift.Lib;
 using Swift.Server;
 using UnityEngine;
@@ -150,5 +151,67 @@ public class HeroTests
         Assert.Equal(300, Server("h_code").Profile.Gem);
         Assert.Equal(300, PlayerMgr.Instance.Player.Profile.Gem);
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void HowToGetListsAnItemsSourcesAndASourceJumpsToItsScreen()
+    {
+        Harness.Login("h_route");
+        DlgMgr.Instance.ShowDlg("DlgPractice", DlgGroup.Bottom).GetComponent<DlgPractice>().SetData();
+        ClickInBag(7);
+        EngineLoop.Click("btnget");
+        Assert.Contains("HowToGetDlg/Panel/name \"强化石\"", EngineLoop.Show());
+        var rows = DlgMgr.Instance.FindDlg("HowToGetDlg").transform.Find("Panel/container").Cast<Transform>().ToList();
+        Assert.Equal(new[] { "闯荡江湖", "集市", "签到" }, rows.Select(r => r.Find("way").GetComponent<UnityEngine.UI.Text>().text));
+        ClickItem(rows[2], "btnJump");
+        Assert.False(DlgMgr.Instance.FindDlg("HowToGetDlg").activeSelf);
+        Assert.True(DlgMgr.Instance.FindDlg("SignDlg").activeSelf);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    private static Dbase Send(GameSession session, int id, Dbase args)
+    {
+        Dbase res = null;
+        session.SendAsyn((ushort)id, args, r => res = r);
+        Assert.True(EngineLoop.RunUntil(() => res != null, 5));
+        return res;
+    }
+
+    [Theory]
+    [InlineData(3102, 1003, "该装备不能穿在这个栏位")]
+    [InlineData(3105, 0, "该栏位没有装备")]
+    [InlineData(3200, 0, "请选择强化材料！")]
+    [InlineData(3200, 7, "银两不足")]
+    [InlineData(3350, 201, "当前没有疲劳")]
+    [InlineData(3351, 501, "数量不足")]
+    public void TheServerRefusesWhatTheRulesForbidAndChangesNothing(int id, int item, string desc)
+    {
+        GameSession session = Harness.Login("h_rules");
+        Harness.Server.Push("h_rules", p =>
+        {
+            p.Profile.Set("money", 100);
+            StandInServer.AddItem(p, 501, 3);
+        });
+        PlayerData s = Server("h_rules");
+        string hero = s.HeroMgr.GetHeroToken(), sword = Item(s, 1001).Token, tok = item == 0 ? "" : Item(s, item).Token;
+        var args = new Dbase("index", 1) { ["token"] = id == 3105 ? hero : tok, ["htoken"] = hero, ["etoken"] = id == 3200 ? sword : tok, ["mat"] = tok };
+        Assert.Equal(desc, RpcResponseUtil.Desc(Send(session, id, args)));
+        Assert.Equal(new[] { 100, 20, 5, 3, 0, 0 }, new[] { s.Profile.Money, s.StuffMgr.GetStuffTotalCount(7),
+            s.StuffMgr.GetStuffTotalCount(201), s.StuffMgr.GetStuffTotalCount(501), Item(s, 1001).Level, s.HeroMgr.Values.First().Equip.Count });
+    }
+
+    [Fact]
+    public void ABatchOfHeroCardsBringsNewHeroesAndOneOfNeiliPillsTakesThemAll()
+    {
+        GameSession session = Harness.Login("h_batch");
+        Harness.Server.Push("h_batch", p => StandInServer.AddItem(p, 501, 25));
+        PlayerData s = Server("h_batch");
+        var heroes = Send(session, 3351, new Dbase("token", Item(s, 501).Token)).QueryDbaseList("result");
+        Assert.Equal(2, heroes.Select(b => b.QueryInt("para")).Where(h => h != 1111).Distinct().Count());
+        Assert.Equal(new[] { 3, 5 }, new[] { s.HeroMgr.Values.Count(), s.StuffMgr.GetStuffTotalCount(501) });
+
+        var neili = Send(session, 3351, new Dbase("token", Item(s, 101).Token)).QueryDbaseList("result");
+        Assert.Equal(new[] { 9, 150 }, new[] { neili[0].QueryInt("type"), neili[0].QueryInt("num") });
+        Assert.Equal(new[] { 0, 150, 3 }, new[] { s.StuffMgr.GetStuffTotalCount(101), s.Profile.NeiliExp, s.Profile.DrugTimes });
     }
 }
