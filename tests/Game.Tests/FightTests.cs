@@ -14,10 +14,21 @@ public class FightTests
     }
 
     /// <summary>
-    /// The fight tab as MainDlg's fight button opens it.
+    /// A player of the given age and progress (changed by the server), on the fight tab as MainDlg's
+    /// fight button opens it.
     /// </summary>
-    private static void OpenFightTab()
+    private static void Start(string account, int age, int mstage = 0, int tstage = 0, System.Action<PlayerData> more = null)
     {
+        Harness.Login(account);
+        Harness.Server.Push(account, p =>
+        {
+            p.Profile.Set("age", age);
+            p.Profile.Set("mstage", mstage);
+            p.Profile.Set("tstage", tstage);
+            if (more != null)
+                more(p);
+        });
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.Age == age, 5));
         DlgMgr.Instance.ShowDlg("DlgBishi", DlgGroup.Bottom).GetComponent<DlgBishi>().SetData();
         EngineLoop.Settle();
     }
@@ -25,8 +36,7 @@ public class FightTests
     [Fact]
     public void TheMainLineBeforeAgeTenShowsItsLockTip()
     {
-        Harness.Login("f_lock");
-        OpenFightTab();
+        Start("f_lock", 9);
         Assert.Contains("btnMainLine/Title/Lock [Image UI/lock]", EngineLoop.Show());
         EngineLoop.Click("btnMainLine");
         Assert.Contains("\"10岁开启\"", EngineLoop.Show());
@@ -57,5 +67,91 @@ public class FightTests
         Harness.Server.Push("f_trial", s => StandInServer.AddStatistic(s, "31", 4));
         Assert.Equal("每日过关不能超过5次，上午8点刷新！", PassTrial(1001, 0, 0).Desc());
         Assert.Equal(1, p.Profile.Trial);
+    }
+
+    [Fact]
+    public void TheCurrentMainStageIsFoughtFromItsViewAndTheLineMovesOn()
+    {
+        Start("f_main", 10);
+        EngineLoop.Click("btnMainLine");
+        EngineLoop.Click("GuideDlg/btnNext");
+        EngineLoop.Click("FightOb");
+        string view = EngineLoop.Show();
+        Assert.Contains("StageViewDlg/NameTxt \"山脚茶棚\"", view);
+        Assert.Contains("StageViewDlg/namelist/0 \"山贼喽啰\"", view);
+        Assert.Contains("StageViewDlg/BonusLst/BonusItem/Name \"拳谱残页\"", view);
+        EngineLoop.Click("StageViewDlg/BattleBtn");
+        Assert.Contains("BattleDlg/Right/Name_R \"山贼喽啰\"", EngineLoop.Show());
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == 256, 30));
+        Assert.Equal(256, Server("f_main").Profile.MainStage);
+        Assert.Equal(1100, PlayerMgr.Instance.Player.Profile.Money);
+        string shown = EngineLoop.Show();
+        Assert.Contains("btnMainLine/Title/Tip \"当前: 第一章 第二关\"", shown);
+        Assert.Contains("ChallengeDlg/StageLst/StageItem/PassOb", shown);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void TheNextTowerFloorIsFoughtFromTheTower()
+    {
+        Start("f_tower", 10, 261, 0, p => p.Profile.Set("qx", 1000));
+        EngineLoop.Click("btnTower");
+        EngineLoop.Click("GuideDlg/btnNext");
+        Assert.Contains("TowerLst/TowerItem/NpcLst/HeroItem/frame/head [Image Icons/Drawing/2004]", EngineLoop.Show());
+        EngineLoop.Click("Fight/BattleBtn");
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.TowerStage == 10017, 30));
+        Assert.Equal(1, Server("f_tower").GrowProfile.GetStatisticData("103"));
+        Assert.Contains("TowerLst/TowerItem/Pass \"已通过\"", EngineLoop.Show());
+        Assert.Contains("btnTower/Title/Tip \"当前: 第二层\"", EngineLoop.Show());
+
+        // fifty floors a day
+        Harness.Server.Push("f_tower", p => StandInServer.AddStatistic(p, "103", 49));
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.GrowProfile.GetStatisticData("103") == 50, 5));
+        EngineLoop.Click("Fight/BattleBtn");
+        Assert.Contains("\"差不多可以了，年轻人要讲武德！\\n（每日最多通关50层，早上8点重置）\"", EngineLoop.Show());
+        Assert.False(DlgMgr.Instance.FindDlg("BattleDlg").activeSelf);
+        Assert.Equal(10017, Server("f_tower").Profile.TowerStage);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void SkillsPutInTheTrialSlotsPassItFiveTimesADay()
+    {
+        Start("f_trial2", 10, 261, 10020, p =>
+        {
+            p.SkillMgr.Apply(new Dbase("token", "sk2") { ["gid"] = 1002, ["lv"] = 1 });
+            p.SkillMgr.Apply(new Dbase("token", "sk3") { ["gid"] = 2001, ["lv"] = 1 });
+        });
+        EngineLoop.Click("btnTrial");
+        EngineLoop.Click("GuideDlg/btnNext");
+        EngineLoop.Click("s1/btn");
+        EngineLoop.Click("gofilter/tg2");
+        EngineLoop.Click("btnwear");
+        EngineLoop.Click("s2/btn");
+        EngineLoop.Click("gofilter/tg1");
+        Assert.Contains("container/item/name \"<color=#FFFFFF>太祖长拳</color>\"", EngineLoop.Show());
+        EngineLoop.Click("btnwear");
+        Assert.Contains("Skill/s1/s/frame/head [Image Icons/Skill/1002]", EngineLoop.Show());
+        EngineLoop.Drag("Skill/s1", "Skill/s2");
+        string shown = EngineLoop.Show();
+        Assert.Contains("Skill/s1/s/frame/head [Image Icons/Skill/1001]", shown);
+        Assert.Contains("Skill/s2/s/frame/head [Image Icons/Skill/1002]", shown);
+        Assert.Contains("Require/QualityTxt \"2/1\"", shown);
+        Assert.Contains("Require/QualityCheck [Image UI/check]", shown);
+        Assert.Contains("CategoryItem/Check [Image UI/check]", shown);
+        EngineLoop.Click("ConfirmBtn");
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.Trial == 1, 10));
+        shown = EngineLoop.Show();
+        Assert.Contains("BonusDlg", shown);
+        Assert.Contains("TrialDlg/TitleTxt \"刀剑相加\"", shown);
+        Assert.Contains("TrialDlg/txtTimes \"今日剩余过关次数4/5\"", shown);
+        Assert.Equal(1, Server("f_trial2").StuffMgr.GetStuffTotalCount(402));
+
+        Harness.Server.Push("f_trial2", p => StandInServer.AddStatistic(p, "31", 4));
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("今日剩余过关次数<color=red>0</color>/5"), 5));
+        EngineLoop.Click("ConfirmBtn");
+        Assert.Contains("\"每日过关不能超过5次，上午8点刷新！\"", EngineLoop.Show());
+        Assert.Equal(1, Server("f_trial2").Profile.Trial);
+        Assert.Empty(EngineLoop.Errors);
     }
 }
