@@ -85,9 +85,22 @@ public class FightTests
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == 256, 30));
         Assert.Equal(256, Server("f_main").Profile.MainStage);
         Assert.Equal(1100, PlayerMgr.Instance.Player.Profile.Money);
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("SummaryDlg/Win/BonusLst/BonusItem/Name \"银两\""), 5));
         string shown = EngineLoop.Show();
         Assert.Contains("btnMainLine/Title/Tip \"当前: 第一章 第二关\"", shown);
         Assert.Contains("ChallengeDlg/StageLst/StageItem/PassOb", shown);
+        EngineLoop.Click("Win/NextBtn");
+        Assert.Contains("StageViewDlg/NameTxt \"林间小道\"", EngineLoop.Show());
+
+        // the last stage of the line is too strong yet: the lose panel, and the line stays
+        Harness.Server.Push("f_main", p => p.Profile.Set("mstage", 264));
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == 264, 5));
+        EngineLoop.Click("StageViewDlg/CloseBtn");
+        EngineLoop.Click("ChallengeDlg/BattleBtn");
+        Assert.Contains("StageViewDlg/NameTxt \"论剑台\"", EngineLoop.Show());
+        EngineLoop.Click("StageViewDlg/BattleBtn");
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("SummaryDlg/Lose/AgainBtn"), 60));
+        Assert.Equal(264, Server("f_main").Profile.MainStage);
         Assert.Empty(EngineLoop.Errors);
     }
 
