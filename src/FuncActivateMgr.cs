@@ -37,11 +37,11 @@ public class FuncActivateMgr
         public string name;
     }
 
-    // 闯荡江湖 at 10 as the phases say; the market with GlobalConst.MarketUnlock; income once a stage gives some.
+    // 闯荡江湖 at 10 as the phases say; the market as DlgMenpai's; income once a stage gives some.
     private static readonly Dictionary<int, Opening> openings = new Dictionary<int, Opening>()
     {
         { (int)Func.Sports, new Opening() { age = 10, name = "闯荡江湖" } },
-        { (int)Func.Market, new Opening() { stage = 257, name = "集市" } },
+        { (int)Func.Market, new Opening() { stage = GlobalConst.MarketUnlock, name = "集市" } },
         { GameFunc.Income, new Opening() { stage = 256, name = "挂机收益" } },
     };
 
