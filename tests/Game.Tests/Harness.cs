@@ -40,8 +40,9 @@ public static class Harness
             GameSession.Instance.Dispose();
         EngineLoop.Reset();
         DlgMgr.Instance.Destroy();
-        // the sync routines of the last launch's screens (kept by DlgMgr for good) went with them
+        // the sync routines and chat listeners of the last launch's screens (kept by DlgMgr for good) went with them
         ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        typeof(ChatMgr).GetField("onMsg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ChatMgr.Instance, null);
     }
 
     /// <summary>

@@ -6,6 +6,63 @@ using Xunit;
 
 public class LoginTests
 {
+    private static string Text(string name)
+    {
+        return DlgMgr.Instance.FindDlg("MainDlg").GetComponent<UICtrlPair>().GetCtrlComponent<Text>(name).text;
+    }
+
+    /// <summary>
+    /// The main screen has started (and sent its queries).
+    /// </summary>
+    private static bool MainShown()
+    {
+        GameObject main = DlgMgr.Instance.FindDlg("MainDlg");
+        return main != null && main.activeSelf && Text("txtAge") != "";
+    }
+
+    [Fact]
+    public void FirstLaunchLogsInWithASuggestedNameAndTheNextLaunchAtOnceWithTheSavedOne()
+    {
+        Harness.NewGame();
+        EngineLoop.Settle();
+        string name = EngineLoop.Show().Split("ipfMyName [InputField \"")[1].Split('"')[0];
+        Assert.Contains(name, File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources/Configs/name.txt")));
+        EngineLoop.Click("btnLogin");
+        Assert.True(EngineLoop.RunUntil(MainShown, 10));
+        EngineLoop.Settle();
+
+        string shown = EngineLoop.Show();
+        Assert.Contains("MainDlg/topbar/txtAge \"婴儿 0岁\"", shown);
+        Assert.Contains("txtMoney \"1000\"", shown);
+        Assert.Contains("txtGem \"100\"", shown);
+        Assert.Contains("txtScore \"0\"", shown);
+        Assert.DoesNotContain("txtLevel", shown); // neili 1: the row waits for level 2
+        Assert.Contains("btnPractice/Selected", shown);
+        Assert.True(DlgMgr.Instance.FindDlg("DlgPractice").activeSelf);
+        Assert.DoesNotContain("btnFight", shown); // opens at 10
+        Assert.Contains("GuideDlg/txtDesc \"欢迎来到江湖", shown);
+        Assert.Equal(name, Harness.Server.FindAccount(ProjectS.Game.Player.Instance.PlayerID).Player.Profile.NickName);
+
+        // the server's player grows and gets to 10 while the game is closed
+        var server = Harness.Server.FindAccount(ProjectS.Game.Player.Instance.PlayerID).Player.Profile;
+        server.Set("age", 10);
+        server.Set("gjzz", server.GongJiZiZhi + 3);
+        Harness.Relaunch();
+        Assert.True(EngineLoop.RunUntil(MainShown, 10));
+        EngineLoop.Settle();
+        shown = EngineLoop.Show();
+        InputField ipfName = DlgMgr.Instance.FindDlg("DlgLogin").GetComponent<DlgLogin>().ipfMyName;
+        Assert.Equal(name, ipfName.text);
+        Assert.False(ipfName.enabled);
+        Assert.Contains("txtAge \"总角 10岁\"", shown);
+        Assert.Contains("btnFight", shown);
+        Assert.Contains("GrowTipDlg/txtInfo \"年龄 +10岁\\n攻击资质 +3\"", shown);
+        Assert.Contains("GuideDlg/txtDesc \"你已年满十岁", shown);
+        EngineLoop.Click("btnFight");
+        Assert.True(DlgMgr.Instance.FindDlg("DlgBishi").activeSelf);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
     [Fact]
     public void AnEmptyNameOrAStoppedServerKeepsTheLoginScreenWithATip()
     {
@@ -21,6 +78,36 @@ public class LoginTests
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("无法连接到服务器"), 10));
         Assert.Contains("DlgLogin/Panel/btnLogin", EngineLoop.Show());
         Assert.Null(DlgMgr.Instance.FindDlg("MainDlg"));
+    }
+
+    [Fact]
+    public void TheTopBarFollowsTheServerAndTheAgeShowsItsTip()
+    {
+        Harness.NewGame();
+        EngineLoop.Settle();
+        EngineLoop.Click("btnLogin");
+        Assert.True(EngineLoop.RunUntil(MainShown, 10));
+        Harness.Server.Push(ProjectS.Game.Player.Instance.PlayerID, p =>
+        {
+            p.Profile.Set("money", 1234);
+            p.Profile.Set("gem", 56);
+        });
+        Assert.True(EngineLoop.RunUntil(() => Text("txtMoney") == "1234" && Text("txtGem") == "56", 5));
+
+        foreach (string[] tab in new[] { new[] { "btnHero", "Hero/DlgHeroInfo" }, new[] { "btnBag", "PackDlg" }, new[] { "btnChat", "ChatDlg" }, new[] { "btnPractice", "DlgPractice" } })
+        {
+            EngineLoop.Click(tab[0]);
+            Assert.True(DlgMgr.Instance.FindDlg(tab[1]).activeSelf);
+            Assert.Contains(tab[0] + "/Selected", EngineLoop.Show());
+        }
+
+        Assert.Equal("", EngineLoop.Click("txtAge"));
+        string shown = EngineLoop.Show();
+        Assert.Contains("TipDlg/Panel/txtTitle \"婴儿\"", shown);
+        Assert.Contains("婴儿→孩提           50", shown);
+        EngineLoop.Click("TipDlg/BG");
+        Assert.DoesNotContain("TipDlg", EngineLoop.Show());
+        Assert.Empty(EngineLoop.Errors);
     }
 
     [Fact]
