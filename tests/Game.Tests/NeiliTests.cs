@@ -30,8 +30,12 @@ public class NeiliTests
         EngineLoop.Settle();
     }
 
+    /// <summary>
+    /// The screen shows every line (waiting a little for a reply's callback).
+    /// </summary>
     internal static void Shows(params string[] lines)
     {
+        EngineLoop.RunUntil(() => Array.TrueForAll(lines, EngineLoop.Show().Contains), 5);
         string show = EngineLoop.Show();
         foreach (string line in lines)
             Assert.Contains(line, show);
