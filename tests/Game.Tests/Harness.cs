@@ -42,6 +42,8 @@ public static class Harness
         DlgMgr.Instance.Destroy();
         // the sync routines of the last launch's screens (kept by DlgMgr for good) went with them
         ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        // and so did the chat screen listening to ChatMgr
+        typeof(ChatMgr).GetField("onMsg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ChatMgr.Instance, null);
     }
 
     /// <summary>
