@@ -61,6 +61,9 @@ public class SkillTreeTests
         Shows("skilltip \"（可学习）\"");
         ClickSkill("三分剑法");
         Shows("materialnum \"2 / 2\"", "btnlearn");
+        EngineLoop.Click("btnitem");
+        Shows("txtname \"剑谱残页\"", "txtnum \"2\"");
+        EngineLoop.Click("DlgItemInfo/Panel/btnclose");
         EngineLoop.Click("btnlearn");
         Shows("txtProp \"攻击加成+110%\\n兵器加成+20%\"");
         Assert.Equal(1, Client.SkillMgr.GetSkill_gid(1002).level);
