@@ -11,15 +11,16 @@ using Xunit;
 public class PracticeTests
 {
     /// <summary>
-    /// Logged in, on the practice tab as the main screen opens it.
+    /// The game launched and logged in to account, on the practice tab the main screen opens with.
     /// </summary>
     private static void Practice(string account)
     {
-        Harness.Login(account);
-        ProjectS.Game.Player.Instance.PlayerID = account;
-        FuncActivateMgr.Instance.Init();
-        RedPointMgr.Instance.Init();
-        DlgMgr.Instance.ShowDlg("DlgPractice", DlgGroup.Bottom).GetComponent<DlgPractice>().SetData();
+        Harness.NewGame();
+        EngineLoop.Settle();
+        EngineLoop.Type("ipfTempID", account);
+        EngineLoop.Click("btnLogin");
+        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("DlgPractice") != null, 10));
+        EngineLoop.Settle();
     }
 
     private static Transform Find(string dlg, string path)
@@ -149,7 +150,6 @@ public class PracticeTests
     public void ADoneTaskIsClaimedAndOneNotDoneSaysSo()
     {
         Practice("task1");
-        Harness.Server.FindAccount("task1").NextDailyReset = long.MaxValue; // the day's counters began at login
         Harness.Server.Push("task1", p => StandInServer.AddStatistic(p, "25", 1)); // a plan today
         EngineLoop.Settle();
         EngineLoop.Click("btnGift");
