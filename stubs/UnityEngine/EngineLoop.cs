@@ -254,8 +254,10 @@ namespace UnityEngine
         /// <summary>Runs a few frames, then more while any BusyChecks entry is true (up to 15 s).</summary>
         public static void Settle()
         {
-            for (int i = 0; i < 3; i++) Frame();
-            RunUntil(() => !BusyChecks.ToArray().Any(Busy), 15);
+            // Settled once no busy check has said busy for three frames in a row, so a dialog shown by the last
+            // reply has run its Start (and whatever that sends has come back).
+            int idle = 0;
+            RunUntil(() => (idle = BusyChecks.ToArray().Any(Busy) ? 0 : idle + 1) > 3, 15);
         }
 
         private static bool Busy(Func<bool> check)
