@@ -1,4 +1,3 @@
-using System.Linq;
 using DraroTia;
 using Swift.Lib;
 using Swift.Server;
