@@ -22,11 +22,15 @@ public class NeiliTests
     }
 
     /// <summary>
-    /// What DlgPractice's 内力 button does.
+    /// The game launched and logged in to account, on the practice tab the main screen opens with.
     /// </summary>
-    private static void OpenNeili()
+    internal static void Launch(string account)
     {
-        DlgMgr.Instance.ShowDlg("NeiliDlg", DlgGroup.Middle).GetComponent<NeiliDlg>().SetData();
+        Harness.NewGame();
+        EngineLoop.Settle();
+        EngineLoop.Type("ipfTempID", account);
+        EngineLoop.Click("btnLogin");
+        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("DlgPractice") != null, 10));
         EngineLoop.Settle();
     }
 
@@ -44,8 +48,8 @@ public class NeiliTests
     [Fact]
     public void APillAddsItsNeiliAndCountsAgainstTheDaysLimit()
     {
-        Harness.Login("n1");
-        OpenNeili();
+        Launch("n1");
+        EngineLoop.Click("btnNeiLi");
         Shows("txtCount \"今日服用次数：0/4\"", "txtNum \"3\"");
         EngineLoop.Click("goDrugItem/imgIcon");
         Shows("\"内力+50\"", "txtCount \"今日服用次数：1/4\"", "txtNum \"2\"", "needTxt \"50 / 100\"");
@@ -65,8 +69,8 @@ public class NeiliTests
     [Fact]
     public void HoldingOrQuickBreathingAddsACyclesNeiliWhileBreathsRemain()
     {
-        Harness.Login("n2");
-        OpenNeili();
+        Launch("n2");
+        EngineLoop.Click("btnNeiLi");
         EngineLoop.Down("btnBreathe");
         EngineLoop.Wait(0.5f);
         EngineLoop.Up("btnBreathe");
@@ -79,7 +83,7 @@ public class NeiliTests
         Assert.Equal(10, Client.Profile.NeiliExp);
 
         Change("n2", p => StandInServer.AddItem(p, 99999, 1), () => Client.StuffMgr.GetStuffTotalCount(99999) == 1);
-        OpenNeili();
+        EngineLoop.Click("btnNeiLi");
         EngineLoop.Click("btnBreathQuick");
         EngineLoop.Click("btnBreathQuick");
         Shows("txtBreatheCnt \"(0/3)\"");
@@ -96,10 +100,10 @@ public class NeiliTests
     [Fact]
     public void WithFullNeiliABreakthroughPaysItsItemAndShowsTheNewRow()
     {
-        Harness.Login("n3");
+        Launch("n3");
         Change("n3", p => { p.Profile.Set("nlid", 4); p.Profile.Set("nlexp", 850); StandInServer.AddItem(p, 301, 1); },
             () => Client.StuffMgr.GetStuffTotalCount(301) == 1);
-        OpenNeili();
+        EngineLoop.Click("btnNeiLi");
         Shows("txtLevel \"练气后期\"", "txtSubLevel \"3/3\"");
         EngineLoop.Click("btnUpLevel");
         Shows("txtNow \"练气后期·3\"", "txtNext \"筑基初期·1\"", "txtCount \"1 / 1\"");

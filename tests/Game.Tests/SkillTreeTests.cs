@@ -9,15 +9,6 @@ using static NeiliTests;
 public class SkillTreeTests
 {
     /// <summary>
-    /// What DlgPractice's 招式 button does.
-    /// </summary>
-    private static void OpenSkillTree()
-    {
-        DlgMgr.Instance.ShowDlg("SkillTree", DlgGroup.Middle).GetComponent<SkillTreeDlg>().SetData();
-        EngineLoop.Settle();
-    }
-
-    /// <summary>
     /// A click on the icon of the tree's skill named name (the tree's items share their names).
     /// </summary>
     private static void ClickSkill(string name)
@@ -32,8 +23,8 @@ public class SkillTreeTests
     [Fact]
     public void AFloorUnlocksOnceItsConditionsHold()
     {
-        Harness.Login("n6");
-        OpenSkillTree();
+        Launch("n6");
+        EngineLoop.Click("btnZhaoShi");
         EngineLoop.Click("tfContent/floorItem/btnactivate");
         Shows("Desc \"年龄达到12岁\"", "Desc \"通关第一章\"", "unlockTip", "btnUnlock [Button disabled]");
         EngineLoop.Click("btnUnlock");
@@ -55,9 +46,9 @@ public class SkillTreeTests
     [Fact]
     public void ASkillOnAnOpenFloorIsLearntAtLevelOne()
     {
-        Harness.Login("n7");
+        Launch("n7");
         Change("n7", p => StandInServer.AddItem(p, 402, 2), () => Client.StuffMgr.GetStuffTotalCount(402) == 2);
-        OpenSkillTree();
+        EngineLoop.Click("btnZhaoShi");
         Shows("skilltip \"（可学习）\"");
         ClickSkill("三分剑法");
         Shows("materialnum \"2 / 2\"", "btnlearn");
