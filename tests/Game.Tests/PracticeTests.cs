@@ -164,7 +164,7 @@ public class PracticeTests
         EngineLoop.Click("tower/btnincomplete");
         Assert.Contains("txtMsg \"该任务尚未完成\"", EngineLoop.Show());
         EngineLoop.Click("tgmain");
-        Assert.Contains("TaskDlg/txtpro \"0 / 3\"", EngineLoop.Show());
+        Assert.Contains("TaskDlg/pro/txtpro \"0 / 3\"", EngineLoop.Show());
         Assert.Empty(EngineLoop.Errors);
     }
 
