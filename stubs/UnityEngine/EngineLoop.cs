@@ -117,12 +117,16 @@ namespace UnityEngine
             return new[] { (t.go, path) }.Concat(t.children.ToArray().SelectMany(c => Paths(c, path + "/" + c.name)));
         }
 
-        /// <summary>The one active object whose path is PATH or ends with "/PATH"; else an error.</summary>
+        /// <summary>The one active object whose path is PATH or ends with "/PATH"; else an error. "PATH#N" picks the N-th
+        /// of several such objects, in the order `show` lists them (list items share their template's name).</summary>
         private static GameObject Find(string path, out string error)
         {
+            int hash = path.LastIndexOf('#'), n = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
             List<(GameObject go, string path)> hits = Paths().Where(p => p.Item2 == path || p.Item2.EndsWith("/" + path)).ToList();
-            error = hits.Count == 1 ? "" : Fail(hits.Count == 0 ? "no active object " + path
-                : path + " is ambiguous: " + string.Join(", ", hits.Select(h => h.path)));
+            if (n > 0) hits = hits.Count >= n ? hits.GetRange(n - 1, 1) : new List<(GameObject, string)>();
+            error = hits.Count == 1 ? "" : Fail(hits.Count == 0 ? "no active object " + path + (n > 0 ? "#" + n : "")
+                : path + " is ambiguous: " + string.Join(", ", hits.Select(h => h.path)) + " (add #N to pick one)");
             return hits.Count == 1 ? hits[0].go : null;
         }
 
