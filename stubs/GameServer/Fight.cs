@@ -9,7 +9,7 @@ namespace GameServer
     {
         /// <summary>
         /// The client fights on its own and reports the result; it is taken as told, but only for the
-        /// stage that comes next on its line. A win makes it the line's last stage cleared (mstage or
+        /// stage that comes next on its line, and for the tower 50 floors a day. A win makes it the line's last stage cleared (mstage or
         /// tstage), counts statistic 101 (main) or 103 (tower floors today) and gives the stage's
         /// rewards; a loss changes nothing.
         /// </summary>
@@ -23,6 +23,8 @@ namespace GameServer
                 : args.QueryInt("stageType") == 2 ? ConfigMgr.Instance.GetTowerNextStage(p.Profile.TowerStage) : 0;
             if (next == 0 || next != stageId)
                 throw new Refusal("只能挑战下一关");
+            if (!main && p.GrowProfile.GetStatisticData("103") >= 50)
+                throw new Refusal("每日最多通关50层，早上8点重置");
             var bonus = new List<Dbase>();
             if (args.QueryBoolean("win"))
             {

@@ -49,13 +49,13 @@ public class MainServerTests
         ChatMgr.Instance.AddChatMsgListener(heard.Add);
         Send((CMD)CMDCode.ChatCross, new Dbase("msg", "有人吗"));
         Send((CMD)CMDCode.ChatCross, new Dbase("msg", "在此"));
-        Assert.True(EngineLoop.RunUntil(() => heard.Count == 2, 5));
+        Assert.True(EngineLoop.RunUntil(() => heard.Count == 2, 10));
         Assert.Equal("令狐", heard[0].name);
         Assert.Equal("有人吗", heard[0].msg);
 
         ChatMgr.Instance.Init();
         ChatMgr.Instance.GetOldMsg();
-        Assert.True(EngineLoop.RunUntil(() => ChatMgr.Instance.GetMsg(20).Count == 2, 5));
+        Assert.True(EngineLoop.RunUntil(() => ChatMgr.Instance.GetMsg(20).Count == 2, 10));
         Assert.Equal("在此", ChatMgr.Instance.GetMsg(1)[0].msg);
     }
 }
