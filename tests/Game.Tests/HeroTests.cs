@@ -19,43 +19,20 @@ public class HeroTests
     }
 
     /// <summary>
-    /// List items share their names, so the one to click is named apart for the click.
-    /// </summary>
-    private static void ClickItem(Component item, string child)
-    {
-        string name = item.name;
-        item.name = "picked";
-        EngineLoop.Click("picked/" + child);
-        item.name = name;
-    }
-
-    /// <summary>
-    /// The hero tab as MainDlg's hero button opens it.
-    /// </summary>
-    private static void OpenHeroTab()
-    {
-        DlgMgr.Instance.ShowDlg("Hero/DlgHeroInfo", DlgGroup.Bottom).GetComponent<DlgHeroInfo>()
-            .SetData(PlayerMgr.Instance.Player.HeroMgr.GetHeroToken(), true, true);
-        EngineLoop.Settle();
-    }
-
-    /// <summary>
-    /// The bag as MainDlg's bag button opens it, and the click on the row of item id.
+    /// The bag opened from the main screen, and the click on the row of item id.
     /// </summary>
     private static void ClickInBag(int id)
     {
-        DlgMgr.Instance.ShowDlg("PackDlg", DlgGroup.Bottom).GetComponent<PackDlg>().SetData();
-        EngineLoop.Settle();
-        var row = DlgMgr.Instance.FindDlg("PackDlg").transform.Find("tfContainer").Cast<Transform>()
-            .First(t => t.GetComponent<StuffItemCtrl>().stuffID == id);
-        ClickItem(row, "frame");
+        EngineLoop.Click("btnBag");
+        var rows = DlgMgr.Instance.FindDlg("PackDlg").transform.Find("tfContainer").Cast<Transform>().ToList();
+        EngineLoop.Click("tfContainer/Ctrl/StuffItem/frame#" + (rows.FindIndex(t => t.GetComponent<StuffItemCtrl>().stuffID == id) + 1));
     }
 
     [Fact]
     public void PutAnEquipmentOnTheHeroAndTakeItOff()
     {
-        Harness.Login("h_equip");
-        OpenHeroTab();
+        NeiliTests.Launch("h_equip");
+        EngineLoop.Click("btnHero");
         // 林青云 at level 1: attack 110 and agility 35, plus the trained 10 each
         Assert.Contains("heroprop/attack/val \"120\"", EngineLoop.Show());
         EngineLoop.Click("e1/btn");
@@ -81,17 +58,16 @@ public class HeroTests
     [Fact]
     public void EnhanceAnEquipmentWithTwoMaterials()
     {
-        Harness.Login("h_enh");
+        NeiliTests.Launch("h_enh");
         PlayerData p = PlayerMgr.Instance.Player;
-        string sword = Item(p, 1001).Token;
         ClickInBag(1001);
         EngineLoop.Click("DlgEquipInfo/Panel/btnenhance");
         EngineLoop.Click("btnenhance");
         Assert.Contains("\"请选择强化材料！\"", EngineLoop.Show());
 
         // the stack of 20 强化石 (200 exp) and the 布衣 (50): 250 exp for 250 money, level 1 at 100
-        foreach (var mat in DlgMgr.Instance.FindDlg("Hero/DlgEnhance").transform.Find("Panel/matlist").Cast<Transform>())
-            ClickItem(mat, "frame");
+        EngineLoop.Click("matlist/Ctrl/StuffItem/frame#1");
+        EngineLoop.Click("matlist/Ctrl/StuffItem/frame#2");
         Assert.Contains("money \"250/1000\"", EngineLoop.Show());
         EngineLoop.Click("btnenhance");
         string screen = EngineLoop.Show();
@@ -107,7 +83,7 @@ public class HeroTests
     [Fact]
     public void UseItemsFromTheBagOnceAndAllAtOnce()
     {
-        Harness.Login("h_use");
+        NeiliTests.Launch("h_use");
         Harness.Server.Push("h_use", p =>
         {
             p.Profile.Set("fatigue", 100);
@@ -137,8 +113,8 @@ public class HeroTests
     [Fact]
     public void ACodeIsRedeemedOnceAndRefusedTheSecondTime()
     {
-        Harness.Login("h_code");
-        OpenHeroTab();
+        NeiliTests.Launch("h_code");
+        EngineLoop.Click("btnHero");
         for (int i = 0; i < 2; i++)
         {
             EngineLoop.Click("btnCDKey");
@@ -156,14 +132,13 @@ public class HeroTests
     [Fact]
     public void HowToGetListsAnItemsSourcesAndASourceJumpsToItsScreen()
     {
-        Harness.Login("h_route");
-        DlgMgr.Instance.ShowDlg("DlgPractice", DlgGroup.Bottom).GetComponent<DlgPractice>().SetData();
+        NeiliTests.Launch("h_route");
         ClickInBag(7);
         EngineLoop.Click("btnget");
         Assert.Contains("HowToGetDlg/Panel/name \"强化石\"", EngineLoop.Show());
         var rows = DlgMgr.Instance.FindDlg("HowToGetDlg").transform.Find("Panel/container").Cast<Transform>().ToList();
         Assert.Equal(new[] { "闯荡江湖", "集市", "签到" }, rows.Select(r => r.Find("way").GetComponent<UnityEngine.UI.Text>().text));
-        ClickItem(rows[2], "btnJump");
+        EngineLoop.Click("btnJump#3");
         Assert.False(DlgMgr.Instance.FindDlg("HowToGetDlg").activeSelf);
         Assert.True(DlgMgr.Instance.FindDlg("SignDlg").activeSelf);
         Assert.Empty(EngineLoop.Errors);
