@@ -129,7 +129,7 @@ public class TrialSkillPanel : MonoBehaviour
         sc.gameObject.SetActive(gid > 0);
         if (gid > 0)
         {
-            sc.SetData_Tmp(gid, level, null);
+            sc.SetData_Tmp(gid, level);
             // Raycasts are turned off on the icon so presses and drags reach the slot's button and
             // drag handlers instead.
             sc.SetRaycastTarget(false);
