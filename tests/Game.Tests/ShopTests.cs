@@ -196,6 +196,21 @@ public class LotteryTests
     }
 
     [Fact]
+    public void OneDrawShowsItsRewardAndACampDrawPaysTheCampPrice()
+    {
+        Harness.Login("lot3");
+        Harness.Server.Push("lot3", p => p.Profile.Set("gem", 3000));
+        DlgMgr.Instance.ShowDlg("LotteryDlg", DlgGroup.Middle);
+        EngineLoop.Click("OneBtn");
+        Assert.Equal(3000 - GlobalConst.LotteryTenCost / 10, PlayerMgr.Instance.Player.Profile.Gem);
+        Assert.Single(EngineLoop.Show().Split('\n').Where(l => l.Contains("OnePanel/Content/BonusItem/Name")));
+        EngineLoop.Click("CampTenBtn");
+        Assert.Equal(3000 - GlobalConst.LotteryTenCost / 10 - GlobalConst.LotteryCampTenCost, PlayerMgr.Instance.Player.Profile.Gem);
+        Assert.Contains("TenPanel/TenBtn/CostTxt \"" + GlobalConst.LotteryCampTenCost + "\"", EngineLoop.Show());
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void SwitchingThePoolShowsTheNewCamp()
     {
         Harness.Login("lot2");
