@@ -22,10 +22,17 @@ namespace GameServer
         {
             neiliClock = new Timer(_ =>
             {
-                lock (gate)
-                    foreach (Account a in accounts.Values)
-                        if (a.Player != null && NeiliCycles(a.Player) > 0)
-                            Push(a.Name, CreditNeili);
+                try
+                {
+                    lock (gate)
+                        foreach (Account a in accounts.Values)
+                            if (a.Player != null && NeiliCycles(a.Player) > 0)
+                                Push(a.Name, CreditNeili);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine(e);
+                }
             }, null, 1000, 1000);
         }
 

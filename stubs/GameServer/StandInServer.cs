@@ -149,8 +149,9 @@ namespace GameServer
                         link.StartReceive();
                     }
                 }
-                catch (SocketException)
+                catch (Exception)
                 {
+                    // the listener was stopped
                 }
             });
             t.IsBackground = true;
