@@ -4,6 +4,7 @@ using GameServer;
 using Swift.Lib;
 using Swift;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// A fresh game for each test: the engine's scene reset, a server stand-in on free loopback ports
@@ -43,6 +44,19 @@ public static class Harness
         // the sync routines and chat listeners of the last launch's screens (kept by DlgMgr for good) went with them
         ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(ChatMgr).GetField("onMsg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ChatMgr.Instance, null);
+    }
+
+    /// <summary>
+    /// The game launched and logged in to account, on the practice tab the main screen opens with.
+    /// </summary>
+    public static void Launch(string account)
+    {
+        Harness.NewGame();
+        EngineLoop.Settle();
+        EngineLoop.Type("ipfTempID", account);
+        EngineLoop.Click("btnLogin");
+        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("DlgPractice") != null, 10));
+        EngineLoop.Settle();
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ public class HeroTests
     [Fact]
     public void PutAnEquipmentOnTheHeroAndTakeItOff()
     {
-        NeiliTests.Launch("h_equip");
+        Harness.Launch("h_equip");
         EngineLoop.Click("btnHero");
         // 林青云 at level 1: attack 110 and agility 35, plus the trained 10 each
         Assert.Contains("heroprop/attack/val \"120\"", EngineLoop.Show());
@@ -58,7 +58,7 @@ public class HeroTests
     [Fact]
     public void EnhanceAnEquipmentWithTwoMaterials()
     {
-        NeiliTests.Launch("h_enh");
+        Harness.Launch("h_enh");
         PlayerData p = PlayerMgr.Instance.Player;
         ClickInBag(1001);
         EngineLoop.Click("DlgEquipInfo/Panel/btnenhance");
@@ -83,7 +83,7 @@ public class HeroTests
     [Fact]
     public void UseItemsFromTheBagOnceAndAllAtOnce()
     {
-        NeiliTests.Launch("h_use");
+        Harness.Launch("h_use");
         Harness.Server.Push("h_use", p =>
         {
             p.Profile.Set("fatigue", 100);
@@ -113,7 +113,7 @@ public class HeroTests
     [Fact]
     public void ACodeIsRedeemedOnceAndRefusedTheSecondTime()
     {
-        NeiliTests.Launch("h_code");
+        Harness.Launch("h_code");
         EngineLoop.Click("btnHero");
         for (int i = 0; i < 2; i++)
         {
@@ -132,7 +132,7 @@ public class HeroTests
     [Fact]
     public void HowToGetListsAnItemsSourcesAndASourceJumpsToItsScreen()
     {
-        NeiliTests.Launch("h_route");
+        Harness.Launch("h_route");
         ClickInBag(7);
         EngineLoop.Click("btnget");
         Assert.Contains("HowToGetDlg/Panel/name \"强化石\"", EngineLoop.Show());

@@ -22,19 +22,6 @@ public class NeiliTests
     }
 
     /// <summary>
-    /// The game launched and logged in to account, on the practice tab the main screen opens with.
-    /// </summary>
-    internal static void Launch(string account)
-    {
-        Harness.NewGame();
-        EngineLoop.Settle();
-        EngineLoop.Type("ipfTempID", account);
-        EngineLoop.Click("btnLogin");
-        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("DlgPractice") != null, 10));
-        EngineLoop.Settle();
-    }
-
-    /// <summary>
     /// The screen shows every line (waiting a little for a reply's callback).
     /// </summary>
     internal static void Shows(params string[] lines)
@@ -48,7 +35,7 @@ public class NeiliTests
     [Fact]
     public void APillAddsItsNeiliAndCountsAgainstTheDaysLimit()
     {
-        Launch("n1");
+        Harness.Launch("n1");
         EngineLoop.Click("btnNeiLi");
         Shows("txtCount \"今日服用次数：0/4\"", "txtNum \"3\"");
         EngineLoop.Click("goDrugItem/imgIcon");
@@ -69,7 +56,7 @@ public class NeiliTests
     [Fact]
     public void HoldingOrQuickBreathingAddsACyclesNeiliWhileBreathsRemain()
     {
-        Launch("n2");
+        Harness.Launch("n2");
         EngineLoop.Click("btnNeiLi");
         EngineLoop.Down("btnBreathe");
         EngineLoop.Wait(0.5f);
@@ -100,7 +87,7 @@ public class NeiliTests
     [Fact]
     public void WithFullNeiliABreakthroughPaysItsItemAndShowsTheNewRow()
     {
-        Launch("n3");
+        Harness.Launch("n3");
         Change("n3", p => { p.Profile.Set("nlid", 4); p.Profile.Set("nlexp", 850); StandInServer.AddItem(p, 301, 1); },
             () => Client.StuffMgr.GetStuffTotalCount(301) == 1);
         EngineLoop.Click("btnNeiLi");

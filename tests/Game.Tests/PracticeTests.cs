@@ -10,19 +10,6 @@ using Xunit;
 
 public class PracticeTests
 {
-    /// <summary>
-    /// The game launched and logged in to account, on the practice tab the main screen opens with.
-    /// </summary>
-    private static void Practice(string account)
-    {
-        Harness.NewGame();
-        EngineLoop.Settle();
-        EngineLoop.Type("ipfTempID", account);
-        EngineLoop.Click("btnLogin");
-        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("DlgPractice") != null, 10));
-        EngineLoop.Settle();
-    }
-
     private static Transform Find(string dlg, string path)
     {
         return DlgMgr.Instance.FindDlg(dlg).transform.Find(path);
@@ -31,7 +18,7 @@ public class PracticeTests
     [Fact]
     public void APlanOfSixCoursesGivesWhatItsRowsGiveAndAtTheFatigueCapTheDrugDialogOpens()
     {
-        Practice("plan1");
+        Harness.Launch("plan1");
         // a boy of eleven (少年, fatigue cap 150) with 90 fatigue, his fist art 10 exp short of its level 2
         Harness.Server.Push("plan1", p =>
         {
@@ -77,7 +64,7 @@ public class PracticeTests
     [Fact]
     public void ADoneExpectationIsClaimedAndARunningOneShowsItsTimeLeft()
     {
-        Practice("expect1");
+        Harness.Launch("expect1");
         // three plans done, ten years old (unlocks 初入江湖), 博采众长 begun eight days ago (past its seven)
         Harness.Server.Push("expect1", p =>
         {
@@ -106,7 +93,7 @@ public class PracticeTests
     [Fact]
     public void TheRuleDialogsResetAskedAndConfirmedStartsTheAccountAnew()
     {
-        Practice("reset1");
+        Harness.Launch("reset1");
         PlayerData old = Harness.Server.FindAccount("reset1").Player;
         Harness.Server.Push("reset1", p => StandInServer.AddReward(p, 3, 500, 0));
         PlayerPrefs.SetString("course", "1,2,3,4,5,6");
@@ -129,7 +116,7 @@ public class PracticeTests
     [Fact]
     public void SigningInTodayBringsItsRewardsOnceAndASecondClaimIsRefused()
     {
-        Practice("sign1");
+        Harness.Launch("sign1");
         EngineLoop.Click("btnSign");
         Assert.Contains("Days/3/LockBtn/TimeTxt \"2天后\"", EngineLoop.Show());
         Button get = Find("SignDlg", "Days/1/GetBtn").GetComponent<Button>();
@@ -149,7 +136,7 @@ public class PracticeTests
     [Fact]
     public void ADoneTaskIsClaimedAndOneNotDoneSaysSo()
     {
-        Practice("task1");
+        Harness.Launch("task1");
         Harness.Server.Push("task1", p => StandInServer.AddStatistic(p, "25", 1)); // a plan today
         EngineLoop.Settle();
         EngineLoop.Click("btnGift");

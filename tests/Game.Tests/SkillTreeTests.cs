@@ -23,7 +23,7 @@ public class SkillTreeTests
     [Fact]
     public void AFloorUnlocksOnceItsConditionsHold()
     {
-        Launch("n6");
+        Harness.Launch("n6");
         EngineLoop.Click("btnZhaoShi");
         EngineLoop.Click("tfContent/floorItem/btnactivate");
         Shows("Desc \"年龄达到12岁\"", "Desc \"通关第一章\"", "unlockTip", "btnUnlock [Button disabled]");
@@ -46,7 +46,7 @@ public class SkillTreeTests
     [Fact]
     public void ASkillOnAnOpenFloorIsLearntAtLevelOne()
     {
-        Launch("n7");
+        Harness.Launch("n7");
         Change("n7", p => StandInServer.AddItem(p, 402, 2), () => Client.StuffMgr.GetStuffTotalCount(402) == 2);
         EngineLoop.Click("btnZhaoShi");
         Shows("skilltip \"（可学习）\"");
