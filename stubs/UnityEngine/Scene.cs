@@ -206,13 +206,15 @@ namespace UnityEngine
             if (o == null) return;
             if (o is GameObject go)
             {
+                // by reference: a destroyed transform equals every other destroyed one
+                List<Transform> siblings = go.transform.m_Parent != null ? go.transform.m_Parent.children : roots;
                 Teardown(go);
-                (go.transform.m_Parent != null ? go.transform.m_Parent.children : roots).Remove(go.transform);
+                siblings.RemoveAll(t => ReferenceEquals(t, go.transform));
             }
             else if (o is Component c && !(c is Transform))
             {
                 Kill(c);
-                c.go.components.Remove(c);
+                c.go.components.RemoveAll(x => ReferenceEquals(x, c));
             }
             else o.destroyed = true;
         }

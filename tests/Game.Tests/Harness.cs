@@ -41,7 +41,8 @@ public static class Harness
             GameSession.Instance.Dispose();
         EngineLoop.Reset();
         DlgMgr.Instance.Destroy();
-        // the sync routines and chat listeners of the last launch's screens (kept by DlgMgr for good) went with them
+        // the sync routines, event and chat listeners of the last launch's screens (kept by DlgMgr for good) went with them
+        EventSystemManager.Instance = new EventSystemManager();
         ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(ChatMgr).GetField("onMsg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ChatMgr.Instance, null);
     }
