@@ -2,7 +2,8 @@
 // One object a line, two spaces of indent a level: "Name: Comp Comp"; one level under an object,
 // "Comp.member = value" sets a member of one of its components ("GameObject.active/tag" of the object).
 // Values: paths inside the layout ("." is the root) for object members, several for arrays/List<>;
-// numbers, true/false, enum names, strings (bare or "quoted" with \n \" \\), sprite paths, vectors/colors as numbers.
+// numbers, true/false, enum names, strings (bare or "quoted" with \n \" \\), sprite paths, vectors/colors as numbers;
+// a UnityEvent takes a persistent call "PATH Component.Method ARG..." ("GameObject.SetActive" for the object).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +11,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -124,6 +126,18 @@ namespace UnityEngine
                 GameObject go = raw == "." ? root : root.transform.Find(raw)?.gameObject ?? throw new Exception("no object " + raw);
                 if (type == typeof(GameObject)) return go;
                 return go.GetComponent(type) ?? throw new Exception("no " + type.Name + " on " + raw);
+            }
+            if (typeof(UnityEventBase).IsAssignableFrom(type))
+            {
+                // a persistent call: PATH Component.Method [ARG...] (GameObject for the object itself)
+                UnityEventBase ev = (UnityEventBase)Activator.CreateInstance(type);
+                GameObject go = (GameObject)Value(root, tokens[0], typeof(GameObject));
+                string[] call = tokens[1].Split('.');
+                Object target = call[0] == "GameObject" ? go
+                    : go.components.FirstOrDefault(c => Lineage(c.GetType()).Any(t => t.Name == call[0])) ?? throw new Exception("no component " + call[0]);
+                MethodInfo method = target.GetType().GetMethods().First(x => x.Name == call[1] && x.GetParameters().Length == tokens.Count - 2);
+                ev.persistent.Add((target, method, method.GetParameters().Select((p, i) => Value(root, tokens[i + 2], p.ParameterType)).ToArray()));
+                return ev;
             }
             if (type.IsEnum) return Enum.Parse(type, raw);
             return Convert.ChangeType(raw, type, CultureInfo.InvariantCulture);

@@ -107,7 +107,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Clones a hierarchy as Instantiate does: new component instances, serialized fields copied with references
-        /// inside the hierarchy remapped, UnityEvents fresh; then the clone joins the scene (Awake/OnEnable if active).
+        /// inside the hierarchy remapped, UnityEvents fresh but for their persistent calls; then the clone joins the scene (Awake/OnEnable if active).
         /// </summary>
         internal static Dictionary<Object, Object> Clone(GameObject original, Transform parent)
         {
@@ -160,6 +160,8 @@ namespace UnityEngine
                     if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType))
                     {
                         if (f.GetValue(dst) == null && !f.FieldType.IsAbstract) f.SetValue(dst, Activator.CreateInstance(f.FieldType));
+                        foreach (var call in ((UnityEventBase)f.GetValue(src))?.persistent ?? new List<(Object, MethodInfo, object[])>())
+                            ((UnityEventBase)f.GetValue(dst)).persistent.Add((map.TryGetValue(call.target, out Object m) ? m : call.target, call.method, call.args));
                     }
                     else if (Copy(f.GetValue(src), f.FieldType, map, out object v)) f.SetValue(dst, v);
                 }

@@ -134,6 +134,21 @@ public class PracticeTests
     }
 
     [Fact]
+    public void TheSignInAndTavernDialogsCloseByTheirButtonAndOpenAgain()
+    {
+        Harness.Launch("sign2");
+        EngineLoop.Click("btnSign");
+        EngineLoop.Click("SignDlg/btnClose");
+        Assert.False(DlgMgr.Instance.FindDlg("SignDlg").activeSelf);
+        EngineLoop.Click("btnSign");
+        Assert.Contains("SignDlg/Days/1/GetBtn", EngineLoop.Show());
+        DlgMgr.Instance.ShowDlg("LotteryDlg", DlgGroup.Middle);
+        EngineLoop.Click("LotteryDlg/btnClose");
+        Assert.False(DlgMgr.Instance.FindDlg("LotteryDlg").activeSelf);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void ADoneTaskIsClaimedAndOneNotDoneSaysSo()
     {
         Harness.Launch("task1");
