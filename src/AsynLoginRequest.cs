@@ -295,7 +295,7 @@ public class AsynLoginRequest
         }
         long timeZone = response.QueryLong("timeZone");
         ProjectS.Game.GameTime.Instance.SetServerTime(timeZone.ToString());
-        PlayerMgr.Instance.CreatePlayerData(response);
+        PlayerMgr.Instance.ReBuildPlayerData(response);
         Guid = response.QueryString("guid");
         EndRequestWhenSucc();
     }

@@ -27,8 +27,8 @@ public class PlayerMgr
     }
 
     /// <summary>
-    /// After a relogin the same objects take the server's state, so the screens holding them hear
-    /// what changed meanwhile.
+    /// After a relogin, or a login again (after a kick), the same objects take the server's state, so
+    /// the screens holding them hear what changed meanwhile.
     /// </summary>
     public void ReBuildPlayerData(Dbase d)
     {

@@ -1,4 +1,7 @@
 using System.Collections;
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using GameServer;
 using Swift.Lib;
@@ -41,10 +44,11 @@ public static class Harness
             GameSession.Instance.Dispose();
         EngineLoop.Reset();
         DlgMgr.Instance.Destroy();
-        // the sync routines, event and chat listeners of the last launch's screens (kept by DlgMgr for good) went with them
+        // the sync routines, event and chat listeners of the last launch's screens (kept by DlgMgr for good) and its player went with them
         EventSystemManager.Instance = new EventSystemManager();
         ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(ChatMgr).GetField("onMsg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ChatMgr.Instance, null);
+        typeof(PlayerMgr).GetProperty("Player").SetValue(PlayerMgr.Instance, null);
     }
 
     /// <summary>
@@ -77,5 +81,29 @@ public static class Harness
         loginData.Set("lsIp", req.LSIp);
         loginData.Set("lsPort", req.LSPort);
         return new GameSession(req.CurClient);
+    }
+
+    /// <summary>
+    /// A second client of account, on links of its own that hand pushes to nobody: logged in and named.
+    /// </summary>
+    public static (RpcConnection gs, BlockingCollection<Dbase> replies) OtherClient(string account, string name)
+    {
+        var replies = new BlockingCollection<Dbase>();
+        System.Func<int, RpcConnection> connect = port =>
+        {
+            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            socket.Connect(IPAddress.Loopback, port);
+            var c = new RpcConnection(socket) { MaxRecvPktLen = 65536, onPacket = (id, serial, body) => { if (serial != 0) replies.Add(body); } };
+            c.StartReceive();
+            return c;
+        };
+        connect(Server.LoginPort).Send(1000, 1, new Dbase("account", account));
+        Dbase ls = replies.Take();
+        RpcConnection gs = connect(ls.QueryInt("port"));
+        gs.Send(1002, 1, new Dbase("account", account) { ["logincookie"] = ls.QueryString("logincookie"), ["seed"] = ls.QueryString("seed") });
+        replies.Take();
+        gs.Send(1008, 2, new Dbase("args", new Dbase("name", name)) { ["_p1"] = 1 });
+        replies.Take();
+        return (gs, replies);
     }
 }

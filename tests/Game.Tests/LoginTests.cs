@@ -122,4 +122,18 @@ public class LoginTests
         Assert.Contains("BattleDlg/Switch/SwitchTxt \"第1场\"", shown);
         Assert.Empty(EngineLoop.Errors);
     }
+
+    [Fact]
+    public void LoggedInAgainAfterAKickTheTopBarFollowsTheServer()
+    {
+        Harness.Launch("kick1");
+        Harness.OtherClient("kick1", "乙");
+        EngineLoop.Click("btnSign");
+        EngineLoop.Click("Days/1/GetBtn");
+        Assert.True(EngineLoop.RunUntil(() => DlgMgr.Instance.FindDlg("DlgLogin").activeSelf, 10));
+        EngineLoop.Click("btnLogin");
+        EngineLoop.Click("Days/1/GetBtn");
+        Assert.Equal(1200, Harness.Server.FindAccount("kick1").Player.Profile.Money);
+        Assert.Equal("1200", Text("txtMoney"));
+    }
 }

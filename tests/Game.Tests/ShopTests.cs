@@ -1,7 +1,4 @@
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Linq;
 using DraroTia;
 using GameServer;
@@ -83,38 +80,15 @@ public class ShopTests
         Assert.Empty(EngineLoop.Errors);
     }
 
-    /// <summary>
-    /// A second player, on links of its own that hand pushes to nobody: logs in and says a line.
-    /// </summary>
-    private static void OtherPlayerSays(string account, string name, string msg)
-    {
-        var replies = new BlockingCollection<Dbase>();
-        System.Func<int, RpcConnection> connect = port =>
-        {
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            socket.Connect(IPAddress.Loopback, port);
-            var c = new RpcConnection(socket) { MaxRecvPktLen = 65536, onPacket = (id, serial, body) => { if (serial != 0) replies.Add(body); } };
-            c.StartReceive();
-            return c;
-        };
-        connect(Harness.Server.LoginPort).Send(1000, 1, new Dbase("account", account));
-        Dbase ls = replies.Take();
-        RpcConnection gs = connect(ls.QueryInt("port"));
-        gs.Send(1002, 1, new Dbase("account", account) { ["logincookie"] = ls.QueryString("logincookie"), ["seed"] = ls.QueryString("seed") });
-        replies.Take();
-        gs.Send(1008, 2, new Dbase("args", new Dbase("name", name)) { ["_p1"] = 1 });
-        replies.Take();
-        gs.Send((ushort)CMDCode.ChatCross, 3, new Dbase("args", new Dbase("msg", msg)) { ["_p1"] = 2 });
-        replies.Take();
-    }
-
     [Fact]
     public void AnotherPlayersLineShowsOnTheChatScreenWithTheSendersName()
     {
         LoginNamed("chat1", "甲");
         ChatMgr.Instance.Init();
         DlgMgr.Instance.ShowDlg("ChatDlg", DlgGroup.Bottom).GetComponent<ChatBigDlg>().ShowData();
-        OtherPlayerSays("chat2", "乙", "有人吗");
+        var (gs, replies) = Harness.OtherClient("chat2", "乙");
+        gs.Send((ushort)CMDCode.ChatCross, 3, new Dbase("args", new Dbase("msg", "有人吗")) { ["_p1"] = 2 });
+        replies.Take();
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("OtherItem/InfoTxt \"有人吗\""), 5));
         Assert.Contains("OtherItem/NameTxt \"乙\"", EngineLoop.Show());
         EngineLoop.Type("InputBox", "在");
