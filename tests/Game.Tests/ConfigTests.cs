@@ -84,7 +84,8 @@ public class ConfigTests
         Assert.Equal("3", ConfigHelper.GetHighestProgressName(2));      // 练气 初期 of 3
         Assert.Equal(3, ConfigHelper.GetNextNeili(4).level_id);         // 练气后期 -> 筑基
         Assert.Null(ConfigHelper.GetNextNeili(8));
-        Assert.Equal("筑基", Mgr.GetShopNextStage(2, 1).level_name);   // money shop offers more from neili 5
+        Assert.Equal(3, Mgr.GetShopNextStage(2, 1).id);                // money shop offers 洗髓丹 from neili 3
+        Assert.Equal("筑基", Mgr.GetShopNextStage(4, 1).level_name);   // and more from neili 5
         Assert.Null(Mgr.GetShopNextStage(8, 1));
     }
 
@@ -116,6 +117,22 @@ public class ConfigTests
         Assert.Equal(501, ConfigHelper.GetCourseReward(1, 1));
         Assert.Null(ConfigHelper.GetCourseByParam(2001));
         Assert.Equal("增加气血", "增加" + CourseCataDefine.GetName(Mgr.GetCourseInfo(1).category));
+    }
+
+    [Fact]
+    public void TheMarketRouteTheBreakthroughTipsAndTheSourcesOfNeededItems()
+    {
+        Assert.Equal("0&2&" + (int)Game.JumpType.JumpShopMoney, Mgr.GetRouteTypeInfo(3).route_dlg);
+        for (int id = 1; Mgr.GetNeiliInfo(id) != null; id++)
+        {
+            NeiliInfo row = Mgr.GetNeiliInfo(id);
+            Assert.Equal("内力+" + (row.add_prop - (id > 1 ? Mgr.GetNeiliInfo(id - 1).add_prop : 0)), row.add_prop_desc);
+            // an item a breakthrough takes is sold while the player stands on the row before
+            if (row.item_id > 0)
+                Assert.Contains(Mgr.GetShopInfos().Values, s => s.goods == row.item_id && s.lower <= id - 1 && id - 1 <= s.upper);
+        }
+        Assert.Equal("调息符", Mgr.GetItemInfo(99999).name);
+        Assert.Contains(Mgr.GetShopInfos().Values, s => s.goods == 99999);
     }
 
     [Fact]
