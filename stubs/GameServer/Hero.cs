@@ -35,7 +35,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The hero's equipment with slot set to token (none when token is null).
+        /// The hero's equipment with slot set to token (none when token is null); the player's 战力
+        /// ("score") is the 战斗力 of all that its heroes wear.
         /// </summary>
         private static void SetSlot(Hero h, string slot, string token)
         {
@@ -46,6 +47,11 @@ namespace GameServer
             if (token != null)
                 equip[slot] = token;
             h.Set("equip", equip);
+            int score = 0;
+            foreach (var hero in h.Player.HeroMgr.Values)
+                foreach (var kv in hero.Equip)
+                    score += bnCommonHelper.ForceScoreCalc_Equip(h.Player.StuffMgr.Query((string)kv.Value).id);
+            h.Player.Profile.Set("score", score);
         }
 
         /// <summary>

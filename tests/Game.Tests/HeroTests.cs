@@ -42,6 +42,7 @@ public class HeroTests
         Assert.Contains("heroprop/attack/val \"150\"", screen);
         Assert.Contains("heroprop/bingqi/val \"65\"", screen);
         Assert.Contains("攻击+30", screen);
+        Assert.Contains("txtScore \"50\"", screen); // 铁剑's 战斗力 in the top bar
         Hero hero = Server("h_equip").HeroMgr.Values.First();
         Assert.Equal(hero.Token, Item(Server("h_equip"), 1001).htoken);
 
@@ -51,6 +52,7 @@ public class HeroTests
         screen = EngineLoop.Show();
         Assert.DoesNotContain("e1/equip", screen);
         Assert.Contains("heroprop/attack/val \"120\"", screen);
+        Assert.Contains("txtScore \"0\"", screen);
         Assert.False(hero.HasEquip(1));
         Assert.Empty(EngineLoop.Errors);
     }
