@@ -15,7 +15,8 @@ public static class Program
     }
 
     /// <summary>"UIRoot" stays inactive until UICanvasGroup's canvases are set, so its Awake finds them; then the
-    /// object with GameStart, and the player loop waits while the network is busy.</summary>
+    /// object with GameStart, and the player loop waits while the network is busy; `open` shows a screen through
+    /// DlgMgr (one copy) and calls its SetData() if it has one without arguments.</summary>
     public static void BuildScene()
     {
         GameObject root = new GameObject("UIRoot");
@@ -28,10 +29,16 @@ public static class Program
         group.TopCanvas = AddCanvas(root, "TopCanvas");
         group.MapCanvas = AddCanvas(root, "MapCanvas");
         group.MapBottomCanvas = AddCanvas(root, "MapBottomCanvas");
-        EngineLoop.OpenParent = group.TopCanvas.transform;
         root.SetActive(true);
         new GameObject("GameStart").AddComponent<GameStart>();
         EngineLoop.BusyChecks.Add(() => Swift.NetworkBehaviour.Busy);
+        EngineLoop.Opener = layout =>
+        {
+            GameObject dlg = DlgMgr.Instance.ShowDlg(layout, DlgGroup.Middle);
+            Type script = typeof(DlgMgr).Assembly.GetType(layout);
+            if (script != null && dlg.GetComponent(script) != null)
+                script.GetMethod("SetData", Type.EmptyTypes)?.Invoke(dlg.GetComponent(script), null);
+        };
     }
 
     private static Canvas AddCanvas(GameObject root, string name)

@@ -20,8 +20,8 @@ namespace UnityEngine
         public static readonly List<string> Errors = new List<string>();
         /// <summary>While any returns true, Settle keeps running frames (up to 15 s).</summary>
         public static readonly List<Func<bool>> BusyChecks = new List<Func<bool>>();
-        /// <summary>Where `open` places a layout; the host sets it to the top canvas.</summary>
-        public static Transform OpenParent;
+        /// <summary>How `open` shows a layout; the host sets it.</summary>
+        public static Action<string> Opener;
 
         internal static volatile bool quit;
         private static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -220,12 +220,11 @@ namespace UnityEngine
             return "";
         }
 
-        /// <summary>Instantiates Prefabs/LAYOUT under OpenParent.</summary>
+        /// <summary>Shows Prefabs/LAYOUT through Opener (Play: as the game's code shows a screen).</summary>
         public static string Open(string layout)
         {
-            GameObject prefab = Resources.Load<GameObject>("Prefabs/" + layout);
-            string error = prefab == null ? Fail("no layout " + layout) : "";
-            if (prefab != null) Object.Instantiate(prefab, OpenParent);
+            string error = Resources.Load<GameObject>("Prefabs/" + layout) == null ? Fail("no layout " + layout) : "";
+            if (error == "") Opener(layout);
             Settle();
             return error;
         }
@@ -294,7 +293,7 @@ namespace UnityEngine
             Coroutines.running.Clear();
             lock (Errors) Errors.Clear();
             BusyChecks.Clear();
-            OpenParent = null;
+            Opener = null;
             quit = false;
         }
     }

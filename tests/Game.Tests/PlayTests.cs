@@ -17,3 +17,20 @@ public class PlayTests : SceneTest
         Assert.Equal("> quit", lines[lines.Length - 1]);
     }
 }
+
+public class OpenTests
+{
+    [Fact]
+    public void OpenShowsAScreenOnceThroughDlgMgrAndSetsItUp()
+    {
+        Harness.Launch("open1");
+        Harness.Server.Push("open1", p => p.Profile.Set("age", 10));
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.Age == 10, 5));
+        EngineLoop.Execute("open DlgYingsheng");
+        EngineLoop.Execute("open DlgYingsheng");
+        string[] screen = EngineLoop.Show().Split('\n');
+        Assert.Single(screen, l => l.Contains("DlgYingsheng/btnJY/lock"));
+        Assert.DoesNotContain(screen, l => l.Contains("DlgYingsheng/btnJS/lock")); // 绝诀 opens at 10
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
