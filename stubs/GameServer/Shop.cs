@@ -1,4 +1,4 @@
-// Stand-in of the game server: the shops (goods from ShopInfo, refreshed on time and by hand), the
+// Stand-in of the game server: the shops (goods from ShopInfo, refreshed on time and by hand, bought), the
 // lottery (draws from the lottery and loot tables; the camp pool turns each day) and the survey.
 using System;
 using System.Collections.Generic;
@@ -101,6 +101,29 @@ namespace GameServer
             p.Profile.Set("money", p.Profile.Money - price);
             AddStatistic(p, "33", 1);
             FillShop(p, type);
+            return null;
+        }
+
+        /// <summary>
+        /// Buys good "token" of shop "type": its price in its currency (gems, money or name cards), one of
+        /// its item, and the good leaves the shop until the next refresh.
+        /// </summary>
+        [Request(3501)]
+        private Dbase BuyShop(Account a, Dbase args)
+        {
+            var p = a.Player;
+            Container shop = p.GetShop(args.QueryInt("type"));
+            var good = (ShopData)shop.QueryEntity(args.QueryString("token"));
+            if (good == null)
+                throw new Refusal("该商品已售出");
+            ShopInfo info = good.Info;
+            var pr = p.Profile;
+            int have = info.cost_type == BonusType.Gem ? pr.Gem : info.cost_type == BonusType.Money ? pr.Money : pr.DisbandCoin;
+            if (have < info.cost_num)
+                throw new Refusal(BonusType.GetBonusName(info.cost_type) + "不足");
+            AddReward(p, info.cost_type, -info.cost_num, 0);
+            AddItem(p, info.goods, 1);
+            shop.Remove(good.Token);
             return null;
         }
 

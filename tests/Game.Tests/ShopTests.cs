@@ -83,6 +83,41 @@ public class ShopTests
         Assert.Empty(EngineLoop.Errors);
     }
 
+    [Fact]
+    public void AGoodIsBoughtForItsPriceIntoTheBagOnceAndNotWithoutTheMoney()
+    {
+        Harness.Login("shop3");
+        var player = PlayerMgr.Instance.Player;
+        var good = player.GetShop(1).Values.Cast<ShopData>().Select(d => d.Info).OrderBy(i => i.goods).First();
+        var gemGood = player.GetShop(0).Values.Cast<ShopData>().Select(d => d.Info).OrderBy(i => i.goods).First();
+        Harness.Server.Push("shop3", p => { p.Profile.Set("money", good.cost_num); p.Profile.Set("gem", gemGood.cost_num + 1); });
+        Assert.True(EngineLoop.RunUntil(() => player.Profile.Gem == gemGood.cost_num + 1, 5));
+        int had = player.StuffMgr.GetStuffTotalCount(good.goods), hadGem = player.StuffMgr.GetStuffTotalCount(gemGood.goods);
+        DlgMgr.Instance.ShowDlg("ShopDlg", DlgGroup.Bottom);
+        EngineLoop.Click("Content/Item#1");
+        EngineLoop.Click("btnbuy");
+        Assert.Contains("MoneyBox/Money \"0\"", EngineLoop.Show());
+        Assert.Equal(ServerGoods("shop3", 1), ShownGoods());
+        Assert.DoesNotContain(Game.Config.ConfigMgr.Instance.GetItemInfo(good.goods).name, ShownGoods());
+        Assert.Equal(had + 1, player.StuffMgr.GetStuffTotalCount(good.goods));
+        EngineLoop.Click("Content/Item#1");
+        EngineLoop.Click("btnbuy");
+        Assert.Contains("txtMsg \"银两不足\"", EngineLoop.Show());
+        Assert.Equal(3, player.GetShop(1).Values.Count());
+        string token = player.GetShop(1).Values.Cast<ShopData>().OrderBy(d => d.Info.goods).First().Token;
+        Harness.Server.Push("shop3", p => p.GetShop(1).Remove(token));
+        EngineLoop.Click("btnbuy");
+        Assert.Contains("txtMsg \"该商品已售出\"", EngineLoop.Show());
+        EngineLoop.Click("btnclose");
+        EngineLoop.Click("Tg0");
+        EngineLoop.Click("Content/Item#1");
+        EngineLoop.Click("btnbuy");
+        Assert.Contains("GemBox/Gem \"1\"", EngineLoop.Show());
+        Assert.DoesNotContain("btnbuy", EngineLoop.Show());
+        Assert.Equal(hadGem + 1, player.StuffMgr.GetStuffTotalCount(gemGood.goods));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
     /// <summary>
     /// A second player, on links of its own that hand pushes to nobody: logs in and says a line.
     /// </summary>
