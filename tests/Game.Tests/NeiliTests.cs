@@ -98,7 +98,7 @@ public class NeiliTests
         Shows("txtname \"洗髓丹\"", "txtnum \"1\"");
         EngineLoop.Click("btnclose");
         EngineLoop.Click("btnBreakOut");
-        Shows("Now \"练气后期·3\"", "Next \"筑基初期·1\"", "txtGrow \"气血+60\\n内功+15\"", "txtLevel \"筑基初期\"", "needTxt \"50 / 1200\"");
+        Shows("Now \"练气后期·3\"", "Next \"筑基初期·1\"", "txtGrow \"内力+10\"", "txtLevel \"筑基初期\"", "needTxt \"50 / 1200\"");
         Assert.Equal(5, Client.Profile.NeiliID);
         Assert.Equal(0, Harness.Server.FindAccount("n3").Player.StuffMgr.GetStuffTotalCount(301));
         Assert.Empty(EngineLoop.Errors);
