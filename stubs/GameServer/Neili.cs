@@ -1,5 +1,5 @@
 // Stand-in of the game server: neili (pills 3811, breathing 3812/3813, breaking through 3810, the
-// gain of every cycle) and the skill tree (unlocking a floor 4000, learning a skill 4010).
+// gain of every cycle) and the skill tree (unlocking a floor 4000, learning a skill 4010 and its course).
 using System;
 using System.Threading;
 using DraroTia;
@@ -157,6 +157,15 @@ namespace GameServer
                     : p.GrowProfile.GetSkillFloor(info.floor) != 1 ? "这一层尚未解锁" : "所需残页不足");
             TakeItem(p, info.item_id, info.item_num);
             p.SkillMgr.Apply(new Dbase("token", NewKey()) { ["gid"] = gid, ["lv"] = 1, ["exp"] = 0 });
+            CourseInfo course = ConfigHelper.GetCourseByParam(gid);
+            if (course != null)
+            {
+                var courses = new Dbase();
+                foreach (var kv in p.Profile.CourseList)
+                    courses[kv.Key] = kv.Value;
+                courses[course.id.ToString()] = 1;
+                p.Profile.Set("course", courses);
+            }
             AddStatistic(p, "36", 1);
             return null;
         }

@@ -36,7 +36,7 @@ namespace GameServer
                 pr.Set(attr + "zz", 10);
             }
             var courses = new Dbase();
-            foreach (var id in new[] { 1, 2, 3, 4, 5, 6, 21 })
+            foreach (var id in new[] { 1, 2, 3, 4, 5, 6, 11, 12, 13, 14, 15, 16, 21 })
                 courses[id.ToString()] = 1;
             pr.Set("course", courses);
             int tasks = 0;

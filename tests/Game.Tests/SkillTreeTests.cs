@@ -67,6 +67,8 @@ public class SkillTreeTests
         Shows("level \"武功等级：1 / 3\"");
         Assert.DoesNotContain("btnlearn", EngineLoop.Show());
         Assert.DoesNotContain("（可学习）", EngineLoop.Show());
+        EngineLoop.Click("SkillTree/btnPlan");
+        Shows("练习三分剑法</color>\"");
         Assert.Empty(EngineLoop.Errors);
     }
 }
