@@ -65,6 +65,7 @@ namespace GameServer
             links[link] = a;
             if (a.Player == null)
                 a.Player = NewPlayer();
+            CreditGrowth(a.Player);
             TakeChanges(a.Player);
             var res = PlayerDump(a.Player);
             res["guid"] = a.Guid;

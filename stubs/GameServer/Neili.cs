@@ -16,7 +16,8 @@ namespace GameServer
 
         /// <summary>
         /// Once a second every player gets the neili of the cycles (GlobalConst.NeiLiCycle) passed since
-        /// its "nlTime", pushed to its client, whose NeiliDlg counts the same cycles from the same time.
+        /// its "nlTime", pushed to its client, whose NeiliDlg counts the same cycles from the same time;
+        /// and the growing up and fatigue recovery passed (Growth.cs).
         /// </summary>
         private void StartNeiliClock()
         {
@@ -26,8 +27,12 @@ namespace GameServer
                 {
                     lock (gate)
                         foreach (Account a in accounts.Values)
+                        {
                             if (a.Player != null && NeiliCycles(a.Player) > 0)
                                 Push(a.Name, CreditNeili);
+                            if (a.Player != null && GrowthDue(a.Player))
+                                Push(a.Name, CreditGrowth);
+                        }
                 }
                 catch (Exception e)
                 {

@@ -28,7 +28,7 @@ namespace GameServer
             pr.Set("money", 1000);
             pr.Set("gem", 100);
             pr.Set("tiaoxi", ConfigMgr.Instance.GetNeiliInfo(1).breath_limit);
-            foreach (var key in new[] { "regTime", "ageTime", "nlTime", "afkTime" })
+            foreach (var key in new[] { "regTime", "ageTime", "nlTime", "afkTime", "fgTime" })
                 pr.Set(key, now);
             foreach (var attr in new[] { "qx", "gj", "fy", "bq", "wg", "ng" })
             {
