@@ -1,5 +1,5 @@
 // Stand-in of the game server: neili (pills 3811, breathing 3812/3813, breaking through 3810, the
-// gain of every cycle) and the skill tree (unlocking a floor 4000, learning a skill 4010).
+// gain of every cycle) and the skill tree (unlocking a floor 4000, learning a skill 4010 and its course).
 using System;
 using System.Threading;
 using DraroTia;
@@ -16,7 +16,8 @@ namespace GameServer
 
         /// <summary>
         /// Once a second every player gets the neili of the cycles (GlobalConst.NeiLiCycle) passed since
-        /// its "nlTime", pushed to its client, whose NeiliDlg counts the same cycles from the same time.
+        /// its "nlTime", pushed to its client, whose NeiliDlg counts the same cycles from the same time;
+        /// and the growing up and fatigue recovery passed (Growth.cs).
         /// </summary>
         private void StartNeiliClock()
         {
@@ -26,8 +27,12 @@ namespace GameServer
                 {
                     lock (gate)
                         foreach (Account a in accounts.Values)
+                        {
                             if (a.Player != null && NeiliCycles(a.Player) > 0)
                                 Push(a.Name, CreditNeili);
+                            if (a.Player != null && GrowthDue(a.Player))
+                                Push(a.Name, CreditGrowth);
+                        }
                 }
                 catch (Exception e)
                 {
@@ -157,6 +162,15 @@ namespace GameServer
                     : p.GrowProfile.GetSkillFloor(info.floor) != 1 ? "这一层尚未解锁" : "所需残页不足");
             TakeItem(p, info.item_id, info.item_num);
             p.SkillMgr.Apply(new Dbase("token", NewKey()) { ["gid"] = gid, ["lv"] = 1, ["exp"] = 0 });
+            CourseInfo course = ConfigHelper.GetCourseByParam(gid);
+            if (course != null)
+            {
+                var courses = new Dbase();
+                foreach (var kv in p.Profile.CourseList)
+                    courses[kv.Key] = kv.Value;
+                courses[course.id.ToString()] = 1;
+                p.Profile.Set("course", courses);
+            }
             AddStatistic(p, "36", 1);
             return null;
         }
