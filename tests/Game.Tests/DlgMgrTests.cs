@@ -7,16 +7,16 @@ public class DlgMgrTests : SceneTest
     [Fact]
     public void ShowDlgBuildsTheLayoutUnderItsCanvasOnceAndReusesIt()
     {
-        GameObject dlg = DlgMgr.Instance.ShowDlg("AFKDlg");
+        GameObject dlg = DlgMgr.Instance.ShowDlg("InitialDlg");
         Assert.Same(DlgMgr.Instance.MiddleCanvas, dlg.transform.parent);
-        Assert.Contains("UIRoot/MiddleCanvas/AFKDlg/Title \"AFKDlg\"", EngineLoop.Show());
+        Assert.Contains("UIRoot/MiddleCanvas/InitialDlg/Title \"InitialDlg\"", EngineLoop.Show());
 
-        DlgMgr.Instance.HideDlg("AFKDlg");
+        DlgMgr.Instance.HideDlg("InitialDlg");
         Assert.False(dlg.activeSelf);
-        Assert.Same(dlg, DlgMgr.Instance.FindDlg("AFKDlg"));
-        Assert.Same(dlg, DlgMgr.Instance.ShowDlg("AFKDlg"));
+        Assert.Same(dlg, DlgMgr.Instance.FindDlg("InitialDlg"));
+        Assert.Same(dlg, DlgMgr.Instance.ShowDlg("InitialDlg"));
         Assert.True(dlg.activeSelf);
-        Assert.Single(DlgMgr.Instance.MiddleCanvas.Cast<Transform>(), t => t.name == "AFKDlg");
+        Assert.Single(DlgMgr.Instance.MiddleCanvas.Cast<Transform>(), t => t.name == "InitialDlg");
         Assert.Empty(EngineLoop.Errors);
     }
 
