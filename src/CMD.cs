@@ -6,6 +6,10 @@ public enum CMD : ushort
     CdKey = 3000,
     GrowQuery = 3010,
     GetPlus = 3011,
+    /// <summary>
+    /// Claims the idle income since "afkTime" (AFKDlg); the reply's bonusLst holds what it paid.
+    /// </summary>
+    AfkGet = 3012,
     ChatOld = 5002,
     /// <summary>
     /// A stage fight's result (stageId, stageType, win); the reply's bonusLst holds its rewards.
