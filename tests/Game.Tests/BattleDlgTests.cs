@@ -45,19 +45,22 @@ public class BattleDlgTests
     public void ALostTowerFightEndsOnTheLosePanelWhoseRetryFightsTheFloorAgain()
     {
         Harness.Login("bt3");
+        // floor four (铜人, 金刚护法, 守塔长老), too strong for a new player
+        Harness.Server.Push("bt3", p => p.Profile.Set("tstage", 10019));
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.TowerStage == 10019, 5));
         RandomUtil.Instance = new RandomUtil(1);
         PlayerData player = PlayerMgr.Instance.Player;
-        Battle battle = BattleMgr.NewBattle(player, new List<string> { player.HeroMgr.GetHeroToken() }, new List<string> { "2004" }, true, true);
+        Battle battle = BattleMgr.NewBattle(player, new List<string> { player.HeroMgr.GetHeroToken() }, new List<string> { "2004", "2005", "2006" }, true, true);
         battle.RunBattle();
         Dbase report = battle.report.GetData();
         Assert.Equal(1, report.QueryInt("winner"));
-        report.Add("stageId", 10017);
+        report.Add("stageId", 10020);
         report.Add("stageType", 2);
         GameObject dlg = DlgMgr.Instance.ShowDlg("BattleDlg", DlgGroup.Middle);
         dlg.GetComponent<BattleDlg>().SetData(report);
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.Show().Contains("SummaryDlg/Lose/Title"), 30));
         Assert.DoesNotContain("SummaryDlg/Win", EngineLoop.Show());
-        Assert.Equal(0, player.Profile.TowerStage);
+        Assert.Equal(10019, player.Profile.TowerStage);
         EngineLoop.Click("AgainBtn");
         Assert.False(DlgMgr.Instance.FindDlg("SummaryDlg").activeSelf);
         Assert.True(dlg.activeSelf);
