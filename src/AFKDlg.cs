@@ -1,6 +1,6 @@
-using System;
 using System.Collections.Generic;
 using DraroTia;
+using DraroTia.Business;
 using Game.Config;
 using Swift;
 using Swift.Lib;
@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// 挂机收益：上次领取（"afkTime"）以来的挂机时间，至多 AfkMaxTime，按整分钟乘当前主线关卡（已通过的最后一关，
-/// 一关未过时为第一关，同 DlgBishi）每分钟的银两、元宝产出；领取由服务器（CMD.AfkGet）照同样算法发放。
+/// 一关未过时为第一关，同 DlgBishi）每分钟的银两、元宝产出（bnCommonHelper.CalcAfkIncome）；领取由服务器（CMD.AfkGet）照同一规则发放。
 /// </summary>
 public class AFKDlg : MonoBehaviour
 {
@@ -35,13 +35,12 @@ public class AFKDlg : MonoBehaviour
 
     private void Refresh()
     {
-        PlayerProfile pr = PlayerMgr.Instance.Player.Profile;
-        long secs = Math.Min((TimeUtil.GetTime() - pr.AFKLastGetTime) / 1000, GlobalConst.AfkMaxTime);
-        long mins = secs / 60;
-        StageInfo info = ConfigMgr.Instance.GetStageInfo(pr.MainStage == 0 ? ConfigMgr.Instance.GetMainNextStage(0) : pr.MainStage);
+        long mins;
+        int money, gem;
+        StageInfo info = bnCommonHelper.CalcAfkIncome(PlayerMgr.Instance.Player.Profile, TimeUtil.GetTime(), out mins, out money, out gem);
         txtTime.text = string.Format("挂机时间：{0}小时{1}分钟（最多{2}小时）", mins / 60, mins % 60, GlobalConst.AfkMaxTime / 3600);
-        txtMoney.text = string.Format("银两 +{0}（{1}/分）", (int)(mins * info.product_money), info.product_money);
-        txtGold.text = string.Format("元宝 +{0}（{1:F2}/分）", (int)(mins * (decimal)info.product_glod), info.product_glod);
+        txtMoney.text = string.Format("银两 +{0}（{1}/分）", money, info.product_money);
+        txtGold.text = string.Format("元宝 +{0}（{1:F2}/分）", gem, info.product_glod);
     }
 
     /// <summary>

@@ -29,6 +29,20 @@ namespace DraroTia.Business
             return prop == null ? 0 : prop.score;
         }
 
+        /// <summary>
+        /// The idle income since "afkTime": whole minutes (at most GlobalConst.AfkMaxTime) at the per-minute
+        /// money and gems of the last main stage cleared (the first one before any), as DlgBishi shows them;
+        /// returns that stage.
+        /// </summary>
+        public static StageInfo CalcAfkIncome(PlayerProfile pr, long now, out long mins, out int money, out int gem)
+        {
+            mins = Math.Min((now - pr.AFKLastGetTime) / 1000, GlobalConst.AfkMaxTime) / 60;
+            StageInfo info = ConfigMgr.Instance.GetStageInfo(pr.MainStage == 0 ? ConfigMgr.Instance.GetMainNextStage(0) : pr.MainStage);
+            money = (int)(mins * info.product_money);
+            gem = (int)(mins * (decimal)info.product_glod);
+            return info;
+        }
+
         public static int CalcMoneyOnEnhance(int exp)
         {
             return exp * MoneyPerEnhanceExp;
