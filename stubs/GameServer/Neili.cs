@@ -143,11 +143,7 @@ namespace GameServer
                 throw new Refusal("请先解锁上一层");
             if (!bnCommonHelper.IsCondGpActive(p, info.condition))
                 throw new Refusal("解锁条件未达成");
-            var floors = new Dbase();
-            foreach (var kv in p.GrowProfile.Data.QueryDbase("skf") ?? new Dbase())
-                floors[kv.Key] = kv.Value;
-            floors[floor.ToString()] = 1;
-            p.GrowProfile.Set("skf", floors);
+            p.GrowProfile.Set("skf", With(p.GrowProfile.Data.QueryDbase("skf"), floor.ToString(), 1));
             return null;
         }
 
@@ -164,13 +160,7 @@ namespace GameServer
             p.SkillMgr.Apply(new Dbase("token", NewKey()) { ["gid"] = gid, ["lv"] = 1, ["exp"] = 0 });
             CourseInfo course = ConfigHelper.GetCourseByParam(gid);
             if (course != null)
-            {
-                var courses = new Dbase();
-                foreach (var kv in p.Profile.CourseList)
-                    courses[kv.Key] = kv.Value;
-                courses[course.id.ToString()] = 1;
-                p.Profile.Set("course", courses);
-            }
+                p.Profile.Set("course", With(p.Profile.CourseList, course.id.ToString(), 1));
             AddStatistic(p, "36", 1);
             return null;
         }

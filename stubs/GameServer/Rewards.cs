@@ -96,14 +96,23 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A copy of d (none: an empty one) with key set to value, to be set anew as the field's changed value.
+        /// </summary>
+        private static Dbase With(Dbase d, string key, object value)
+        {
+            var copy = new Dbase();
+            foreach (var kv in d ?? new Dbase())
+                copy[kv.Key] = kv.Value;
+            copy[key] = value;
+            return copy;
+        }
+
+        /// <summary>
         /// Counts a statistic up; the tasks counting it become claimable once they reach their target.
         /// </summary>
         public static void AddStatistic(PlayerData p, string key, int n)
         {
-            var stt = new Dbase();
-            foreach (var kv in p.GrowProfile.StatisticData)
-                stt[kv.Key] = kv.Value;
-            stt[key] = stt.QueryInt(key) + n;
+            var stt = With(p.GrowProfile.StatisticData, key, p.GrowProfile.GetStatisticData(key) + n);
             p.GrowProfile.Set("stt", stt);
             int[] tasks = p.Profile.TaskList;
             for (int i = 0; i < tasks.Length; i++)
