@@ -36,8 +36,9 @@ public static class Program
         {
             GameObject dlg = DlgMgr.Instance.ShowDlg(layout, DlgGroup.Middle);
             Type script = typeof(DlgMgr).Assembly.GetType(layout);
-            if (script != null && dlg.GetComponent(script) != null)
-                script.GetMethod("SetData", Type.EmptyTypes)?.Invoke(dlg.GetComponent(script), null);
+            Component screen = script == null ? null : dlg.GetComponent(script);
+            if (screen != null)
+                script.GetMethod("SetData", Type.EmptyTypes)?.Invoke(screen, null);
         };
     }
 
