@@ -9,21 +9,22 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 挂机收益：上次领取（"afkTime"）以来的挂机时间，至多 AfkMaxTime，按整分钟乘当前主线关卡（已通过的最后一关，
-/// 一关未过时为第一关，同 DlgBishi）每分钟的银两、元宝产出（bnCommonHelper.CalcAfkIncome）；领取由服务器（CMD.AfkGet）照同一规则发放。
+/// 挂机收益：上次领取（"afkTime"）以来的挂机时间，至多 AfkMaxTime，按整分钟乘 DlgBishi 所示各线（已通过的最后一关，
+/// 一关未过时为第一关）每分钟的产出：主线的银两、元宝，拜山的名帖，试炼的心法点（bnCommonHelper.CalcAfkIncome）；
+/// 领取由服务器（CMD.AfkGet）照同一规则发放。
 /// </summary>
 public class AFKDlg : MonoBehaviour
 {
     private Text txtTime;
-    private Text txtMoney;
-    private Text txtGold;
+    // 银两、元宝、名帖、心法点，同 bnCommonHelper.AfkIncomeTypes 的次序
+    private Text[] txtIncome;
 
     void Awake()
     {
         UICtrlPair pair = GetComponent<UICtrlPair>();
         txtTime = pair.GetCtrlComponent<Text>("txtTime");
-        txtMoney = pair.GetCtrlComponent<Text>("txtMoney");
-        txtGold = pair.GetCtrlComponent<Text>("txtGold");
+        txtIncome = new[] { pair.GetCtrlComponent<Text>("txtMoney"), pair.GetCtrlComponent<Text>("txtGold"),
+            pair.GetCtrlComponent<Text>("txtCard"), pair.GetCtrlComponent<Text>("txtGongfaPoint") };
         pair.GetCtrlComponent<Button>("btnGet").onClick.AddListener(OnBtnGet);
         pair.GetCtrlComponent<Button>("btnClose").onClick.AddListener(() => gameObject.SetActive(false));
     }
@@ -36,11 +37,14 @@ public class AFKDlg : MonoBehaviour
     private void Refresh()
     {
         long mins;
-        int money, gem;
-        StageInfo info = bnCommonHelper.CalcAfkIncome(PlayerMgr.Instance.Player.Profile, TimeUtil.GetTime(), out mins, out money, out gem);
+        int[] income;
+        float[] rates = bnCommonHelper.CalcAfkIncome(PlayerMgr.Instance.Player.Profile, TimeUtil.GetTime(), out mins, out income);
         txtTime.text = string.Format("挂机时间：{0}小时{1}分钟（最多{2}小时）", mins / 60, mins % 60, GlobalConst.AfkMaxTime / 3600);
-        txtMoney.text = string.Format("银两 +{0}（{1}/分）", money, info.product_money);
-        txtGold.text = string.Format("元宝 +{0}（{1:F2}/分）", gem, info.product_glod);
+        for (int i = 0; i < txtIncome.Length; i++)
+        {
+            txtIncome[i].text = string.Format(i == 0 ? "{0} +{1}（{2}/分）" : "{0} +{1}（{2:F2}/分）",
+                BonusType.GetBonusName(bnCommonHelper.AfkIncomeTypes[i]), income[i], rates[i]);
+        }
     }
 
     /// <summary>

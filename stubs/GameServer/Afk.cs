@@ -17,16 +17,15 @@ namespace GameServer
         {
             var p = a.Player;
             long now = TimeUtil.GetTime(), mins;
-            int money, gem;
-            bnCommonHelper.CalcAfkIncome(p.Profile, now, out mins, out money, out gem);
+            int[] income;
+            bnCommonHelper.CalcAfkIncome(p.Profile, now, out mins, out income);
             if (mins < 1)
                 throw new Refusal("挂机时间不足一分钟");
             p.Profile.Set("afkTime", now);
             var bonus = new List<Dbase>();
-            if (money > 0)
-                bonus.Add(AddReward(p, 3, money, 0));
-            if (gem > 0)
-                bonus.Add(AddReward(p, 1, gem, 0));
+            for (int i = 0; i < income.Length; i++)
+                if (income[i] > 0)
+                    bonus.Add(AddReward(p, bnCommonHelper.AfkIncomeTypes[i], income[i], 0));
             return new Dbase("bonusLst", bonus);
         }
     }

@@ -30,17 +30,27 @@ namespace DraroTia.Business
         }
 
         /// <summary>
-        /// The idle income since "afkTime": whole minutes (at most GlobalConst.AfkMaxTime) at the per-minute
-        /// money and gems of the last main stage cleared (the first one before any), as DlgBishi shows them;
-        /// returns that stage.
+        /// The loot types of the idle income, in the order CalcAfkIncome gives them: 银两, 元宝, 名帖, 心法点.
         /// </summary>
-        public static StageInfo CalcAfkIncome(PlayerProfile pr, long now, out long mins, out int money, out int gem)
+        public static readonly int[] AfkIncomeTypes = { BonusType.Money, BonusType.Gem, BonusType.DisbandCoin, 12 };
+
+        /// <summary>
+        /// The idle income since "afkTime": whole minutes (at most GlobalConst.AfkMaxTime) at the per-minute
+        /// income of each line DlgBishi shows, from the last stage passed on it (the first one before any): the
+        /// main line's money and gems, the tower's 名帖 once main stage 261 is passed, the trial's 心法点 once
+        /// tower stage 10020 is. Returns the rates per minute; income holds the amounts, both in AfkIncomeTypes' order.
+        /// </summary>
+        public static float[] CalcAfkIncome(PlayerProfile pr, long now, out long mins, out int[] income)
         {
             mins = Math.Min((now - pr.AFKLastGetTime) / 1000, GlobalConst.AfkMaxTime) / 60;
-            StageInfo info = ConfigMgr.Instance.GetStageInfo(pr.MainStage == 0 ? ConfigMgr.Instance.GetMainNextStage(0) : pr.MainStage);
-            money = (int)(mins * info.product_money);
-            gem = (int)(mins * (decimal)info.product_glod);
-            return info;
+            StageInfo main = ConfigMgr.Instance.GetStageInfo(pr.MainStage == 0 ? ConfigMgr.Instance.GetMainNextStage(0) : pr.MainStage);
+            StageInfo tower = pr.MainStage < 261 ? null : ConfigMgr.Instance.GetStageInfo(pr.TowerStage == 0 ? ConfigMgr.Instance.GetTowerNextStage(0) : pr.TowerStage);
+            TrialInfo trial = pr.TowerStage < 10020 ? null : ConfigMgr.Instance.GetTrialInfo(pr.Trial == 0 ? 1 : pr.Trial);
+            float[] rates = { main.product_money, main.product_glod, tower == null ? 0 : tower.product_card, trial == null ? 0 : trial.product_gongfapoint };
+            income = new int[rates.Length];
+            for (int i = 0; i < rates.Length; i++)
+                income[i] = (int)(mins * (decimal)rates[i]);
+            return rates;
         }
 
         public static int CalcMoneyOnEnhance(int exp)
