@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 成长提示：上次看过之后的成长（服务器 GrowQuery 的回复：长了几岁 "age"，各项资质、属性的增长 "lst"：type 为奖励类型，num 为增量）。
+/// 成长提示：离线期间的成长，即登录时补算的成长（服务器 GrowQuery 的回复：长了几岁 "age"，各项资质、属性的增长 "lst"：type 为奖励类型，num 为增量）。
 /// </summary>
 public class GrowTipDlg : MonoBehaviour
 {

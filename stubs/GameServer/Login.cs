@@ -65,7 +65,9 @@ namespace GameServer
             links[link] = a;
             if (a.Player == null)
                 a.Player = NewPlayer();
+            Dbase seen = GrowthRows(a.Player.Profile);
             CreditGrowth(a.Player);
+            a.GrownAway = GrowthSince(a.Player.Profile, seen);
             TakeChanges(a.Player);
             var res = PlayerDump(a.Player);
             res["guid"] = a.Guid;

@@ -21,36 +21,46 @@ namespace GameServer
 
         private readonly Dictionary<string, HashSet<string>> cdKeysUsed = new Dictionary<string, HashSet<string>>();
 
-        // What each account had when it last looked: age and the loot types 101-106 (aptitudes) and 111-116.
-        private readonly Dictionary<string, Dbase> growSeen = new Dictionary<string, Dbase>();
-
         /// <summary>
-        /// The growth since the last query: "age" years and "lst" of {type, num} gains; empty when
-        /// there is none (and at the first query).
+        /// What the login's catch-up of the growth clock credited, until the growth query tells it once:
+        /// "age" years and "lst" of {type, num} gains; empty when nothing was due.
         /// </summary>
         [Request((ushort)CMD.GrowQuery)]
         private Dbase GrowQuery(Account a, Dbase args)
         {
-            var pr = a.Player.Profile;
-            var now = new Dbase();
+            var res = a.GrownAway ?? new Dbase();
+            a.GrownAway = null;
+            return res;
+        }
+
+        /// <summary>
+        /// The age and the loot types 101-106 (aptitudes) and 111-116 (attributes) as they stand.
+        /// </summary>
+        private static Dbase GrowthRows(PlayerProfile pr)
+        {
+            var rows = new Dbase("age", pr.Age);
             for (int i = 0; i < Attributes.Length; i++)
             {
-                now[(101 + i).ToString()] = pr.Data.QueryInt(Attributes[i] + "zz");
-                now[(111 + i).ToString()] = pr.Data.QueryInt(Attributes[i]);
+                rows[(101 + i).ToString()] = pr.Data.QueryInt(Attributes[i] + "zz");
+                rows[(111 + i).ToString()] = pr.Data.QueryInt(Attributes[i]);
             }
-            Dbase seen;
-            growSeen.TryGetValue(a.Name, out seen);
-            growSeen[a.Name] = new Dbase("age", pr.Age) { ["attr"] = now };
+            return rows;
+        }
+
+        /// <summary>
+        /// What grew since the rows seen: "age" years and "lst" of {type, num} gains.
+        /// </summary>
+        private static Dbase GrowthSince(PlayerProfile pr, Dbase seen)
+        {
             var res = new Dbase();
-            if (seen == null)
-                return res;
+            var now = GrowthRows(pr);
             if (pr.Age > seen.QueryInt("age"))
                 res["age"] = pr.Age - seen.QueryInt("age");
             var lst = new List<Dbase>();
             foreach (var kv in now)
             {
-                int gain = (int)kv.Value - seen.QueryDbase("attr").QueryInt(kv.Key);
-                if (gain > 0)
+                int gain = (int)kv.Value - seen.QueryInt(kv.Key);
+                if (kv.Key != "age" && gain > 0)
                     lst.Add(BonusUtil.BuildBonus(int.Parse(kv.Key), gain, 0));
             }
             if (lst.Count > 0)

@@ -17,7 +17,8 @@ namespace GameServer
         /// <summary>
         /// Once a second every player gets the neili of the cycles (GlobalConst.NeiLiCycle) passed since
         /// its "nlTime", pushed to its client, whose NeiliDlg counts the same cycles from the same time;
-        /// and the growing up and fatigue recovery passed (Growth.cs).
+        /// and a player online the growing up and fatigue recovery passed (Growth.cs); one away gets them
+        /// at its next login, whose catch-up the grow tip tells.
         /// </summary>
         private void StartNeiliClock()
         {
@@ -30,7 +31,7 @@ namespace GameServer
                         {
                             if (a.Player != null && NeiliCycles(a.Player) > 0)
                                 Push(a.Name, CreditNeili);
-                            if (a.Player != null && GrowthDue(a.Player))
+                            if (a.Player != null && a.Link != null && links.ContainsKey(a.Link) && GrowthDue(a.Player))
                                 Push(a.Name, CreditGrowth);
                         }
                 }

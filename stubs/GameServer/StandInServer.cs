@@ -44,6 +44,7 @@ namespace GameServer
         public long NextDailyReset;
         public int LastCookie = -1;
         public Dbase LastReply;
+        public Dbase GrownAway;
     }
 
     public partial class StandInServer

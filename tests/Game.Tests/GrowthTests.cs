@@ -1,3 +1,4 @@
+using System.Threading;
 using Swift;
 using UnityEngine;
 using Xunit;
@@ -14,7 +15,7 @@ public class GrowthTests
     }
 
     [Fact]
-    public void ACycleOfAChildRaisesTheAptitudesFatigueFallsAndTheNextLaunchsGrowTipListsIt()
+    public void ACycleOfAChildRaisesTheAptitudesFatigueFallsAndTheNextLaunchsGrowTipListsACycleAway()
     {
         Harness.Launch("gr1");
         // four years old (the countdown in months), five fatigue; a cycle ago and three recovery cycles ago
@@ -28,10 +29,11 @@ public class GrowthTests
         Shows("tfQiXueZiZhi/Now \"11\"", "tfNeiGongZiZhi/Now \"11\"", "剩余11月", "progressTxt \"2 / 50\"");
         Change("gr1", p => p.Profile.Set("fgTime", Ago(3 * GlobalConst.FatigueRecoveryCycle)), () => Client.Profile.Fatigue == 0);
 
-        // away for a cycle (the age set above counts in the tip too)
-        Harness.Server.Push("gr1", p => p.Profile.Set("ageTime", Ago(20)));
+        // away for a cycle: the tip tells what the login credited, not what grew on screen above
         Harness.Relaunch();
-        Shows("GrowTipDlg/txtInfo \"年龄 +4岁\\n气血资质 +2\\n攻击资质 +2\\n防御资质 +2\\n兵器资质 +2\\n外功资质 +2\\n内功资质 +2\"");
+        Thread.Sleep(300); // the server sees the last launch's link close, so its clock leaves the player to the login
+        Harness.Server.Push("gr1", p => p.Profile.Set("ageTime", Ago(20)));
+        Shows("GrowTipDlg/txtInfo \"气血资质 +1\\n攻击资质 +1\\n防御资质 +1\\n兵器资质 +1\\n外功资质 +1\\n内功资质 +1\"");
         Assert.Empty(EngineLoop.Errors);
     }
 

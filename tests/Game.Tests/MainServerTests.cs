@@ -27,14 +27,11 @@ public class MainServerTests
     }
 
     [Fact]
-    public void TheGrowthQueryTellsWhatGrewSinceTheLastOne()
+    public void TheGrowthQueryTellsNothingThatGrewWhileLoggedIn()
     {
         Harness.Login("gq1");
         Assert.Equal(0, Send(CMD.GrowQuery).Count);
         Harness.Server.Push("gq1", p => { p.Profile.Set("age", 2); p.Profile.Set("qxzz", 14); });
-        Dbase res = Send(CMD.GrowQuery);
-        Assert.Equal(2, res.QueryInt("age"));
-        Assert.Equal("{type: 101, num: 4, para: 0}", res.QueryList<Dbase>("lst")[0].ToString());
         Assert.Equal(0, Send(CMD.GrowQuery).Count);
     }
 
