@@ -181,12 +181,17 @@ public class LotteryTests
         Harness.Login("lot1");
         var player = PlayerMgr.Instance.Player;
         DlgMgr.Instance.ShowDlg("LotteryDlg", DlgGroup.Middle);
-        EngineLoop.Click("TenPanel/TenBtn");
+        Assert.DoesNotContain("TenPanel", EngineLoop.Show());
+        EngineLoop.Click("CampTenBtn");
         Assert.Contains("txtMsg \"元宝不足\"", EngineLoop.Show());
+        Assert.DoesNotContain("TenPanel", EngineLoop.Show());
         Harness.Server.Push("lot1", p => p.Profile.Set("gem", 3000));
+        EngineLoop.Click("CampTenBtn");
+        Assert.Equal(3000 - GlobalConst.LotteryCampTenCost, player.Profile.Gem);
+        Assert.Contains("TenPanel/TenBtn/CostTxt \"" + GlobalConst.LotteryCampTenCost + "\"", EngineLoop.Show());
         var before = player.StuffMgr.Values.GroupBy(st => st.id).ToDictionary(g => g.Key, g => g.Sum(st => st.Count));
         EngineLoop.Click("TenPanel/TenBtn");
-        Assert.Equal(200, player.Profile.Gem);
+        Assert.Equal(3000 - 2 * GlobalConst.LotteryCampTenCost, player.Profile.Gem);
         var shown = EngineLoop.Show().Split('\n').Where(l => l.Contains("/Slots/")).ToList();
         var names = shown.Where(l => l.Contains("BonusItem/Name")).Select(l => l.Split('"')[1]).ToList();
         var nums = shown.Where(l => l.Contains("BonusItem/Num")).Select(l => int.Parse(l.Split('"')[1])).ToList();
@@ -205,7 +210,7 @@ public class LotteryTests
     }
 
     [Fact]
-    public void OneDrawShowsItsRewardAndACampDrawPaysTheCampPrice()
+    public void OneDrawShowsItsReward()
     {
         Harness.Login("lot3");
         Harness.Server.Push("lot3", p => p.Profile.Set("gem", 3000));
@@ -213,9 +218,6 @@ public class LotteryTests
         EngineLoop.Click("OneBtn");
         Assert.Equal(3000 - GlobalConst.LotteryTenCost / 10, PlayerMgr.Instance.Player.Profile.Gem);
         Assert.Single(EngineLoop.Show().Split('\n').Where(l => l.Contains("OnePanel/Content/BonusItem/Name")));
-        EngineLoop.Click("CampTenBtn");
-        Assert.Equal(3000 - GlobalConst.LotteryTenCost / 10 - GlobalConst.LotteryCampTenCost, PlayerMgr.Instance.Player.Profile.Gem);
-        Assert.Contains("TenPanel/TenBtn/CostTxt \"" + GlobalConst.LotteryCampTenCost + "\"", EngineLoop.Show());
         Assert.Empty(EngineLoop.Errors);
     }
 
@@ -257,6 +259,7 @@ public class SectTests
         Harness.Server.Push("sect1", p => p.Profile.Set("mstage", GlobalConst.ResearchUnlock));
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == GlobalConst.ResearchUnlock, 5));
         sect.SetData();
+        Assert.Contains("DlgMenpai/btnMarket/redpoint [Image UI/redpoint]", EngineLoop.Show());
         EngineLoop.Click("btnMarket");
         Assert.Contains("ShopDlg/Tabs/Tg1 [Toggle on]", EngineLoop.Show());
         EngineLoop.Click("btnJoinResearch");
