@@ -43,11 +43,16 @@ public class LoginTests
         Assert.Contains("GuideDlg/txtDesc \"欢迎来到江湖", shown);
         Assert.Equal(name, Harness.Server.FindAccount(ProjectS.Game.Player.Instance.PlayerID).Player.Profile.NickName);
 
-        // the server's player grows and gets to 10 while the game is closed
-        var server = Harness.Server.FindAccount(ProjectS.Game.Player.Instance.PlayerID).Player.Profile;
-        server.Set("age", 10);
-        server.Set("gjzz", server.GongJiZiZhi + 3);
+        // the server's player grows from 9 years 11 months to 10 while the game is closed
         Harness.Relaunch();
+        System.Threading.Thread.Sleep(300); // the server sees the last launch's link close, so its clock leaves the player to the login
+        Harness.Server.Push(ProjectS.Game.Player.Instance.PlayerID, p =>
+        {
+            p.Profile.Set("age", 9);
+            p.Profile.Set("agecyc", 11);
+            p.Profile.Set("phase", 2);
+            p.Profile.Set("ageTime", Swift.TimeUtil.GetTime() - 20500);
+        });
         Assert.True(EngineLoop.RunUntil(MainShown, 10));
         EngineLoop.Settle();
         shown = EngineLoop.Show();
@@ -56,7 +61,7 @@ public class LoginTests
         Assert.False(ipfName.enabled);
         Assert.Contains("txtAge \"总角 10岁\"", shown);
         Assert.Contains("btnFight", shown);
-        Assert.Contains("GrowTipDlg/txtInfo \"年龄 +10岁\\n攻击资质 +3\"", shown);
+        Assert.Contains("GrowTipDlg/txtInfo \"年龄 +1岁\\n气血资质 +2\\n攻击资质 +2\\n防御资质 +2\\n兵器资质 +2\\n外功资质 +2\\n内功资质 +2\"", shown);
         Assert.Contains("GuideDlg/txtDesc \"你已年满十岁", shown);
         EngineLoop.Click("btnFight");
         Assert.True(DlgMgr.Instance.FindDlg("DlgBishi").activeSelf);

@@ -190,6 +190,7 @@ public class LotteryTests
         Assert.Equal(3000 - GlobalConst.LotteryCampTenCost, player.Profile.Gem);
         Assert.Contains("TenPanel/TenBtn/CostTxt \"" + GlobalConst.LotteryCampTenCost + "\"", EngineLoop.Show());
         var before = player.StuffMgr.Values.GroupBy(st => st.id).ToDictionary(g => g.Key, g => g.Sum(st => st.Count));
+        var heroesBefore = player.HeroMgr.Values.Select(h => h.id).ToList();
         EngineLoop.Click("TenPanel/TenBtn");
         Assert.Equal(3000 - 2 * GlobalConst.LotteryCampTenCost, player.Profile.Gem);
         var shown = EngineLoop.Show().Split('\n').Where(l => l.Contains("/Slots/")).ToList();
@@ -203,7 +204,7 @@ public class LotteryTests
             Assert.Equal((before.ContainsKey(id) ? before[id] : 0) + got, player.StuffMgr.GetStuffTotalCount(id));
         }
         foreach (int id in new[] { 1111, 1211, 1411, 1511, 1711, 1811 })
-            Assert.Equal(names.Contains(cfg.GetHeroInfo(id).name) || id == 1111, player.HeroMgr.Values.Any(h => h.id == id));
+            Assert.Equal(names.Contains(cfg.GetHeroInfo(id).name) || heroesBefore.Contains(id), player.HeroMgr.Values.Any(h => h.id == id));
         // Every tenth draw comes from the heroes' loot.
         Assert.Contains(names[9], new[] { "林青云", "沈飞霜", "顾长风", "柳如烟" });
         Assert.Empty(EngineLoop.Errors);
