@@ -50,7 +50,7 @@ public class BattleDlgTests
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.TowerStage == 10019, 5));
         RandomUtil.Instance = new RandomUtil(1);
         PlayerData player = PlayerMgr.Instance.Player;
-        Battle battle = BattleMgr.NewBattle(player, new List<string> { player.HeroMgr.GetHeroToken() }, new List<string> { "2004", "2005", "2006" }, true, true);
+        Battle battle = BattleMgr.NewBattle(player, new List<string> { player.HeroMgr.GetHeroToken() }, new List<string> { "2004", "2005", "2007" }, true, true);
         battle.RunBattle();
         Dbase report = battle.report.GetData();
         Assert.Equal(1, report.QueryInt("winner"));
