@@ -22,7 +22,7 @@ namespace GameServer
                 chats.RemoveAt(0);
             foreach (Account other in accounts.Values)
             {
-                if (other.Link != null && links.ContainsKey(other.Link))
+                if (Online(other))
                     other.Link.Send((ushort)CMDCode.ChatCross, 0, line);
             }
             return null;

@@ -31,7 +31,7 @@ namespace GameServer
                         {
                             if (a.Player != null && NeiliCycles(a.Player) > 0)
                                 Push(a.Name, CreditNeili);
-                            if (a.Player != null && a.Link != null && links.ContainsKey(a.Link) && GrowthDue(a.Player))
+                            if (a.Player != null && Online(a) && GrowthDue(a.Player))
                                 Push(a.Name, CreditGrowth);
                         }
                 }

@@ -117,6 +117,14 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The account's client is connected: its last link has not closed.
+        /// </summary>
+        private bool Online(Account a)
+        {
+            return a.Link != null && links.ContainsKey(a.Link);
+        }
+
+        /// <summary>
         /// Changes a player on the server's own initiative and pushes the change to its client.
         /// </summary>
         public void Push(string account, Action<PlayerData> change)

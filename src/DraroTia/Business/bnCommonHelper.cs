@@ -32,7 +32,7 @@ namespace DraroTia.Business
         /// <summary>
         /// The loot types of the idle income, in the order CalcAfkIncome gives them: 银两, 元宝, 名帖, 心法点.
         /// </summary>
-        public static readonly int[] AfkIncomeTypes = { BonusType.Money, BonusType.Gem, BonusType.DisbandCoin, 12 };
+        public static readonly int[] AfkIncomeTypes = { BonusType.Money, BonusType.Gem, BonusType.DisbandCoin, BonusType.GongfaPoint };
 
         /// <summary>
         /// The idle income since "afkTime": whole minutes (at most GlobalConst.AfkMaxTime) at the per-minute

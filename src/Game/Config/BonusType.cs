@@ -8,6 +8,7 @@ namespace Game.Config
         public const int Gem = 1;
         public const int Money = 3;
         public const int DisbandCoin = 8;
+        public const int GongfaPoint = 12;
         public const int Hero = 21;
         public const int Item = 22;
         public const int SkillExp = 24;
