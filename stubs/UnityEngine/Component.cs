@@ -8,8 +8,8 @@ namespace UnityEngine
     {
         [NonSerialized] internal GameObject go;
 
-        public GameObject gameObject { get { return go; } }
-        public Transform transform { get { return go.transform; } }
+        public GameObject gameObject { get { Alive(); return go; } }
+        public Transform transform { get { Alive(); return go.transform; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public override string name { get { return go.name; } set { go.name = value; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }

@@ -33,6 +33,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            Alive();
             if (active == value) return;
             active = value;
             Scene.Refresh(this);

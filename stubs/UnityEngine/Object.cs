@@ -25,6 +25,12 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) { return ReferenceEquals(a, b) || (Dead(a) && Dead(b)); }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
+        /// <summary>As in Unity, a destroyed object can no longer be used.</summary>
+        internal void Alive()
+        {
+            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+        }
+
         public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
 
         /// <summary>Clones the original's whole hierarchy (see Scene.Clone); returns the clone of the original.</summary>
@@ -42,5 +48,10 @@ namespace UnityEngine
         }
 
         public static void DestroyObject(Object obj) { Destroy(obj); }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }
