@@ -31,6 +31,11 @@ public class ChatBigDlg : MonoBehaviour
         ChatMgr.Instance.AddChatMsgListener(RefreshMsg);
     }
 
+    void OnDestroy()
+    {
+        ChatMgr.Instance.RemoveChatMsgListener(RefreshMsg);
+    }
+
     public void ShowData()
     {
         GameObjectUtil.ClearChildren(tfContainer);

@@ -51,6 +51,11 @@ public class ChatMgr
         onMsg += cb;
     }
 
+    public void RemoveChatMsgListener(Action<ChatData> cb)
+    {
+        onMsg -= cb;
+    }
+
     /// <summary>
     /// A push carries the message; the session also calls this, with no args, after our own send.
     /// </summary>

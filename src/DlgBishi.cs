@@ -62,6 +62,12 @@ public class DlgBishi : MonoBehaviour {
         JumpRegister();
     }
 
+    void OnDestroy()
+    {
+        PlayerMgr.Instance.Player.Profile.RemoveListener("mstage", OnMainStageChange);
+        PlayerMgr.Instance.Player.Profile.RemoveListener("tstage", OnTowerChange);
+        PlayerMgr.Instance.Player.Profile.RemoveListener("trial", OnTrialChange);
+    }
 
     // Use this for initialization
     void Start()

@@ -30,6 +30,8 @@ public class MainDlg : MonoBehaviour
     private Button btnBag;
     private Button btnChat;
     private GameObject goTopBar;
+    private EventSystemManager.EventListener onShowTopBar;
+    private EventSystemManager.EventListener onHideTopBar;
 
     private void Awake()
     {
@@ -75,7 +77,7 @@ public class MainDlg : MonoBehaviour
         // The top bar gets its own Canvas with override sorting at order 11 so it draws above
         // dialogs shown in front of the main screen; the GraphicRaycaster is added with it so the
         // bar stays clickable on that separate canvas.
-        EventSystemManager.Instance.AddListener("ShowMainTopBar", (Dbase d) =>
+        EventSystemManager.Instance.AddListener("ShowMainTopBar", onShowTopBar = (Dbase d) =>
         {
             Canvas goCanvas = goTopBar.GetComponent<Canvas>();
             if (goCanvas == null)
@@ -89,7 +91,7 @@ public class MainDlg : MonoBehaviour
         });
         // Removes the raycaster before the canvas, the reverse of the order they were added in
         // ShowMainTopBar, returning the bar to the parent canvas's sorting.
-        EventSystemManager.Instance.AddListener("HideMainTopBar", (Dbase d) =>
+        EventSystemManager.Instance.AddListener("HideMainTopBar", onHideTopBar = (Dbase d) =>
         {
             GraphicRaycaster gc = goTopBar.GetComponent<GraphicRaycaster>();
             if (gc != null)
@@ -113,6 +115,8 @@ public class MainDlg : MonoBehaviour
         PlayerMgr.Instance.Player.Profile.RemoveListener("score", OnForceScoreChanged);
 
         IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        EventSystemManager.Instance.RemoveListener("ShowMainTopBar", onShowTopBar);
+        EventSystemManager.Instance.RemoveListener("HideMainTopBar", onHideTopBar);
     }
 
     /// <summary>

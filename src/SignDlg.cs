@@ -7,13 +7,19 @@ using UnityEngine.UI;
 public class SignDlg : MonoBehaviour
 {
     public SignItemCtrl[] ctrls;
+    private EventSystemManager.EventListener onRefreshSign;
     private void Awake()
     {
-        // Any "RefreshSign" event rebuilds all slots.
-        EventSystemManager.Instance.AddListener("RefreshSign", (d) =>
+        // Any "RefreshSign" event rebuilds all slots, until OnDestroy removes the listener.
+        EventSystemManager.Instance.AddListener("RefreshSign", onRefreshSign = (d) =>
         {
             SetData();
         });
+    }
+
+    private void OnDestroy()
+    {
+        EventSystemManager.Instance.RemoveListener("RefreshSign", onRefreshSign);
     }
 
     /// <summary>

@@ -43,6 +43,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            Alive();
             foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
@@ -51,6 +52,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            Alive();
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);

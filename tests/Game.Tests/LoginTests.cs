@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Swift;
+using Swift.Lib;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -140,5 +142,30 @@ public class LoginTests
         EngineLoop.Click("Days/1/GetBtn");
         Assert.Equal(1200, Harness.Server.FindAccount("kick1").Player.Profile.Money);
         Assert.Equal("1200", Text("txtMoney"));
+    }
+
+    [Fact]
+    public void DestroyedScreensHearNoMoreOfWhatTheyListenedTo()
+    {
+        Harness.Launch("gone1");
+        EngineLoop.Click("btnSign");
+        EngineLoop.Click("btnChat");
+        DlgMgr.Instance.ShowDlg("DlgBishi", DlgGroup.Bottom);
+        EngineLoop.Settle();
+        foreach (string name in new[] { "SignDlg", "ChatDlg", "DlgBishi", "MainDlg" })
+            UnityEngine.Object.Destroy(DlgMgr.Instance.FindDlg(name));
+        EngineLoop.Settle();
+
+        // a stage passed, the sign-in and top bar events, another player's chat line
+        Harness.Server.Push("gone1", p => p.Profile.Set("mstage", 256));
+        Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == 256, 5));
+        foreach (string ev in new[] { "RefreshSign", "ShowMainTopBar", "HideMainTopBar" })
+            EventSystemManager.Instance.Execute(ev);
+        var (gs, replies) = Harness.OtherClient("gone2", "乙");
+        gs.Send((ushort)CMDCode.ChatCross, 3, new Dbase("args", new Dbase("msg", "有人吗")) { ["_p1"] = 2 });
+        replies.Take();
+        Assert.True(EngineLoop.RunUntil(() => ChatMgr.Instance.GetMsg(1).Count == 1, 5));
+        EngineLoop.Settle();
+        Assert.Empty(EngineLoop.Errors);
     }
 }
