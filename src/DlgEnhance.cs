@@ -445,6 +445,12 @@ public class DlgEnhance : MonoBehaviour
         int cur = 0;
         Stuff qust = null;
         int money = PlayerMgr.Instance.Player.Profile.Money;
+        // Every earlier pick, by hand or by a last quick select, is cleared before the scan.
+        for (int i = 0; i < lstSelected.Count; i++)
+        {
+            lstSelected[i].SetSelect(false);
+        }
+        lstSelected.Clear();
         // Materials are taken in list order: ids 7 and 8 by rank first, then equipment by rank and
         // level. Quick select therefore uses up the cheapest items first.
         for (int i = 0; i < lstItems.Count; i++)
@@ -454,8 +460,7 @@ public class DlgEnhance : MonoBehaviour
             {
                 continue;
             }
-            // Earlier picks are cleared item by item during the scan. An item reached after a
-            // break keeps its old selection state.
+            // Nothing is selected any more here: every pick was cleared before the scan.
             if (ctrl.IsSelected)
             {
                 ctrl.SetSelect(false);

@@ -67,8 +67,11 @@ public class HeroTests
         EngineLoop.Click("btnenhance");
         Assert.Contains("\"请选择强化材料！\"", EngineLoop.Show());
 
+        // 布衣 picked by hand, then quick select: the 强化石 alone cover level 1, and 布衣 is let go
+        EngineLoop.Click("matlist/Ctrl/StuffItem/frame#2");
+        EngineLoop.Click("btnquickselect");
+        Assert.Contains("money \"200/1000\"", EngineLoop.Show());
         // the stack of 20 强化石 (200 exp) and the 布衣 (50): 250 exp for 250 money, level 1 at 100
-        EngineLoop.Click("matlist/Ctrl/StuffItem/frame#1");
         EngineLoop.Click("matlist/Ctrl/StuffItem/frame#2");
         Assert.Contains("money \"250/1000\"", EngineLoop.Show());
         EngineLoop.Click("btnenhance");
