@@ -59,7 +59,7 @@ public class ExpectItem : MonoBehaviour {
             }else {
                 // The limit is in seconds and t is the start time in milliseconds; e.g. time 3600
                 // with t = 1000000 gives end 4600000.
-                long endtime = ev.time * 1000 + db.QueryLong("t");
+                long endtime = ev.time * 1000L + db.QueryLong("t");
                 long lefttime = endtime - TimeUtil.GetTime();
                 this.ShowTime(lefttime);
             }

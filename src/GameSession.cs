@@ -111,11 +111,13 @@ public class GameSession
     {
         if (curRpcClient != null)
         {
-            curRpcClient.Dispose(disposeDesc);
+            // Cleared before Dispose, whose connection-lost event comes back to this method.
+            RpcClient client = curRpcClient;
+            curRpcClient = null;
+            client.Dispose(disposeDesc);
             // The description is read back from the client rather than taken from the argument, so
             // the value the client actually kept is recorded.
-            this.disposeDesc = curRpcClient.LastDisposeDesc;
-            curRpcClient = null;
+            this.disposeDesc = client.LastDisposeDesc;
         }
     }
 

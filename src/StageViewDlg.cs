@@ -52,10 +52,9 @@ public class StageViewDlg : MonoBehaviour
 
     public void SetData(StageInfo stageInfo)
     {
-        this.stageInfo = stageInfo;
-
-        // A null stage returns here and leaves the previous stage's contents on screen.
+        // A null stage returns here and leaves the previous stage on screen, and its battle.
         if (stageInfo == null) return;
+        this.stageInfo = stageInfo;
         this.stageTxt.text = stageInfo.process_desc;
         this.nameTxt.text = stageInfo.name;
         // Config text stores line breaks as a literal backslash followed by n; this turns them

@@ -79,6 +79,8 @@ public class FightTests
         Assert.Contains("StageViewDlg/NameTxt \"山脚茶棚\"", view);
         Assert.Contains("StageViewDlg/namelist/0 \"山贼喽啰\"", view);
         Assert.Contains("StageViewDlg/BonusLst/BonusItem/Name \"拳谱残页\"", view);
+        // no stage leaves the one shown in play
+        DlgMgr.Instance.FindDlg("StageViewDlg").GetComponent<StageViewDlg>().SetData(null);
         EngineLoop.Click("StageViewDlg/BattleBtn");
         Assert.Contains("BattleDlg/Right/Name_R \"山贼喽啰\"", EngineLoop.Show());
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == 256, 30));

@@ -71,6 +71,13 @@ public class NetTests
         Assert.Equal(new[] { true, false }, processed);
         Assert.Equal("二", PlayerMgr.Instance.Player.Profile.NickName);
         Assert.Equal(1, Harness.Server.FindAccount("acc3").LastCookie);
+
+        // a second drop relogs in with the ticket the first relogin brought
+        Harness.Server.DropLinks();
+        done = false;
+        session.SendAsyn(1008, new Dbase("name", "三"), res => done = res.IsSuccessAll());
+        Assert.True(EngineLoop.RunUntil(() => done, 20));
+        Assert.Equal("三", PlayerMgr.Instance.Player.Profile.NickName);
     }
 
     [Fact]

@@ -74,10 +74,21 @@ public class PracticeTests
             StandInServer.UpdateExpects(p);
         });
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.GrowProfile.ExpectList.QueryDbase("3").QueryInt("s") == 4, 5));
-        EngineLoop.Click("btnExpect");
-        string screen = EngineLoop.Show();
+        // 初入江湖 made a 30-day goal for this look
+        Game.Config.ExpectInfo goal = Game.Config.ConfigMgr.Instance.GetExpectInfo(1);
+        goal.time = 30 * 86400;
+        string screen;
+        try
+        {
+            EngineLoop.Click("btnExpect");
+            screen = EngineLoop.Show();
+        }
+        finally
+        {
+            goal.time = 3 * 86400;
+        }
         Assert.Contains("txtDesc \"通关主线关卡<color=red>0</color>/5\"", screen);
-        Assert.Contains("txtTime \"3天\"", screen);
+        Assert.Contains("txtTime \"30天\"", screen);
         Assert.DoesNotContain("学会武功", screen);
 
         EngineLoop.Click("btnReceive");
