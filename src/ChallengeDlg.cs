@@ -144,8 +144,8 @@ public class ChallengeDlg : MonoBehaviour
             stageCtrls[i].SetData(info);
 
             // x comes from the stage's own x_pos centred on 2; y is spaced by the item's index
-            // around the middle one, using diffX.
-            Vector3 iniPos = new Vector3((info.x_pos - 2) * diffX, (i - half) * diffX);
+            // around the middle one, using diffY.
+            Vector3 iniPos = new Vector3((info.x_pos - 2) * diffX, (i - half) * diffY);
             stageCtrls[i].Trans.localPosition = iniPos;
         }
 

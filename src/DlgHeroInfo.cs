@@ -197,6 +197,7 @@ public class DlgHeroInfo : MonoBehaviour
         }
 
         txtVal = tsProp.Find("attack/val").GetComponent<Text>();
+        localOffset = 0;
         if (int.TryParse(txtVal.text, out old))
         {
             localOffset = h.Attack - old;
@@ -217,6 +218,7 @@ public class DlgHeroInfo : MonoBehaviour
         }
 
         txtVal = tsProp.Find("defend/val").GetComponent<Text>();
+        localOffset = 0;
         if (int.TryParse(txtVal.text, out old))
         {
             localOffset = h.Defend - old;
@@ -237,6 +239,7 @@ public class DlgHeroInfo : MonoBehaviour
         }
 
         txtVal = tsProp.Find("quick/val").GetComponent<Text>();
+        localOffset = 0;
         if (int.TryParse(txtVal.text, out old))
         {
             localOffset = h.Quick - old;
@@ -257,6 +260,7 @@ public class DlgHeroInfo : MonoBehaviour
         }
 
         txtVal = tsProp.Find("neili/val").GetComponent<Text>();
+        localOffset = 0;
         if (int.TryParse(txtVal.text, out old))
         {
             localOffset = h.Neili - old;
@@ -277,6 +281,7 @@ public class DlgHeroInfo : MonoBehaviour
         }
 
         txtVal = tsProp.Find("bingqi/val").GetComponent<Text>();
+        localOffset = 0;
         if (int.TryParse(txtVal.text, out old))
         {
             localOffset = h.Agi - old;
@@ -297,6 +302,7 @@ public class DlgHeroInfo : MonoBehaviour
         }
 
         txtVal = tsProp.Find("waigong/val").GetComponent<Text>();
+        localOffset = 0;
         if (int.TryParse(txtVal.text, out old))
         {
             localOffset = h.Str - old;
@@ -317,6 +323,7 @@ public class DlgHeroInfo : MonoBehaviour
         }
 
         txtVal = tsProp.Find("neigong/val").GetComponent<Text>();
+        localOffset = 0;
         if (int.TryParse(txtVal.text, out old))
         {
             localOffset = h.Mag - old;

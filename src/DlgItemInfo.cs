@@ -122,8 +122,8 @@ public class DlgItemInfo : MonoBehaviour {
         ShowInfo();
         DraroTia.Stuff stuff = (DraroTia.Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itag);
         bool showbtn = stuff.stInfo.usable == 1;
-        btnUse.gameObject.SetActive(showbtn);
-        btnBatchUse.gameObject.SetActive(showbtn);
+        btnUse.gameObject.SetActive(showbtn && OnUseEvent != null);
+        btnBatchUse.gameObject.SetActive(showbtn && OnBatchUseEvent != null);
     }
 
     private void ShowInfo() {

@@ -97,6 +97,10 @@ public class DlgMgr
         else
         {
             dlg = LoadDlg(name, parent);
+            if (null == dlg)
+            {
+                return null;
+            }
             dlgDic[name] = dlg;
         }
         dlg.transform.SetAsLastSibling();
