@@ -29,6 +29,7 @@ public class ShopDlg : MonoBehaviour
 	/// </summary>
 	private int type = 1;
 	private Text txtRefreshTimes;
+	private FieldListener onStatisticChanged;
 
 	private Toggle Tg0;
 	private Toggle Tg1;
@@ -134,7 +135,7 @@ public class ShopDlg : MonoBehaviour
 		txtRefreshTimes = ctrlPair.GetCtrlComponent<Text>("txtRefreshTimes");
         // Updates the refresh counter on statistic changes only while the money tab is active,
         // where the counter is used.
-        PlayerMgr.Instance.Player.GrowProfile.AddListener("stt", (a, b) =>
+        PlayerMgr.Instance.Player.GrowProfile.AddListener("stt", onStatisticChanged = (a, b) =>
         {
             if(type==1)
             {
@@ -163,6 +164,12 @@ public class ShopDlg : MonoBehaviour
     {
         IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
         DailyRefreshMgr.Instance.onDailyRefresh -= Refresh;
+    }
+
+    void OnDestroy()
+    {
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("stt", onStatisticChanged);
+        PlayerMgr.Instance.Player.Profile.RemoveListener("dCoin", OnDisbandChanged);
     }
 
     private void OnSyncPlayerData(IDirtyObject d, Swift.Lib.Dbase db, Dbase dirtyField)

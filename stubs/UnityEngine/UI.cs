@@ -31,7 +31,9 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text { get; set; } = "";
+        private string m_Text = "";
+        /// <summary>As in Unity, setting the text of a destroyed Text throws.</summary>
+        public string text { get { return m_Text; } set { Alive(); m_Text = value; } }
     }
 
     public class Image : Graphic

@@ -151,13 +151,19 @@ public class LoginTests
         EngineLoop.Click("btnSign");
         EngineLoop.Click("btnChat");
         DlgMgr.Instance.ShowDlg("DlgBishi", DlgGroup.Bottom);
+        DlgMgr.Instance.ShowDlg("ShopDlg", DlgGroup.Bottom);
         EngineLoop.Settle();
-        foreach (string name in new[] { "SignDlg", "ChatDlg", "DlgBishi", "MainDlg" })
+        foreach (string name in new[] { "SignDlg", "ChatDlg", "DlgBishi", "ShopDlg", "MainDlg" })
             UnityEngine.Object.Destroy(DlgMgr.Instance.FindDlg(name));
         EngineLoop.Settle();
 
-        // a stage passed, the sign-in and top bar events, another player's chat line
-        Harness.Server.Push("gone1", p => p.Profile.Set("mstage", 256));
+        // a stage passed with name cards and a count, the sign-in and top bar events, another player's chat line
+        Harness.Server.Push("gone1", p =>
+        {
+            p.Profile.Set("mstage", 256);
+            p.Profile.Set("dCoin", 5);
+            GameServer.StandInServer.AddStatistic(p, "33", 1);
+        });
         Assert.True(EngineLoop.RunUntil(() => PlayerMgr.Instance.Player.Profile.MainStage == 256, 5));
         foreach (string ev in new[] { "RefreshSign", "ShowMainTopBar", "HideMainTopBar" })
             EventSystemManager.Instance.Execute(ev);
