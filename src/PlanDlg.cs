@@ -204,9 +204,9 @@ public class PlanDlg : MonoBehaviour
 	int Sort(CourseInfo a, CourseInfo b)
 	{
 		int compare = 0;
-		// Only a's category is checked, so a skill course compared with a non-skill one of equal
-		// sort still reads both as skills.
-		if(a.category == 7)   //是技能
+		// Only two skill courses compare by their skills; of equal sort, other courses come before
+		// skill courses.
+		if(a.category == 7 && b.category == 7)   //是技能
 		{
 			compare = a.sort.CompareTo(b.sort);
 			if(compare == 0)  //如果sort相同
@@ -231,7 +231,11 @@ public class PlanDlg : MonoBehaviour
 			compare = a.sort.CompareTo(b.sort);
 			if(compare == 0)  //如果sort相同
 			{
-				compare = a.id.CompareTo(b.id);
+				compare = (a.category == 7).CompareTo(b.category == 7);
+				if(compare == 0)
+				{
+					compare = a.id.CompareTo(b.id);
+				}
 			}
 		}
 		return compare;

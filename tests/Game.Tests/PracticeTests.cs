@@ -62,6 +62,24 @@ public class PracticeTests
     }
 
     [Fact]
+    public void ASkillCourseSortsAfterAnotherCourseOfTheSameSort()
+    {
+        Harness.Launch("plan7");
+        CourseInfo sitting = ConfigMgr.Instance.GetCourseInfo(6);
+        sitting.sort = 10;
+        try
+        {
+            EngineLoop.Click("btnPlan");
+            Assert.Matches("txtName \"打坐\"[\\s\\S]*练习太祖长拳", EngineLoop.Show());
+        }
+        finally
+        {
+            sitting.sort = 6;
+        }
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void ADoneExpectationIsClaimedAndARunningOneShowsItsTimeLeft()
     {
         Harness.Launch("expect1");
