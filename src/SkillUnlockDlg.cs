@@ -53,10 +53,11 @@ public class SkillUnlockDlg : MonoBehaviour {
     void LoadCondition(int floorindex) {
         GameObjectUtil.ClearChildren(conditionContainer);
         var skillftinfo = Game.Config.ConfigMgr.Instance.GetSkillTreeFloorInfo(floorindex);
+        unlockTip.SetActive(false);
 
-        // Condition 0 means no conditions: the list stays empty and the button keeps its previous
-        // interactable state.
+        // Condition 0 means no conditions: the list stays empty and the button can be pressed.
         if (skillftinfo.condition == 0) {
+            SetUnlockBtnActive(true);
             return;
         }
 
@@ -72,12 +73,10 @@ public class SkillUnlockDlg : MonoBehaviour {
             
             txtdesc.text = skCond.desc;
 
-            // State 1 marks a met condition; any unmet one disables unlocking and leaves unlockTip
-            // shown. unlockTip follows the last condition listed, not all of them.
+            // State 1 marks a met condition; any unmet one disables unlocking and shows unlockTip.
             if (player.GrowProfile.GetCondState(skCond.id) == 1)
             {
 
-                unlockTip.SetActive(false);
                 txtdesc.color= Color.white;
                 go.transform.Find("Sign").gameObject.SetActive(true);
             }

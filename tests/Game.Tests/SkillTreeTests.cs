@@ -44,6 +44,19 @@ public class SkillTreeTests
     }
 
     [Fact]
+    public void AReusedUnlockDialogLetsAFloorWithoutConditionsBeUnlocked()
+    {
+        Harness.Launch("n8");
+        EngineLoop.Click("btnZhaoShi");
+        EngineLoop.Click("tfContent/floorItem/btnactivate");
+        Shows("unlockTip", "btnUnlock [Button disabled]");
+        DlgMgr.Instance.FindDlg("SkillUnlockDlg").GetComponent<SkillUnlockDlg>().SetData(1);
+        EngineLoop.Settle();
+        Assert.DoesNotContain("unlockTip", EngineLoop.Show());
+        Assert.Contains("SkillUnlockDlg/Panel/btnUnlock [Button]", EngineLoop.Show());
+    }
+
+    [Fact]
     public void ASkillOnAnOpenFloorIsLearntAtLevelOne()
     {
         Harness.Launch("n7");
