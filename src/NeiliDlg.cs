@@ -102,7 +102,7 @@ public class NeiliDlg : MonoBehaviour
         btnBreatheQuick.onClick.AddListener(OnBtnBreatheQuick);
 
         // Progress text and breakthrough buttons refresh whenever "nlexp" changes, even when
-        // SetData is not called.
+        // SetData is not called; OnDestroy removes the listener.
         PlayerMgr.Instance.Player.Profile.AddListener("nlexp",OnExpChanged);
 
         // The breathing button is hold-to-charge. Press starts growing the circle and release
@@ -138,6 +138,11 @@ public class NeiliDlg : MonoBehaviour
     void OnDisable()
     {
         EventSystemManager.Instance.Execute("HideMainTopBar");
+    }
+
+    void OnDestroy()
+    {
+        PlayerMgr.Instance.Player.Profile.RemoveListener("nlexp", OnExpChanged);
     }
 
     bool running = false;

@@ -105,6 +105,17 @@ public class NeiliTests
     }
 
     [Fact]
+    public void ADestroyedNeiliDialogNoLongerHearsTheExpChange()
+    {
+        Harness.Launch("n8");
+        EngineLoop.Click("btnNeiLi");
+        UnityEngine.Object.Destroy(DlgMgr.Instance.FindDlg("NeiliDlg"));
+        EngineLoop.Settle();
+        Change("n8", p => p.Profile.Set("nlexp", 50), () => Client.Profile.NeiliExp == 50);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void NeiliGrowsByTheCyclesPassedUpToAHundredTimesTheRow()
     {
         Harness.Login("n4");
