@@ -28,9 +28,15 @@ public class SkillTreeDlg : MonoBehaviour {
         btnBack.onClick.AddListener(OnBtnBack);
         btnPlan.onClick.AddListener(OnBtnPlan);
 
-        // The instance ID keeps the sync registration of each open copy of this dialog distinct.
+        // The instance ID keeps the sync registration of each open copy of this dialog distinct;
+        // OnDestroy unregisters with the same key and removes the floor listener.
         IDirtyObject.RegisterSyncRoutine(0, this.GetInstanceID().ToString(), OnSyncPlayerData);
         PlayerMgr.Instance.Player.GrowProfile.AddListener("skf", OnSkillFloorChanged);
+    }
+
+    void OnDestroy() {
+        IDirtyObject.UnregisterSyncRoutine(0, this.GetInstanceID().ToString());
+        PlayerMgr.Instance.Player.GrowProfile.RemoveListener("skf", OnSkillFloorChanged);
     }
 
     public void SetData() {

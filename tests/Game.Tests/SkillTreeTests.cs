@@ -57,6 +57,17 @@ public class SkillTreeTests
     }
 
     [Fact]
+    public void ADestroyedTreeNoLongerHearsAFloorChangeOrItsSync()
+    {
+        Harness.Launch("n9");
+        EngineLoop.Click("btnZhaoShi");
+        Object.Destroy(DlgMgr.Instance.FindDlg("SkillTree"));
+        EngineLoop.Settle();
+        Change("n9", p => p.GrowProfile.Set("skf", new Swift.Lib.Dbase("1", 1) { ["2"] = 1 }), () => Client.GrowProfile.GetSkillFloor(2) == 1);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void ASkillOnAnOpenFloorIsLearntAtLevelOne()
     {
         Harness.Launch("n7");
