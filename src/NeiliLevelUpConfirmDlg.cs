@@ -71,7 +71,7 @@ public class NeiliLevelUpConfirmDlg : MonoBehaviour
         nextNeili = curNeili + 1;
         NeiliInfo cur = ConfigMgr.Instance.GetNeiliInfo(curNeili);
         NeiliInfo next = ConfigMgr.Instance.GetNeiliInfo(nextNeili);
-        // The current name has three forms. A "0" sub level gives the level name alone, a "0"
+        // Both names have three forms. A "0" sub level gives the level name alone, a "0"
         // progress gives level plus sub level, and otherwise the full name is used with a "·"
         // before the progress.
         if (cur.sub_level_name.Equals("0"))
@@ -86,7 +86,11 @@ public class NeiliLevelUpConfirmDlg : MonoBehaviour
         {
             txtNow.text = string.Format("{0}{1}·{2}", cur.level_name, cur.sub_level_name, cur.sub_level_progress_name);
         }        
-        if (next.sub_level_progress_name.Equals("0"))
+        if (next.sub_level_name.Equals("0"))
+        {
+            txtNext.text = next.level_name;
+        }
+        else if (next.sub_level_progress_name.Equals("0"))
         {
             txtNext.text = string.Format("{0}{1}", next.level_name, next.sub_level_name);
         }

@@ -66,8 +66,8 @@ public class NeiliLevelUpTip : MonoBehaviour
         Text curTxt = GetNowText(tfLevel);
         Text nextTxt = GetNextText(tfLevel);
 
-        // A sub-level name of "0" means the tier has no sub-level, so only the level name is
-        // shown; likewise a progress name of "0" drops the "·progress" suffix.
+        // In both columns a sub-level name of "0" means the tier has no sub-level, so only the
+        // level name is shown; likewise a progress name of "0" drops the "·progress" suffix.
         if (curInfo.sub_level_name.Equals("0"))
         {
             curTxt.text = curInfo.level_name;
@@ -81,9 +81,11 @@ public class NeiliLevelUpTip : MonoBehaviour
             curTxt.text = string.Format("{0}{1}·{2}", curInfo.level_name, curInfo.sub_level_name, curInfo.sub_level_progress_name);
         }
             
-        // The next column never checks sub_level_name for "0", so a next tier without a sub-level
-        // still prints that field after the level name.
-        if (nextInfo.sub_level_progress_name.Equals("0"))
+        if (nextInfo.sub_level_name.Equals("0"))
+        {
+            nextTxt.text = nextInfo.level_name;
+        }
+        else if (nextInfo.sub_level_progress_name.Equals("0"))
         {
             nextTxt.text = string.Format("{0}{1}", nextInfo.level_name, nextInfo.sub_level_name);
         }
