@@ -125,7 +125,7 @@ public class PlanExecuteDlg : MonoBehaviour
             LineLight(index - 1, true);
         }
         // Skill-training courses tint the name with the skill rank colour, and only when the
-        // player owns the skill; otherwise txtName keeps its earlier text.
+        // player owns the skill; otherwise the name is shown plain.
         if (cInfo.category == (int)CourseType.ProToSkill)
         {
             Skill skill = PlayerMgr.Instance.Player.SkillMgr.GetSkill_gid(cInfo.para);
@@ -134,14 +134,17 @@ public class PlanExecuteDlg : MonoBehaviour
                 Game.Config.RankInfo rInfo = Game.Config.ConfigMgr.Instance.GetRankInfo(skill.Info.rank);
                 txtName.text = string.Format("<color=#{0}>{1}</color>",rInfo.color ,cInfo.name);
             }
+            else
+            {
+                txtName.text = cInfo.name;
+            }
         }
         else
         {
             txtName.text = cInfo.name;
         }
         imgIcon.sprite = null;
-        // The history row shows txtName.text, so a skill course without a found skill reuses the
-        // previous course's name.
+        // The history row shows txtName.text, the name of this course.
         lstHistory[index].text = string.Format("正在练习{0}", txtName.text);
         lstHistory[index].gameObject.SetActive(true);
         ShowCourseProp(cInfo);
