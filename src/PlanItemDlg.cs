@@ -89,8 +89,8 @@ public class PlanItemDlg : MonoBehaviour
                 txtName.text = cInfo.name;
                 txtType.text = string.Format("增加{0}", CourseCataDefine.GetName(cInfo.category));
             }
-            goSelected.SetActive(false);
         }
+        goSelected.SetActive(false);
         
     }
 
