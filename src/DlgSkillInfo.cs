@@ -172,8 +172,9 @@ public class DlgSkillInfo : MonoBehaviour {
         learnedPanel.SetActive(false);
         unlearnedPanel.SetActive(true);
 
-        // A listener is added on every call. Opening the unlearned view again stacks duplicate
-        // handlers, so one click can open the item dialog more than once.
+        // The listener is removed before it is added, so opening the unlearned view again keeps
+        // one handler and one click opens the item dialog once.
+        btnItem.onClick.RemoveListener(OnBtnItem);
         btnItem.onClick.AddListener(OnBtnItem);
         itemid = ConfigHelper.GetSkillTreeInfo(skillgid).item_id;
         ItemInfo item = ConfigMgr.Instance.GetItemInfo(itemid);
