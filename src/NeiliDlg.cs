@@ -354,8 +354,9 @@ public class NeiliDlg : MonoBehaviour
         if (sdExp.value < 1)
         {
             // Integer division rounds down to whole cycles. 250 missing exp at 100 per cycle gives
-            // 2 cycles, so the estimate can be up to one cycle early.
-            long cycle = (login.exp - PlayerMgr.Instance.Player.Profile.NeiliExp) / login.exp_cycle;
+            // 2 cycles, so the estimate can be up to one cycle early. The speed includes the bonus
+            // that ShowInfo shows.
+            long cycle = (login.exp - PlayerMgr.Instance.Player.Profile.NeiliExp) / (login.exp_cycle + PlayerMgr.Instance.Player.Profile.NeiliSpeedAdd);
             long target = TimeUtil.GetTime() + cycle * GlobalConst.NeiLiCycle * 1000;
             if (cdCtrl == null)
             {
