@@ -89,7 +89,8 @@ public class SkillItemCtrl : MonoBehaviour {
         //设置图片        
         this.imgHead.sprite = IconMgr.GetSkill(skillInfo.icon.ToString());
         this.btnFrame.image.sprite = IconMgr.GetHeroFrame(skillInfo.rank.ToString());
-        // In id mode the level text always comes from config and stays visible.
+        // In id mode the level text always comes from config and is shown.
+        this.txtLevel.gameObject.SetActive(true);
         this.txtLevel.text = string.Format("{0}级", skillInfo.grade);
 
         if (imgCata != null)
