@@ -102,7 +102,7 @@ public class NeiliDlg : MonoBehaviour
         btnBreatheQuick.onClick.AddListener(OnBtnBreatheQuick);
 
         // Progress text and breakthrough buttons refresh whenever "nlexp" changes, even when
-        // SetData is not called.
+        // SetData is not called; OnDestroy removes the listener.
         PlayerMgr.Instance.Player.Profile.AddListener("nlexp",OnExpChanged);
 
         // The breathing button is hold-to-charge. Press starts growing the circle and release
@@ -138,6 +138,11 @@ public class NeiliDlg : MonoBehaviour
     void OnDisable()
     {
         EventSystemManager.Instance.Execute("HideMainTopBar");
+    }
+
+    void OnDestroy()
+    {
+        PlayerMgr.Instance.Player.Profile.RemoveListener("nlexp", OnExpChanged);
     }
 
     bool running = false;
@@ -349,8 +354,9 @@ public class NeiliDlg : MonoBehaviour
         if (sdExp.value < 1)
         {
             // Integer division rounds down to whole cycles. 250 missing exp at 100 per cycle gives
-            // 2 cycles, so the estimate can be up to one cycle early.
-            long cycle = (login.exp - PlayerMgr.Instance.Player.Profile.NeiliExp) / login.exp_cycle;
+            // 2 cycles, so the estimate can be up to one cycle early. The speed includes the bonus
+            // that ShowInfo shows.
+            long cycle = (login.exp - PlayerMgr.Instance.Player.Profile.NeiliExp) / (login.exp_cycle + PlayerMgr.Instance.Player.Profile.NeiliSpeedAdd);
             long target = TimeUtil.GetTime() + cycle * GlobalConst.NeiLiCycle * 1000;
             if (cdCtrl == null)
             {

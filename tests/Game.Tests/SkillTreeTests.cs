@@ -44,6 +44,30 @@ public class SkillTreeTests
     }
 
     [Fact]
+    public void AReusedUnlockDialogLetsAFloorWithoutConditionsBeUnlocked()
+    {
+        Harness.Launch("n8");
+        EngineLoop.Click("btnZhaoShi");
+        EngineLoop.Click("tfContent/floorItem/btnactivate");
+        Shows("unlockTip", "btnUnlock [Button disabled]");
+        DlgMgr.Instance.FindDlg("SkillUnlockDlg").GetComponent<SkillUnlockDlg>().SetData(1);
+        EngineLoop.Settle();
+        Assert.DoesNotContain("unlockTip", EngineLoop.Show());
+        Assert.Contains("SkillUnlockDlg/Panel/btnUnlock [Button]", EngineLoop.Show());
+    }
+
+    [Fact]
+    public void ADestroyedTreeNoLongerHearsAFloorChangeOrItsSync()
+    {
+        Harness.Launch("n9");
+        EngineLoop.Click("btnZhaoShi");
+        Object.Destroy(DlgMgr.Instance.FindDlg("SkillTree"));
+        EngineLoop.Settle();
+        Change("n9", p => p.GrowProfile.Set("skf", new Swift.Lib.Dbase("1", 1) { ["2"] = 1 }), () => Client.GrowProfile.GetSkillFloor(2) == 1);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void ASkillOnAnOpenFloorIsLearntAtLevelOne()
     {
         Harness.Launch("n7");
