@@ -460,13 +460,6 @@ public class DlgEnhance : MonoBehaviour
             {
                 continue;
             }
-            // Nothing is selected any more here: every pick was cleared before the scan.
-            if (ctrl.IsSelected)
-            {
-                ctrl.SetSelect(false);
-                lstSelected.Remove(ctrl);
-            }
-
             qust = (Stuff) PlayerMgr.Instance.Player.StuffMgr.Query(lstItems[i].stuffToken);
             if (qust.id == 7)
             {
