@@ -1,8 +1,6 @@
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using GameServer;
 using Swift.Lib;
 using Swift;
@@ -44,10 +42,7 @@ public static class Harness
             GameSession.Instance.Dispose();
         EngineLoop.Reset();
         DlgMgr.Instance.Destroy();
-        // the sync routines, event and chat listeners of the last launch's screens (kept by DlgMgr for good) and its player went with them
-        EventSystemManager.Instance = new EventSystemManager();
-        ((IDictionary)typeof(IDirtyObject).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        typeof(ChatMgr).GetField("onMsg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ChatMgr.Instance, null);
+        // the last launch's screens took their listeners with them when destroyed; its player goes with them too
         typeof(PlayerMgr).GetProperty("Player").SetValue(PlayerMgr.Instance, null);
     }
 

@@ -48,6 +48,7 @@ public class MainServerTests
         Assert.True(EngineLoop.RunUntil(() => heard.Count == 2, 10));
         Assert.Equal("令狐", heard[0].name);
         Assert.Equal("有人吗", heard[0].msg);
+        ChatMgr.Instance.RemoveChatMsgListener(heard.Add);
 
         ChatMgr.Instance.Init();
         ChatMgr.Instance.GetOldMsg();
