@@ -158,7 +158,7 @@ public class GameSession
             }
 
             callback(response);
-        }, 4000);
+        }, timeout);
     }
 
     public Request SendAsyn(UInt16 reqID, Dbase args = null, RpcRequestCallback callback = null,

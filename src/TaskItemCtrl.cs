@@ -99,8 +99,7 @@ public class TaskItemCtrl : MonoBehaviour {
                     this.txtProgress.text = string.Format("{0} / {1}", (PlayerMgr.Instance.Player.GrowProfile.GetStatisticData(sinfo.effect_para.ToString())), sinfo.task_require);
                 }
                 else {
-                    // With no statistic yet the text reads "0 / 1" whatever task_require is.
-                    this.txtProgress.text = "0 / 1";
+                    this.txtProgress.text = string.Format("0 / {0}", sinfo.task_require);
                 }
 
                 // The bar stays empty while in progress; it only fills on completion.
@@ -132,13 +131,11 @@ public class TaskItemCtrl : MonoBehaviour {
     private void ShowReward(int rewardID) { 
         
         GameObjectUtil.ClearChildren(this.tfRewardList);
+        lstBonus.Clear();
         
         List<RewardInfo> lstRewardInfo = ConfigHelper.GetRewardList(rewardID);
         if (lstRewardInfo.Count > 0)
 			{
-                // Only cleared when the new task has rewards; an empty reward list keeps the old
-                // bonuses.
-                lstBonus.Clear();
 				RewardInfo ri = null;
 				GameObject go = null;
                 GameObject itempObject = ABResMgr.LoadMainAsset<GameObject>("BonusItem");

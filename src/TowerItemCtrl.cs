@@ -129,7 +129,7 @@ public class TowerItemCtrl : MonoBehaviour {
 
     private void OnBattle() {
         PlayerData player = PlayerMgr.Instance.Player;
-        if (player == null)
+        if (player == null || stageInfo == null)
         {
             return;
         }
