@@ -1,6 +1,5 @@
 using DraroTia;
 using Game.Config;
-using Game.Map;
 using Swift;
 using Swift.Lib;
 using System;

@@ -1,6 +1,5 @@
 using Swift;
 using Game.Config;
-using Game.Map;
 using Swift.Lib;
 using System.Collections;
 using System.Collections.Generic;

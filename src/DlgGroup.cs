@@ -9,14 +9,3 @@ public enum DlgGroup
     Middle,
     Top,
 }
-
-namespace Game
-{
-    /// <summary>
-    /// Some dialogs write Game.DlgGroup.Middle; it is the global DlgGroup's value.
-    /// </summary>
-    public static class DlgGroup
-    {
-        public const global::DlgGroup Middle = global::DlgGroup.Middle;
-    }
-}

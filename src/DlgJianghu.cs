@@ -1,6 +1,5 @@
 using UnityEngine;
 using DraroTia;
-using Swift.Rpc;
 using Swift.Lib;
 using Swift.Server;
 using UnityEngine.UI;

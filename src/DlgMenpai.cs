@@ -1,12 +1,9 @@
 using UnityEngine;
 using DraroTia;
-using Swift.Rpc;
 using Swift.Lib;
 using Game.Config;
-using Swift.Tools;
 using Swift.Server;
 using UnityEngine.UI;
-using DraroTia.Common;
 
 public class DlgMenpai : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.EventSystems;
 using System;
-using Mer.Obj;
 using DraroTia;
 using Swift;
 

@@ -1,8 +1,5 @@
 using DG.Tweening;
 using Game.Config;
-using Game.Manager;
-using Game.Net;
-using Game.RawRes;
 
 using Google.Protobuf;
 using Google.Protobuf.Collections;
@@ -10,11 +7,8 @@ using Google.Protobuf.Collections;
 using LitJson;
 
 using DraroTia.Business;
-using DraroTia.Protocol;
 
 using DraroTia;
-using Mer.Net;
-using ST.Common;
 
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using System;
 using DraroTia;
-using Swift.Data;
-using Swift.Data.Config;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

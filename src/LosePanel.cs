@@ -1,7 +1,6 @@
 using Game.Config;
 using DraroTia;
 using DraroTia.Battle;
-using DraroTia.Requester;
 using Swift;
 using Swift.Lib;
 using Swift.Server;

@@ -1,6 +1,5 @@
 using Game.Config;
 using DraroTia;
-using DraroTia.Requester;
 using Swift;
 using Swift.Lib;
 using Swift.Server;

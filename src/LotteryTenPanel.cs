@@ -1,5 +1,4 @@
 using Game.Config;
-using DraroTia.Requester;
 using Swift;
 using Swift.Lib;
 using Swift.Server;

@@ -2,7 +2,6 @@ using Game;
 using DraroTia;
 using Newtonsoft.Json;
 using Swift;
-using Swift.Data;
 using Swift.Lib;
 using Swift.Server;
 using System;

@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Game;
-using Coding;
 using DraroTia;
 using Swift.Server;
 using Swift;

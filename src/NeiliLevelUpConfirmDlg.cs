@@ -1,4 +1,3 @@
-using Coding;
 using Game;
 using Game.Config;
 using DraroTia;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Config;
-using DraroTia.Requester;
 using Swift.Lib;
 using Swift.Server;
 using Swift;

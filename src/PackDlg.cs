@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game.Config;
 using DraroTia;
-using DraroTia.Requester;
 using Swift.Lib;
 using Swift.Server;
 using Swift;

@@ -5,7 +5,6 @@ using Swift;
 using Swift.Lib;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Mer.Distri.Protocol.Parameters;
 using Game.Config;
 using DraroTia.Business;
 using DraroTia;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Swift;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Mer.Distri.Protocol.Parameters;
 using Game.Config;
 using DraroTia.Business;
 using DraroTia;

@@ -1,7 +1,6 @@
 using Game.Config;
 using DraroTia;
 using DraroTia.Business;
-using Ruyi.SDK.Mobile.Model;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,7 +90,7 @@ public class PlanExecuteDlg : MonoBehaviour
         {
             //练习结束
             gameObject.SetActive(false);
-            GameObject go = DlgMgr.Instance.ShowDlg("PlanEndTipDlg",Game.DlgGroup.Middle, null);
+            GameObject go = DlgMgr.Instance.ShowDlg("PlanEndTipDlg",DlgGroup.Middle, null);
             go.GetComponent<PlanEndTipDlg>().SetData(lstCid, LstUpLevel);
             return;
         }

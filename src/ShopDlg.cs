@@ -54,7 +54,7 @@ public class ShopDlg : MonoBehaviour
 			{
 				return;
 			}
-			GameObject tipGo = DlgMgr.Instance.ShowDlg("TipDlg", Game.DlgGroup.Middle, null);
+			GameObject tipGo = DlgMgr.Instance.ShowDlg("TipDlg", DlgGroup.Middle, null);
 			TipDlg ctrl = tipGo.GetComponent<TipDlg>();
 			ctrl.SetData(lInfo.name, "描述：" + lInfo.desc, gemTxt.transform);
 		});
@@ -64,7 +64,7 @@ public class ShopDlg : MonoBehaviour
 			{
 				return;
 			}
-			GameObject tipGo = DlgMgr.Instance.ShowDlg("TipDlg", Game.DlgGroup.Middle, null);
+			GameObject tipGo = DlgMgr.Instance.ShowDlg("TipDlg", DlgGroup.Middle, null);
 			TipDlg ctrl = tipGo.GetComponent<TipDlg>();
 			ctrl.SetData(lInfo.name, "描述：" + lInfo.desc, moneyTxt.transform);
 		});
@@ -74,7 +74,7 @@ public class ShopDlg : MonoBehaviour
 			{
 				return;
 			}
-			GameObject tipGo = DlgMgr.Instance.ShowDlg("TipDlg", Game.DlgGroup.Middle, null);
+			GameObject tipGo = DlgMgr.Instance.ShowDlg("TipDlg", DlgGroup.Middle, null);
 			TipDlg ctrl = tipGo.GetComponent<TipDlg>();
 			ctrl.SetData(lInfo.name, "描述：" + lInfo.desc, disbandTxt.transform);
 		});

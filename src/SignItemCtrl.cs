@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Swift;
 using Swift.Lib;
 using Swift.Server;
-using DraroTia.Common;
 using Game.Config;
 using DraroTia;
 using DG.Tweening;

@@ -1,5 +1,4 @@
 using DraroTia;
-using DraroTia.Utility;
 using DraroTia.Business;
 using Swift;
 using Swift.Lib;

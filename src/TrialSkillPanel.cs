@@ -10,7 +10,6 @@ using Game.Config;
 using DraroTia;
 using DraroTia.Business;
 using DG.Tweening;
-using DraroTia.config;
 using DraroTia.Battle;
 
 /// <summary>
