@@ -95,7 +95,7 @@ public class DlgEnhance : MonoBehaviour
     /// </summary>
     public void SetData(string token)
     {
-        st = (Stuff) PlayerMgr.Instance.Player.StuffMgr.Query(token);
+        st = PlayerMgr.Instance.Player.StuffMgr.Query(token);
         ShowInfo();
     }
 
@@ -365,7 +365,7 @@ public class DlgEnhance : MonoBehaviour
        
         for (int i = 0; i < lstSelected.Count; i++)
         {
-            st = (Stuff) PlayerMgr.Instance.Player.StuffMgr.Query(lstSelected[i].stuffToken);
+            st = PlayerMgr.Instance.Player.StuffMgr.Query(lstSelected[i].stuffToken);
             // Ids 7 and 8 are stackable experience items worth 10 and 1000 per unit. The whole
             // stack counts, so five of id 8 give 5000.
             if (st.id == 7)
@@ -460,7 +460,7 @@ public class DlgEnhance : MonoBehaviour
             {
                 continue;
             }
-            qust = (Stuff) PlayerMgr.Instance.Player.StuffMgr.Query(lstItems[i].stuffToken);
+            qust = PlayerMgr.Instance.Player.StuffMgr.Query(lstItems[i].stuffToken);
             if (qust.id == 7)
             {
                 cur += qust.Count * 10;

@@ -126,7 +126,7 @@ public class DlgHeroInfo : MonoBehaviour
 
     void ShowInfo(bool showPropChange = false)
     {
-        Hero hero = (Hero)PlayerMgr.Instance.Player.HeroMgr.Query(token);
+        Hero hero = PlayerMgr.Instance.Player.HeroMgr.Query(token);
         if (hero == null)
         {
             // SetData must be given a token that the player's HeroMgr can find; an unknown token

@@ -94,7 +94,7 @@ public class DlgItemInfo : MonoBehaviour {
         this.ShowBtnGet();
         // Runs after ShowInfo so the usable flag of this owned item overrides the callback-based
         // visibility of both use buttons.
-        DraroTia.Stuff stuff = (DraroTia.Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
+        DraroTia.Stuff stuff = PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
         bool showbtn = stuff.stInfo.usable == 1;
         btnUse.gameObject.SetActive(showbtn);
         btnBatchUse.gameObject.SetActive(showbtn);
@@ -120,7 +120,7 @@ public class DlgItemInfo : MonoBehaviour {
             return;
         }
         ShowInfo();
-        DraroTia.Stuff stuff = (DraroTia.Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itag);
+        DraroTia.Stuff stuff = PlayerMgr.Instance.Player.StuffMgr.Query(itag);
         bool showbtn = stuff.stInfo.usable == 1;
         btnUse.gameObject.SetActive(showbtn && OnUseEvent != null);
         btnBatchUse.gameObject.SetActive(showbtn && OnBatchUseEvent != null);
