@@ -108,9 +108,9 @@ public class DlgEnhance : MonoBehaviour
         // stale.
         lstSelected.Clear();
 
-        RankInfo ranklevel = ConfigMgr.Instance.GetRankInfo(st.stInfo.rank);
+        RankInfo rankInfo = ConfigMgr.Instance.GetRankInfo(st.stInfo.rank);
         
-        txtName.text = string.Format("<color=#{0}>{1}</color>", ranklevel.color, st.stInfo.name);
+        txtName.text = string.Format("<color=#{0}>{1}</color>", rankInfo.color, st.stInfo.name);
         icon.SetData_Ins(st.Token, null, false, true);
         levellimit = ConfigHelper.GetEquipEnhanceLimit(st.stInfo.rank, st.stInfo.level_id);
         SetStars(st.Level, levellimit);
@@ -359,26 +359,26 @@ public class DlgEnhance : MonoBehaviour
             return 0;
         }
 
-        Stuff st ;
+        Stuff matStuff ;
 
         int exp_add = 0;
        
         for (int i = 0; i < lstSelected.Count; i++)
         {
-            st = PlayerMgr.Instance.Player.StuffMgr.Query(lstSelected[i].stuffToken);
+            matStuff = PlayerMgr.Instance.Player.StuffMgr.Query(lstSelected[i].stuffToken);
             // Ids 7 and 8 are stackable experience items worth 10 and 1000 per unit. The whole
             // stack counts, so five of id 8 give 5000.
-            if (st.id == 7)
+            if (matStuff.id == 7)
             {
-                exp_add += st.Count * 10;
+                exp_add += matStuff.Count * 10;
             }
-            else if (st.id == 8)
+            else if (matStuff.id == 8)
             {
-                exp_add += st.Count * 1000;
+                exp_add += matStuff.Count * 1000;
             }
             else
             {
-                exp_add += st.GetEnhanceValue();
+                exp_add += matStuff.GetEnhanceValue();
             }
         }
 
@@ -441,9 +441,9 @@ public class DlgEnhance : MonoBehaviour
         StuffItemCtrl ctrl;
         // Experience still needed to reach the next level: the cumulative total for Level + 1
         // minus the current experience. With a total of 500 and 320 already held, 180 is needed.
-        int mat = ConfigHelper.GetEquipEnhanceExp_Total(st.stInfo.rank, st.stInfo.level_id, st.Level + 1) - st.Exp;
+        int needExp = ConfigHelper.GetEquipEnhanceExp_Total(st.stInfo.rank, st.stInfo.level_id, st.Level + 1) - st.Exp;
         int cur = 0;
-        Stuff qust = null;
+        Stuff matStuff = null;
         int money = PlayerMgr.Instance.Player.Profile.Money;
         // Every earlier pick, by hand or by a last quick select, is cleared before the scan.
         for (int i = 0; i < lstSelected.Count; i++)
@@ -460,18 +460,18 @@ public class DlgEnhance : MonoBehaviour
             {
                 continue;
             }
-            qust = PlayerMgr.Instance.Player.StuffMgr.Query(lstItems[i].stuffToken);
-            if (qust.id == 7)
+            matStuff = PlayerMgr.Instance.Player.StuffMgr.Query(lstItems[i].stuffToken);
+            if (matStuff.id == 7)
             {
-                cur += qust.Count * 10;
+                cur += matStuff.Count * 10;
             }
-            else if (qust.id == 8)
+            else if (matStuff.id == 8)
             {
-                cur += qust.Count * 1000;
+                cur += matStuff.Count * 1000;
             }
             else
             {
-                cur += qust.GetEnhanceValue();
+                cur += matStuff.GetEnhanceValue();
             }
             // The scan stops before selecting the item that would make the cost reach or exceed
             // the player's money. An equal amount also stops it, so at least one coin is always
@@ -485,7 +485,7 @@ public class DlgEnhance : MonoBehaviour
             lstSelected.Add(ctrl);
             // The scan stops once the pooled experience covers the next level. A single large item
             // can overshoot, because cur is not trimmed.
-            if(mat <= cur)
+            if(needExp <= cur)
             {
                 break;
             }            
