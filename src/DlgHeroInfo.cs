@@ -164,7 +164,7 @@ public class DlgHeroInfo : MonoBehaviour
     void ShowProp(Hero h)
     {
         int old = 0;
-        int localOffset = 0;
+        int diff = 0;
         Text txtVal = null;
 
         // Cleared on every call, so the text holds only the changes found in this refresh.
@@ -177,168 +177,168 @@ public class DlgHeroInfo : MonoBehaviour
         // what moved since the last refresh. Example: label "120", hero HP 135 gives "气血+15".
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.HP - old;
+            diff = h.HP - old;
         }
 
         txtVal.text = h.HP.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>气血+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>气血+{0}</color>", diff));
             }
             else
             {
                 // A negative offset already carries its minus sign, so -8 shows as "气血-8" with
                 // nothing added in the format string.
-                sbPropChange.Append(string.Format("<color=red>气血{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>气血{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
 
         txtVal = tsProp.Find("attack/val").GetComponent<Text>();
-        localOffset = 0;
+        diff = 0;
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.Attack - old;
+            diff = h.Attack - old;
         }
 
         txtVal.text = h.Attack.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>攻击+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>攻击+{0}</color>", diff));
             }
             else
             {
-                sbPropChange.Append(string.Format("<color=red>攻击{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>攻击{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
 
         txtVal = tsProp.Find("defend/val").GetComponent<Text>();
-        localOffset = 0;
+        diff = 0;
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.Defend - old;
+            diff = h.Defend - old;
         }
 
         txtVal.text = h.Defend.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>防御+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>防御+{0}</color>", diff));
             }
             else
             {
-                sbPropChange.Append(string.Format("<color=red>防御{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>防御{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
 
         txtVal = tsProp.Find("quick/val").GetComponent<Text>();
-        localOffset = 0;
+        diff = 0;
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.Quick - old;
+            diff = h.Quick - old;
         }
 
         txtVal.text = h.Quick.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>先攻+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>先攻+{0}</color>", diff));
             }
             else
             {
-                sbPropChange.Append(string.Format("<color=red>先攻{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>先攻{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
 
         txtVal = tsProp.Find("neili/val").GetComponent<Text>();
-        localOffset = 0;
+        diff = 0;
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.Neili - old;
+            diff = h.Neili - old;
         }
 
         txtVal.text = h.Neili.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>内力+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>内力+{0}</color>", diff));
             }
             else
             {
-                sbPropChange.Append(string.Format("<color=red>内力{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>内力{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
 
         txtVal = tsProp.Find("bingqi/val").GetComponent<Text>();
-        localOffset = 0;
+        diff = 0;
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.Agi - old;
+            diff = h.Agi - old;
         }
 
         txtVal.text = h.Agi.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>兵器+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>兵器+{0}</color>", diff));
             }
             else
             {
-                sbPropChange.Append(string.Format("<color=red>兵器{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>兵器{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
 
         txtVal = tsProp.Find("waigong/val").GetComponent<Text>();
-        localOffset = 0;
+        diff = 0;
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.Str - old;
+            diff = h.Str - old;
         }
 
         txtVal.text = h.Str.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>外功+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>外功+{0}</color>", diff));
             }
             else
             {
-                sbPropChange.Append(string.Format("<color=red>外功{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>外功{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
 
         txtVal = tsProp.Find("neigong/val").GetComponent<Text>();
-        localOffset = 0;
+        diff = 0;
         if (int.TryParse(txtVal.text, out old))
         {
-            localOffset = h.Mag - old;
+            diff = h.Mag - old;
         }
 
         txtVal.text = h.Mag.ToString();
-        if (localOffset != 0)
+        if (diff != 0)
         {
-            if (localOffset > 0)
+            if (diff > 0)
             {
-                sbPropChange.Append(string.Format("<color=green>内功+{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=green>内功+{0}</color>", diff));
             }
             else
             {
-                sbPropChange.Append(string.Format("<color=red>内功{0}</color>", localOffset));
+                sbPropChange.Append(string.Format("<color=red>内功{0}</color>", diff));
             }
             sbPropChange.AppendLine();
         }
