@@ -85,7 +85,7 @@ public class DlgHeroInfo : MonoBehaviour
 
         // Keyed by this instance's ID. OnDestroy must unregister with the same key and group 0 so
         // the routine no longer calls this object.
-        IDirtyObject.RegisterSyncRoutine(0, base.GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, base.GetInstanceID().ToString(), OnSyncPlayerData);
 
         this.sbPropChange = new StringBuilder();
 
@@ -94,7 +94,7 @@ public class DlgHeroInfo : MonoBehaviour
 
     void OnDestroy()
     {
-        IDirtyObject.UnregisterSyncRoutine(0, base.GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, base.GetInstanceID().ToString());
     }
 
     // Use this for initialization
@@ -448,7 +448,7 @@ public class DlgHeroInfo : MonoBehaviour
         // Sends the entered key as request 3000. A failure shows the server's description. On
         // success, the bonus dialog opens only when the reply lists at least one reward; otherwise
         // nothing is shown.
-        GameSession.Instance.SendAsyn(3000, args, new RpcRequestCallback((Dbase res) =>
+        GameSession.Instance.SendAsyn((ushort)CMD.CdKey, args, new RpcRequestCallback((Dbase res) =>
         {
             if (!res.IsSuccessAll())
             {
