@@ -116,13 +116,13 @@ public class ChallengeDlg : MonoBehaviour
     {
         // Registered per instance id so each open dialog gets its own sync callback, removed in
         // OnDisable.
-        IDirtyObject.RegisterSyncRoutine((short)GameCode.Success, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString(), OnSyncPlayerData);
         ShowInfos();
     }
 
     private void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine((short)GameCode.Success, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString());
     }
 
     private void OnSyncPlayerData(IDirtyObject d, Dbase db, Dbase dirtyFields)
@@ -186,11 +186,11 @@ public class ChallengeDlg : MonoBehaviour
         var playerData = PlayerMgr.Instance.Player;
         // One-minute countdown; when it ends RefreshBox restarts it, so the box state is
         // re-evaluated every minute.
-        cdCtrl.SetData(TimeUtil.GetTime() + 60 * 1000, (t) =>
+        cdCtrl.SetData(TimeUtil.GetTime() + ProjectS.Lib.TimeUtil.MINUTE_MILLISECONDS, (t) =>
         {
             // Idle time since the last claim, capped at AfkMaxTime; the box pulses once it exceeds
             // 60 seconds.
-            long secs = (TimeUtil.GetTime() - playerData.Profile.AFKLastGetTime) / 1000;
+            long secs = (TimeUtil.GetTime() - playerData.Profile.AFKLastGetTime) / ProjectS.Lib.TimeUtil.SECOND_MILLISECONDS;
             if (secs > GlobalConst.AfkMaxTime)
             {
                 secs = GlobalConst.AfkMaxTime;
