@@ -86,7 +86,7 @@ public class AsynLoginRequest
     /// </summary>
     void EndRequestWhenFail(int errType, string errDesc, Dbase response)
     {
-        MessageDispatcher.UnregisterCallback(1005, OnBeKicked);
+        MessageDispatcher.UnregisterCallback((ushort)CMD.Kicked, OnBeKicked);
 
         if (CurClient != null)
         {
@@ -120,7 +120,7 @@ public class AsynLoginRequest
     /// </summary>
     void EndRequestWhenSucc()
     {
-        MessageDispatcher.UnregisterCallback(1005, OnBeKicked);
+        MessageDispatcher.UnregisterCallback((ushort)CMD.Kicked, OnBeKicked);
 
         CurClient.OnConectionLost -= _OnConnectionLost;
 
@@ -147,7 +147,7 @@ public class AsynLoginRequest
         CurClient = new RpcClient();
         CurClient.OnConectionLost += _OnConnectionLost;
 
-        MessageDispatcher.RegisterCallback(1005, OnBeKicked);
+        MessageDispatcher.RegisterCallback((ushort)CMD.Kicked, OnBeKicked);
 
         CurState = WAIT_CONNECT_LS;
         CurClient.TryToConnect(LSIp, LSPort,
