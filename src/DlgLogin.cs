@@ -92,7 +92,7 @@ public class DlgLogin : MonoBehaviour {
 
         int loginResult = loginReq.LoginResult;
         // Result 2 is treated as failure; clearing loginReq lets any late callback be ignored.
-        if(loginResult == 2) {
+        if(loginResult == AsynLoginRequest.FAILED) {
             loginReq = null;
             SingleInstance<MsgBoxMgr>.Instance.ShowTipMessage(req.CurErrDesc);
             return;
