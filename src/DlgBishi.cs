@@ -96,7 +96,7 @@ public class DlgBishi : MonoBehaviour {
     public void SetData()
     {
         // Function id 15 gates the income button through FuncActivateMgr.
-        FuncActivateMgr.Instance.RegisterFunc(btnGet.gameObject, 15);
+        FuncActivateMgr.Instance.RegisterFunc(btnGet.gameObject, GameFunc.Income);
         int age = PlayerMgr.Instance.Player.Profile.Age;
         // The main line lock icon is shown below age 10. This matches the age check in
         // OnBtnMainLine.
@@ -116,7 +116,7 @@ public class DlgBishi : MonoBehaviour {
 
         // Tower appears once main stage 261 is reached. ShowTowerComing quotes the same stage id,
         // so both must change together.
-        SetVisible(btnTower.gameObject, mainstage >= 261);
+        SetVisible(btnTower.gameObject, mainstage >= GlobalConst.ForceShowUnlock);
         // The unlock tip is reset here, before either "coming" check runs. The tower hint sets it
         // first, and the trial hint then yields when it is already shown.
         goOpenTip.SetActive(false);
@@ -246,7 +246,7 @@ public class DlgBishi : MonoBehaviour {
 
     private void ShowTowerComing()
     {                
-        StageInfo info = ConfigMgr.Instance.GetStageInfo(261);
+        StageInfo info = ConfigMgr.Instance.GetStageInfo(GlobalConst.ForceShowUnlock);
         if (info == null)
         {
             return;
