@@ -251,8 +251,7 @@ public class DlgBishi : MonoBehaviour {
         {
             return;
         }
-        string str = string.Format("闯荡江湖通过<color=#FF696B>{0}</color>，可开启", info.process_desc);
-        txtOpentip_Msg.text = str;
+        txtOpentip_Msg.text = string.Format("闯荡江湖通过<color=#FF696B>{0}</color>，可开启", info.process_desc);
         txtOpentip_Name.text = "『拜山爬塔』";
         goOpenTip.SetActive(true);
     }
@@ -269,8 +268,7 @@ public class DlgBishi : MonoBehaviour {
         {
             return;
         }
-        string str = string.Format("拜山爬塔通过<color=#FF696B>{0}</color>，可开启", info.process_desc);
-        txtOpentip_Msg.text = str;
+        txtOpentip_Msg.text = string.Format("拜山爬塔通过<color=#FF696B>{0}</color>，可开启", info.process_desc);
         txtOpentip_Name.text = "『武动乾坤』";
         goOpenTip.SetActive(true);
     }
