@@ -89,10 +89,10 @@ public class ChatBigDlg : MonoBehaviour
         ShowData();
     }
 
-    IEnumerator OnUpdateScroll(float a)
+    IEnumerator OnUpdateScroll(float normalizedPos)
     {
         yield return new WaitForEndOfFrame();
-        scrollrect.verticalNormalizedPosition = a;
+        scrollrect.verticalNormalizedPosition = normalizedPos;
     }
 
     private void OnBackBtn()
