@@ -12,8 +12,8 @@ public class DlgJianghu : MonoBehaviour {
     GameObject goTrainRedPoint;
     void Awake()
     {
-        btnTower.onClick.AddListener(btnShow_OnClick);
-        btnTrain.onClick.AddListener(btnWanted_OnClick);
+        btnTower.onClick.AddListener(btnTower_OnClick);
+        btnTrain.onClick.AddListener(btnTrain_OnClick);
         goTowerRedPoint=btnTower.transform.Find("redpoint").gameObject;
         goTrainRedPoint=btnTrain.transform.Find("redpoint").gameObject;
 
@@ -55,7 +55,7 @@ public class DlgJianghu : MonoBehaviour {
     /// <summary>
     /// This button opens the tower screen, gated by ForceShowUnlock.
     /// </summary>
-    private void btnShow_OnClick()
+    private void btnTower_OnClick()
     {
         if (PlayerMgr.Instance.Player.Profile.MainStage < GlobalConst.ForceShowUnlock)
         {
@@ -81,7 +81,7 @@ public class DlgJianghu : MonoBehaviour {
     /// <summary>
     /// This button opens the trial screen, gated by TrainUnlock.
     /// </summary>
-    private void btnWanted_OnClick()
+    private void btnTrain_OnClick()
     {        
         if (PlayerMgr.Instance.Player.Profile.MainStage < GlobalConst.TrainUnlock)
         {
