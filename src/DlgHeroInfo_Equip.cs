@@ -18,7 +18,7 @@ public class DlgHeroInfo_Equip : MonoBehaviour
     private Transform tsE4;
     private Transform tsE5;
     private Transform tsE6;
-    private Dictionary<int, Transform> dic;
+    private Dictionary<int, Transform> slotDic;
 
     private System.Action OnSetEquipEvent;
 
@@ -59,11 +59,11 @@ public class DlgHeroInfo_Equip : MonoBehaviour
 
         // Only slots 1 to 4 go into the map, so ShowInfo never draws slots 5 and 6. Their buttons
         // only show the locked message.
-        dic = new Dictionary<int, Transform>();
-        dic.Add(1, this.tsE1);
-        dic.Add(2, this.tsE2);
-        dic.Add(3, this.tsE3);
-        dic.Add(4, this.tsE4);
+        slotDic = new Dictionary<int, Transform>();
+        slotDic.Add(1, this.tsE1);
+        slotDic.Add(2, this.tsE2);
+        slotDic.Add(3, this.tsE3);
+        slotDic.Add(4, this.tsE4);
     }
 
     // Use this for initialization
@@ -100,15 +100,15 @@ public class DlgHeroInfo_Equip : MonoBehaviour
 
     void ShowInfo()
     {
-        string eTke = string.Empty;
-        foreach (var kv in this.dic)
+        string eToken = string.Empty;
+        foreach (var kv in this.slotDic)
         {
             if (hero.HasEquip(kv.Key) == true)
             {
                 // Hero.Equip stores each equipment token under the slot number as a string key,
                 // for example "3" for slot 3.
-                eTke = hero.Equip.QueryString(kv.Key.ToString());
-                this.SetEquipIcon(kv.Value, eTke);
+                eToken = hero.Equip.QueryString(kv.Key.ToString());
+                this.SetEquipIcon(kv.Value, eToken);
             }
             else
             {
