@@ -82,7 +82,7 @@ public class DlgSelectEquip : MonoBehaviour
 
         if (string.IsNullOrEmpty(etoken) == false)
         {
-            Stuff equip = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(etoken);
+            Stuff equip = PlayerMgr.Instance.Player.StuffMgr.Query(etoken);
 
             txtName.gameObject.SetActive(true);
             icon.gameObject.SetActive(true);

@@ -124,7 +124,7 @@ public class DlgSkillInfo : MonoBehaviour {
         skillCtrl.SetData_ID(skillid);
         // Vitality is stored in hundredths of a bar and rounded to whole bars. For example, 250
         // gives 2.5, and Math.Round's banker's rounding turns that into 2, while 350 gives 4.
-        txtCost.text = string.Format("施放真气：{0}格", (int)Math.Round((double)(info.vitality / 100.0f)));
+        txtCost.text = string.Format("施放真气：{0}格", (int)Math.Round(info.vitality / 100.0f));
         int maxlvl = ConfigHelper.GetHighestLvlInSkillGroup(gid);
         txtLevel.text = string.Format("武功等级：{0} / {1}", level, maxlvl);
         txtType.text = string.Format("武功类型：{0}", SkillCategoryDefine.GetName(info.category));

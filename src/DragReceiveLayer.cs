@@ -16,7 +16,7 @@ public class DragReceiveLayer : MonoBehaviour, IEventHandler
     {
         if (Action_OnDraggingIcon == null)
             return;
-        Action_OnDraggingIcon((Vector2)now);
+        Action_OnDraggingIcon(now);
     }
     public void DoDragEnded(Vector3 from, Vector3 to)
     {
