@@ -70,14 +70,14 @@ public class DlgPlanUseDrug : MonoBehaviour
         int iCount = 0;
         // Defaults to MiddleHeal so there is an icon to show even when none of the drugs is owned.
         itemid = (int)StuffId.EatDrug_MiddleHeal;
-        int num = 1;
+        int useCount = 1;
         foreach (KeyValuePair<int, int> kv in DicDrug)
         {
             iCount = bnCommonHelper.GetStuffCount(PlayerMgr.Instance.Player, kv.Key);
             if (iCount > 0)
             {
                 itemid = kv.Key;
-                num = kv.Value;
+                useCount = kv.Value;
                 break;
             }
         }
@@ -88,9 +88,9 @@ public class DlgPlanUseDrug : MonoBehaviour
         {
             // The count on the button is capped at the number owned, e.g. needing 3 MinorHeal with
             // 2 owned shows "使用2个".
-            if (num > iCount)
-                num = iCount;
-            btnUse.transform.Find("Txt").GetComponent<Text>().text = string.Format("使用{0}个", num);
+            if (useCount > iCount)
+                useCount = iCount;
+            btnUse.transform.Find("Txt").GetComponent<Text>().text = string.Format("使用{0}个", useCount);
             txtCount.text = iCount.ToString();
         }
         else
