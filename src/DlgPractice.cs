@@ -261,9 +261,9 @@ public class DlgPractice : MonoBehaviour
             // cycle_time must be nonzero.
             this.speed = 100f / phaseInfo.cycle_time / 10f;
             // The time difference is divided by 1000 to get seconds.
-            float timeslide = (TimeUtil.GetTime() - PlayerMgr.Instance.Player.Profile.LastAgeRefreshTime) / 1000.0f;
+            float elapsedSeconds = (TimeUtil.GetTime() - PlayerMgr.Instance.Player.Profile.LastAgeRefreshTime) / 1000.0f;
             // 0.1f must equal interval, or the starting point and the running rate disagree.
-            float step = (timeslide / 0.1f);
+            float step = (elapsedSeconds / 0.1f);
             // For example, 7 s elapsed with speed 0.5 gives 70 steps and a value of 35.
             this.sdRunning.value = step * this.speed;
             this.running = true;
