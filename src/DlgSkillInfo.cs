@@ -207,11 +207,11 @@ public class DlgSkillInfo : MonoBehaviour {
     /// Ratio is stored in tenths of a percent. For example, 125 shows as "12.50%". Zero or negative
     /// hides the line.
     /// </summary>
-    private void SetProp(Text txt, int ratio, string str)
+    private void SetProp(Text txt, int ratio, string format)
     {
         if (ratio > 0)
         {
-            txt.text = string.Format(str, ratio / 10.0f);
+            txt.text = string.Format(format, ratio / 10.0f);
             txt.gameObject.SetActive(true);
         }
         else
