@@ -58,14 +58,13 @@ public class DlgYingsheng : MonoBehaviour {
     }
 
     /// <summary>
-    /// isactive true means unlocked; it hides both the "lock" and "Tip" children, which every
-    /// button must have.
+    /// unlocked true hides both the "lock" and "Tip" children, which every button must have.
     /// </summary>
-    private void SetLock(Transform tf,bool isactive) {
+    private void SetLock(Transform tf,bool unlocked) {
         GameObject go = tf.Find("lock").gameObject;
-        go.SetActive(!isactive);
+        go.SetActive(!unlocked);
         GameObject tip = tf.Find("Tip").gameObject;
-        tip.SetActive(!isactive);
+        tip.SetActive(!unlocked);
     }
 
     private void OnBtnJY() {
