@@ -124,7 +124,7 @@ public class DlgSkillInfo : MonoBehaviour {
         skillCtrl.SetData_ID(skillid);
         // Vitality is stored in hundredths of a bar and rounded to whole bars. For example, 250
         // gives 2.5, and Math.Round's banker's rounding turns that into 2, while 350 gives 4.
-        txtCost.text = string.Format("施放真气：{0}格", (int)Math.Round((double)(info.vitality / 100.0f)));
+        txtCost.text = string.Format("施放真气：{0}格", (int)Math.Round(info.vitality / 100.0f));
         int maxlvl = ConfigHelper.GetHighestLvlInSkillGroup(gid);
         txtLevel.text = string.Format("武功等级：{0} / {1}", level, maxlvl);
         txtType.text = string.Format("武功类型：{0}", SkillCategoryDefine.GetName(info.category));
@@ -207,11 +207,11 @@ public class DlgSkillInfo : MonoBehaviour {
     /// Ratio is stored in tenths of a percent. For example, 125 shows as "12.50%". Zero or negative
     /// hides the line.
     /// </summary>
-    private void SetProp(Text txt, int ratio, string str)
+    private void SetProp(Text txt, int ratio, string format)
     {
         if (ratio > 0)
         {
-            txt.text = string.Format(str, ratio / 10.0f);
+            txt.text = string.Format(format, ratio / 10.0f);
             txt.gameObject.SetActive(true);
         }
         else
