@@ -51,11 +51,6 @@ public class DlgHeroInfo : MonoBehaviour
 
     #endregion
 
-    #region static
-    static System.Action<string> qq;
-    static RpcRequestCallback qr;
-    #endregion
-
     #region common function
 
     // Use this for initialization
