@@ -73,12 +73,12 @@ namespace Game.Config
             {
                 // The key numbers here must match the ProductDic keys below: money is 3, hero exp
                 // 6, sect exp 5 and soul 7 in both.
-                bonusDic[1] =
+                bonusDic[BonusType.Gem] =
                     new List<int[]>() { new int[] { reward_gem, 0 } };
             }
             if (reward_money > 0)
             {
-                bonusDic[3] =
+                bonusDic[BonusType.Money] =
                     new List<int[]>() { new int[] { reward_money, 0 } };
             }
             if (reward_exp_hero > 0)
@@ -100,7 +100,7 @@ namespace Game.Config
             {
                 // A hero reward is one copy of hero reward_hero, so the pair is {1, id}, with
                 // count first.
-                bonusDic[21] =
+                bonusDic[BonusType.Hero] =
                     new List<int[]>() { new int[] { 1, reward_hero } };
             }
             // Both strings must be present. For example, ids "101#102" and nums "2#0" give only
@@ -113,14 +113,14 @@ namespace Game.Config
                 // entirely and key 22 is not added.
                 if (ids.Count == nums.Count)
                 {
-                    bonusDic[22] = new List<int[]>();
+                    bonusDic[BonusType.Item] = new List<int[]>();
                     for (int i = 0; i < ids.Count; i++)
                     {
                         // Zero or negative counts are skipped, so key 22 may end up holding an
                         // empty list.
                         if (nums[i] > 0)
                         {
-                            bonusDic[22].Add(new int[] { nums[i], ids[i] });
+                            bonusDic[BonusType.Item].Add(new int[] { nums[i], ids[i] });
                         }
                     }
                 }
@@ -128,7 +128,7 @@ namespace Game.Config
 
             if (product_money > 0)
             {
-                ProductDic[3] = product_money;
+                ProductDic[BonusType.Money] = product_money;
             }
             if (product_exp_hero > 0)
             {
@@ -144,15 +144,15 @@ namespace Game.Config
             }
             if (product_glod > 0)
             {
-                ProductDic[1] = product_glod;
+                ProductDic[BonusType.Gem] = product_glod;
             }
             if (product_gongfapoint > 0)
             {
-                ProductDic[12] = product_gongfapoint;
+                ProductDic[BonusType.GongfaPoint] = product_gongfapoint;
             }
             if (product_card > 0)
             {
-                ProductDic[8] = product_card;
+                ProductDic[BonusType.DisbandCoin] = product_card;
             }
             return true;
         }

@@ -38,13 +38,13 @@ namespace Game.Config
         {
             Categories = ConfigHelper.SplitToIntList(require_category, '#');
             if (product_money > 0)
-                ProductDic[3] = product_money;
+                ProductDic[BonusType.Money] = product_money;
             if (product_glod > 0)
-                ProductDic[1] = product_glod;
+                ProductDic[BonusType.Gem] = product_glod;
             if (product_gongfapoint > 0)
-                ProductDic[12] = product_gongfapoint;
+                ProductDic[BonusType.GongfaPoint] = product_gongfapoint;
             if (product_card > 0)
-                ProductDic[8] = product_card;
+                ProductDic[BonusType.DisbandCoin] = product_card;
             return true;
         }
     }
