@@ -209,9 +209,9 @@ namespace DraroTia.Battle {
 			// The drain happens only when the enemy's skillcost_1 is 300 or less. The energy moved
 			// is the enemy's energy times ratio percent, for example 80 energy at 50% moves 40.
 			if(enemy.skillcost_1 <= 300) {
-				int damage = (int)Math.Round(enemy.energy * ratio/100f);
-				Ibat.LoseEnergy(enemy, damage, 0);
-				Ibat.EarnEnergy(me, damage, 0);
+				int drain = (int)Math.Round(enemy.energy * ratio/100f);
+				Ibat.LoseEnergy(enemy, drain, 0);
+				Ibat.EarnEnergy(me, drain, 0);
 			}
 			int attack = DamageCalc(me, enemy);
 			Ibat.SkillDamage(enemy, info.damage_type, attack, info.ignore_dodge == 0);
@@ -353,9 +353,9 @@ namespace DraroTia.Battle {
 		protected override void RunSkill(BattleHeroData me, BattleHeroData enemy, IBattle Ibat) {
 			SetParams();
 			if (enemy.skillcost_1 <= 300) {
-				int damage = (int)Math.Round(enemy.energy * ratio / 100f);
-				Ibat.LoseEnergy(enemy, damage, 0);
-				Ibat.EarnEnergy(me, damage, 0);
+				int drain = (int)Math.Round(enemy.energy * ratio / 100f);
+				Ibat.LoseEnergy(enemy, drain, 0);
+				Ibat.EarnEnergy(me, drain, 0);
 			}
 			int attack = DamageCalc(me, enemy);
 			Ibat.SkillDamage(enemy, info.damage_type, attack, info.ignore_dodge == 0);
@@ -559,9 +559,9 @@ namespace DraroTia.Battle {
 			SetParams();
 			// Unlike 1047 and 1067, the drain applies when skillcost_1 is 500 or more.
 			if(enemy.skillcost_1 >= 500) {
-				int damage = (int)Math.Round(enemy.energy * ratio / 100f);
-				Ibat.LoseEnergy(enemy, damage, 0);
-				Ibat.EarnEnergy(me, damage, 0);
+				int drain = (int)Math.Round(enemy.energy * ratio / 100f);
+				Ibat.LoseEnergy(enemy, drain, 0);
+				Ibat.EarnEnergy(me, drain, 0);
 			}
 			int attack = DamageCalc(me, enemy);
 			Ibat.SkillDamage(enemy, info.damage_type, attack, info.ignore_dodge == 0);
@@ -657,9 +657,9 @@ namespace DraroTia.Battle {
 		protected override void RunSkill(BattleHeroData me, BattleHeroData enemy, IBattle Ibat) {
 			SetParams();
 			if (enemy.skillcost_1 >= 500) {
-				int damage = (int)Math.Round(enemy.energy * ratio / 100f);
-				Ibat.LoseEnergy(enemy, damage, 0);
-				Ibat.EarnEnergy(me, damage, 0);
+				int drain = (int)Math.Round(enemy.energy * ratio / 100f);
+				Ibat.LoseEnergy(enemy, drain, 0);
+				Ibat.EarnEnergy(me, drain, 0);
 			}
 			int attack = DamageCalc(me, enemy);
 			Ibat.SkillDamage(enemy, info.damage_type, attack, info.ignore_dodge == 0);
