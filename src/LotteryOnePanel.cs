@@ -48,7 +48,7 @@ public class LotteryOnePanel : MonoBehaviour
         bool highlight = false;
 
         // Award type 21 is a hero; heroes of rank 5 get the highlighted frame.
-        if(type == 21)
+        if(type == BonusType.Hero)
         {
             HeroInfo heroInfo = ConfigMgr.Instance.GetHeroInfo(para);
             highlight = (heroInfo != null && heroInfo.rank == 5);

@@ -60,7 +60,7 @@ public class LotteryTenPanel : MonoBehaviour
             int para = res.QueryInt("para");
 
             bool highlight = false;
-            if (awardType == 21)
+            if (awardType == BonusType.Hero)
             {
                 HeroInfo heroInfo = ConfigMgr.Instance.GetHeroInfo(para);
                 highlight = (heroInfo != null && heroInfo.rank == 5);
