@@ -80,7 +80,7 @@ public class LotteryCampPanel : MonoBehaviour
         }
 
         // The pool switches one day (86,400,000 ms) after the last switch time.
-        long nextTime = data.Profile.LotterySwitchTime + 86400000L;
+        long nextTime = data.Profile.LotterySwitchTime + ProjectS.Lib.TimeUtil.DAY_MILLISECONDS;
 
         cdCtrl.SetData(nextTime, (t) =>
         {
