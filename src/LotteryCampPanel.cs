@@ -44,14 +44,14 @@ public class LotteryCampPanel : MonoBehaviour
     void OnEnable()
     {
         // The instance id keys the sync routine so that OnDisable unregisters exactly this panel.
-        IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString(), OnSyncPlayerData);
 
         ShowInfo();
     }
 
     void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString());
     }
 
     private void OnSyncPlayerData(IDirtyObject d, Dbase db, Dbase dirtyFields)

@@ -71,7 +71,7 @@ public class MainDlg : MonoBehaviour
 
         // Sync routine keyed by this instance's ID; OnDestroy unregisters with the same key, so
         // both must build it the same way.
-        IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString(), OnSyncPlayerData);
 
         // The top bar gets its own Canvas with override sorting at order 11 so it draws above
         // dialogs shown in front of the main screen; the GraphicRaycaster is added with it so the
@@ -113,7 +113,7 @@ public class MainDlg : MonoBehaviour
         PlayerMgr.Instance.Player.Profile.RemoveListener("mstage", OnMainStageChanged);
         PlayerMgr.Instance.Player.Profile.RemoveListener("score", OnForceScoreChanged);
 
-        IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString());
         EventSystemManager.Instance.RemoveListener("ShowMainTopBar", onShowTopBar);
         EventSystemManager.Instance.RemoveListener("HideMainTopBar", onHideTopBar);
     }
