@@ -531,7 +531,7 @@ public class MainDlg : MonoBehaviour
                     return;
                 // Looks the item up again by index in the player's stuff manager and stops if it
                 // is no longer there.
-                Stuff tuff = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(((DataObject)d).Index);
+                Stuff tuff = PlayerMgr.Instance.Player.StuffMgr.Query(((DataObject)d).Index);
                 if (tuff == null)
                     return;
                 // Only items of type 100 affect the hero red point.
