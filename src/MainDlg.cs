@@ -531,11 +531,11 @@ public class MainDlg : MonoBehaviour
                     return;
                 // Looks the item up again by index in the player's stuff manager and stops if it
                 // is no longer there.
-                Stuff tuff = PlayerMgr.Instance.Player.StuffMgr.Query(((DataObject)d).Index);
-                if (tuff == null)
+                Stuff stuff = PlayerMgr.Instance.Player.StuffMgr.Query(((DataObject)d).Index);
+                if (stuff == null)
                     return;
                 // Only items of type 100 affect the hero red point.
-                if (tuff.stInfo.type == 100)
+                if (stuff.stInfo.type == Game.Config.ItemTypeDefine.Equip)
                 {
                     DealRedPoint_Hero();
                 }
