@@ -34,20 +34,20 @@ public class MainDlg : MonoBehaviour
 
     private void Awake()
     {
-        var comTemp = GetComponent<UICtrlPair>();
-        txtAge = comTemp.GetCtrlComponent<Text>("txtAge");
-        txtLevel = comTemp.GetCtrlComponent<Text>("txtLevel");
-        txtMoney = comTemp.GetCtrlComponent<Text>("txtMoney");
-        txtGem = comTemp.GetCtrlComponent<Text>("txtGem");
-        txtScore = comTemp.GetCtrlComponent<Text>("txtScore");
-        txtQQ = comTemp.GetCtrlComponent<Text>("txtQQ");
-        goTopBar = comTemp.GetCtrl("topbar");
-        btnHero = comTemp.GetCtrlComponent<Button>("btnHero");
-        btnHome = comTemp.GetCtrlComponent<Button>("btnHome");
-        btnPractice = comTemp.GetCtrlComponent<Button>("btnPractice");
-        btnFight = comTemp.GetCtrlComponent<Button>("btnFight");
-        btnBag = comTemp.GetCtrlComponent<Button>("btnBag");
-        btnChat = comTemp.GetCtrlComponent<Button>("btnChat");
+        var pair = GetComponent<UICtrlPair>();
+        txtAge = pair.GetCtrlComponent<Text>("txtAge");
+        txtLevel = pair.GetCtrlComponent<Text>("txtLevel");
+        txtMoney = pair.GetCtrlComponent<Text>("txtMoney");
+        txtGem = pair.GetCtrlComponent<Text>("txtGem");
+        txtScore = pair.GetCtrlComponent<Text>("txtScore");
+        txtQQ = pair.GetCtrlComponent<Text>("txtQQ");
+        goTopBar = pair.GetCtrl("topbar");
+        btnHero = pair.GetCtrlComponent<Button>("btnHero");
+        btnHome = pair.GetCtrlComponent<Button>("btnHome");
+        btnPractice = pair.GetCtrlComponent<Button>("btnPractice");
+        btnFight = pair.GetCtrlComponent<Button>("btnFight");
+        btnBag = pair.GetCtrlComponent<Button>("btnBag");
+        btnChat = pair.GetCtrlComponent<Button>("btnChat");
         btnHero.onClick.AddListener(OnHeroBtn);
         btnHome.onClick.AddListener(OnHomeBtn);
         btnPractice.onClick.AddListener(OnPracticeBtn);
@@ -78,11 +78,11 @@ public class MainDlg : MonoBehaviour
         // bar stays clickable on that separate canvas.
         EventSystemManager.Instance.AddListener("ShowMainTopBar", onShowTopBar = (Dbase d) =>
         {
-            Canvas goCanvas = goTopBar.GetComponent<Canvas>();
-            if (goCanvas == null)
-                goCanvas = goTopBar.AddComponent<Canvas>();
-            goCanvas.overrideSorting = true;
-            goCanvas.sortingOrder = 11;
+            Canvas canvas = goTopBar.GetComponent<Canvas>();
+            if (canvas == null)
+                canvas = goTopBar.AddComponent<Canvas>();
+            canvas.overrideSorting = true;
+            canvas.sortingOrder = 11;
 
             GraphicRaycaster gc = goTopBar.GetComponent<GraphicRaycaster>();
             if (gc == null)
@@ -95,9 +95,9 @@ public class MainDlg : MonoBehaviour
             GraphicRaycaster gc = goTopBar.GetComponent<GraphicRaycaster>();
             if (gc != null)
                 DestroyObject(gc);
-            Canvas goCanvas = goTopBar.GetComponent<Canvas>();
-            if (goCanvas != null)
-                DestroyObject(goCanvas);
+            Canvas canvas = goTopBar.GetComponent<Canvas>();
+            if (canvas != null)
+                DestroyObject(canvas);
         });
 
         RedPointMgr.Instance.Register("MainDlg", transform);
@@ -206,10 +206,10 @@ public class MainDlg : MonoBehaviour
     {
         UpdateState(btnHero);
         GameObject dlgObj = DlgMgr.Instance.ShowDlg("Hero/DlgHeroInfo", DlgGroup.Bottom);
-        var tipDlg = dlgObj.GetComponent<DlgHeroInfo>();
-        if (tipDlg != null)
+        var dlg = dlgObj.GetComponent<DlgHeroInfo>();
+        if (dlg != null)
         {
-            tipDlg.SetData(PlayerMgr.Instance.Player.HeroMgr.GetHeroToken(), true, true);
+            dlg.SetData(PlayerMgr.Instance.Player.HeroMgr.GetHeroToken(), true, true);
         }
 
         //红点 调到按钮点击事件里
@@ -240,10 +240,10 @@ public class MainDlg : MonoBehaviour
     {
         UpdateState(btnPractice);
         GameObject dlgObj = DlgMgr.Instance.ShowDlg("DlgPractice", DlgGroup.Bottom);
-        var tipDlg = dlgObj.GetComponent<DlgPractice>();
-        if (tipDlg != null)
+        var dlg = dlgObj.GetComponent<DlgPractice>();
+        if (dlg != null)
         {
-            tipDlg.SetData();
+            dlg.SetData();
         }
     }
 
@@ -251,10 +251,10 @@ public class MainDlg : MonoBehaviour
     {
         UpdateState(btnFight);
         GameObject dlgObj = DlgMgr.Instance.ShowDlg("DlgBishi", DlgGroup.Bottom);
-        var tipDlg = dlgObj.GetComponent<DlgBishi>();
-        if (tipDlg != null)
+        var dlg = dlgObj.GetComponent<DlgBishi>();
+        if (dlg != null)
         {
-            tipDlg.SetData();
+            dlg.SetData();
         }
     }
 
@@ -263,10 +263,10 @@ public class MainDlg : MonoBehaviour
     {
         UpdateState(btnBag);
         GameObject dlgObj = DlgMgr.Instance.ShowDlg("PackDlg", DlgGroup.Bottom);
-        var tipDlg = dlgObj.GetComponent<PackDlg>();
-        if (tipDlg != null)
+        var dlg = dlgObj.GetComponent<PackDlg>();
+        if (dlg != null)
         {
-            tipDlg.SetData();
+            dlg.SetData();
         }
         RedPointHelper.Instance.HideRedPoint(btnBag.transform);
     }
@@ -275,10 +275,10 @@ public class MainDlg : MonoBehaviour
     {
         UpdateState(btnChat);
         GameObject dlgObj = DlgMgr.Instance.ShowDlg("ChatDlg", DlgGroup.Bottom);
-        var tipDlg = dlgObj.GetComponent<ChatBigDlg>();
-        if (tipDlg != null)
+        var dlg = dlgObj.GetComponent<ChatBigDlg>();
+        if (dlg != null)
         {
-            tipDlg.ShowData();
+            dlg.ShowData();
         }
     }
 
@@ -334,8 +334,8 @@ public class MainDlg : MonoBehaviour
                 if (bonusLst != null && bonusLst.Count > 0)
                 {
                     GameObject dlgObj = DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle);
-                    var tipDlg = dlgObj.GetComponent<BonusDlg>();
-                    tipDlg.SetData(bonusLst, string.Empty);
+                    var dlg = dlgObj.GetComponent<BonusDlg>();
+                    dlg.SetData(bonusLst, string.Empty);
                 }
             });
         });
