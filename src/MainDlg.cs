@@ -224,7 +224,7 @@ public class MainDlg : MonoBehaviour
     private void OnHomeBtn()
     {
         UpdateState(btnHome);
-        GameObject dlgObj = DlgMgr.Instance.ShowDlg("ShopDlg", DlgGroup.Bottom);
+        DlgMgr.Instance.ShowDlg("ShopDlg", DlgGroup.Bottom);
 
         if (btnHome.gameObject.activeSelf)
         {
