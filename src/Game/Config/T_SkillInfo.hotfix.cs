@@ -57,9 +57,9 @@ namespace Game.Config
         /// Matches on literal numbers, so renumbering the constants above will not update these
         /// cases. Unknown values return an empty string.
         /// </summary>
-        public static string GetName(int dt)
+        public static string GetName(int category)
         {
-            switch (dt)
+            switch (category)
             {
                 case 0:
                     return "奇术";
