@@ -44,14 +44,14 @@ public class LotteryCampPanel : MonoBehaviour
     void OnEnable()
     {
         // The instance id keys the sync routine so that OnDisable unregisters exactly this panel.
-        IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString(), OnSyncPlayerData);
 
         ShowInfo();
     }
 
     void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString());
     }
 
     private void OnSyncPlayerData(IDirtyObject d, Dbase db, Dbase dirtyFields)
@@ -80,7 +80,7 @@ public class LotteryCampPanel : MonoBehaviour
         }
 
         // The pool switches one day (86,400,000 ms) after the last switch time.
-        long nextTime = data.Profile.LotterySwitchTime + 86400000L;
+        long nextTime = data.Profile.LotterySwitchTime + ProjectS.Lib.TimeUtil.DAY_MILLISECONDS;
 
         cdCtrl.SetData(nextTime, (t) =>
         {
