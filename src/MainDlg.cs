@@ -34,20 +34,20 @@ public class MainDlg : MonoBehaviour
 
     private void Awake()
     {
-        var pair = GetComponent<UICtrlPair>();
-        txtAge = pair.GetCtrlComponent<Text>("txtAge");
-        txtLevel = pair.GetCtrlComponent<Text>("txtLevel");
-        txtMoney = pair.GetCtrlComponent<Text>("txtMoney");
-        txtGem = pair.GetCtrlComponent<Text>("txtGem");
-        txtScore = pair.GetCtrlComponent<Text>("txtScore");
-        txtQQ = pair.GetCtrlComponent<Text>("txtQQ");
-        goTopBar = pair.GetCtrl("topbar");
-        btnHero = pair.GetCtrlComponent<Button>("btnHero");
-        btnHome = pair.GetCtrlComponent<Button>("btnHome");
-        btnPractice = pair.GetCtrlComponent<Button>("btnPractice");
-        btnFight = pair.GetCtrlComponent<Button>("btnFight");
-        btnBag = pair.GetCtrlComponent<Button>("btnBag");
-        btnChat = pair.GetCtrlComponent<Button>("btnChat");
+        var comTemp = GetComponent<UICtrlPair>();
+        txtAge = comTemp.GetCtrlComponent<Text>("txtAge");
+        txtLevel = comTemp.GetCtrlComponent<Text>("txtLevel");
+        txtMoney = comTemp.GetCtrlComponent<Text>("txtMoney");
+        txtGem = comTemp.GetCtrlComponent<Text>("txtGem");
+        txtScore = comTemp.GetCtrlComponent<Text>("txtScore");
+        txtQQ = comTemp.GetCtrlComponent<Text>("txtQQ");
+        goTopBar = comTemp.GetCtrl("topbar");
+        btnHero = comTemp.GetCtrlComponent<Button>("btnHero");
+        btnHome = comTemp.GetCtrlComponent<Button>("btnHome");
+        btnPractice = comTemp.GetCtrlComponent<Button>("btnPractice");
+        btnFight = comTemp.GetCtrlComponent<Button>("btnFight");
+        btnBag = comTemp.GetCtrlComponent<Button>("btnBag");
+        btnChat = comTemp.GetCtrlComponent<Button>("btnChat");
         btnHero.onClick.AddListener(OnHeroBtn);
         btnHome.onClick.AddListener(OnHomeBtn);
         btnPractice.onClick.AddListener(OnPracticeBtn);
