@@ -141,7 +141,7 @@ public class SkillItemCtrl : MonoBehaviour {
         this.OnClickEvent_Ins = clickevent;
 
         // The token must name a skill the current player owns, or this throws.
-        Skill skill = (Skill)PlayerMgr.Instance.Player.SkillMgr.Query(token);
+        Skill skill = PlayerMgr.Instance.Player.SkillMgr.Query(token);
         if (skill == null)
         {
             throw new Exception(string.Format("找不到该技能{0}", token));

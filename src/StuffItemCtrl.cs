@@ -142,7 +142,7 @@ public class StuffItemCtrl : MonoBehaviour {
     private void ShowInfo_Ins() { 
     
         // Throws if the token no longer names an item the player holds.
-        Stuff stuff = (Stuff)(PlayerMgr.Instance.Player.StuffMgr.Query(token));
+        Stuff stuff = PlayerMgr.Instance.Player.StuffMgr.Query(token);
         if (stuff == null)
         {
             throw new Exception(string.Format("找不到该物品{0}", token));

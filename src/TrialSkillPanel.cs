@@ -229,7 +229,7 @@ public class TrialSkillPanel : MonoBehaviour
             // is 1-based, like index.
             dlg.SetData_Normal(index, skillGidSel, gid, new List<int>(skills), delegate (int i, string token)
             {
-                Skill skill = (Skill)PlayerMgr.Instance.Player.SkillMgr.Query(token);
+                Skill skill = PlayerMgr.Instance.Player.SkillMgr.Query(token);
                 if (skill != null)
                 {
                     // The slot changes only if the token resolves to a skill; otherwise the
