@@ -26,10 +26,10 @@ public class SkillLearnTipDlg : MonoBehaviour
         skillItem.GetComponent<SkillTreeItem>().SetDataDlg(skgid);
         // The text comes from the level-1 skill of the group, and a literal backslash-n in
         // reward_desc becomes a real line break.
-        int prop_id = Game.Config.ConfigHelper.GetSkillID(skgid, 1);
-        var prop = Game.Config.ConfigMgr.Instance.GetSkillInfo(prop_id);
-        if (prop!=null){
-            txtProp.text = prop.reward_desc.Replace("\\n","\n");
+        int skillId = Game.Config.ConfigHelper.GetSkillID(skgid, 1);
+        var skillInfo = Game.Config.ConfigMgr.Instance.GetSkillInfo(skillId);
+        if (skillInfo!=null){
+            txtProp.text = skillInfo.reward_desc.Replace("\\n","\n");
         } else{
             txtProp.text = String.Empty;
         }
