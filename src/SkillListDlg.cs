@@ -31,10 +31,10 @@ public class SkillListDlg : MonoBehaviour {
     }
 
     public void SetData() {
-        LoadStuffList();
+        LoadSkillList();
     }
 
-    void LoadStuffList() {
+    void LoadSkillList() {
         // lstItems must be emptied together with the children, or HideRedPoint would still reach
         // controls from an earlier load.
         lstItems.Clear();
@@ -66,8 +66,8 @@ public class SkillListDlg : MonoBehaviour {
     }
 
     void AddItem(DraroTia.Skill st) {
-        var prefab = DlgMgr.Instance.LoadDlg("Ctrl/SkillItem", tfContainer);
-        var ctrl = prefab.GetComponent<SkillItemCtrl>();
+        var go = DlgMgr.Instance.LoadDlg("Ctrl/SkillItem", tfContainer);
+        var ctrl = go.GetComponent<SkillItemCtrl>();
         if (ctrl != null) {
             ctrl.SetData_Ins(st.Token, 0, OnItemClick);
             lstItems.Add(ctrl);
