@@ -30,12 +30,12 @@ public class SkillTreeDlg : MonoBehaviour {
 
         // The instance ID keeps the sync registration of each open copy of this dialog distinct;
         // OnDestroy unregisters with the same key and removes the floor listener.
-        IDirtyObject.RegisterSyncRoutine(0, this.GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, this.GetInstanceID().ToString(), OnSyncPlayerData);
         PlayerMgr.Instance.Player.GrowProfile.AddListener("skf", OnSkillFloorChanged);
     }
 
     void OnDestroy() {
-        IDirtyObject.UnregisterSyncRoutine(0, this.GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, this.GetInstanceID().ToString());
         PlayerMgr.Instance.Player.GrowProfile.RemoveListener("skf", OnSkillFloorChanged);
     }
 
