@@ -66,14 +66,13 @@ public class SkillTreeDlg : MonoBehaviour {
         }
 
         if(doScroll){
-            var pos = tfContainer.localPosition;
-            Vector2 V2 = pos;
+            Vector2 pos = tfContainer.localPosition;
             // Scrolls so the last unlocked floor sits at the top, assuming every floor has the
             // height of the template; with 3 open floors of height 200 the offset is 400, and with
             // none it clamps to 0.
-            V2.y = (open_floor-1)*floorItem.GetComponent<RectTransform>().rect.height;
-            if(V2.y<0f) V2.y=0f;
-            tfContainer.localPosition = V2;
+            pos.y = (open_floor-1)*floorItem.GetComponent<RectTransform>().rect.height;
+            if(pos.y<0f) pos.y=0f;
+            tfContainer.localPosition = pos;
         }
 
     }
