@@ -65,9 +65,9 @@ public class SkillTreeFloor : MonoBehaviour {
                     // AddListener adds to the listeners already there, so calling SetData again on
                     // the same object would run the click more than once.
                     btnActivate.onClick.AddListener(OnBtnActivateClick);
-                    var skftf = Game.Config.ConfigMgr.Instance.GetSkillTreeFloorInfo(floor);
+                    var floorInfo = Game.Config.ConfigMgr.Instance.GetSkillTreeFloorInfo(floor);
                     // The red dot appears only when the floor's condition group is already met.
-                    if (bnCommonHelper.IsCondGpActive(PlayerMgr.Instance.Player, skftf.condition))
+                    if (bnCommonHelper.IsCondGpActive(PlayerMgr.Instance.Player, floorInfo.condition))
                     {
                         RedPointHelper.Instance.ShowRedPoint(btnActivate.transform);
                     }
