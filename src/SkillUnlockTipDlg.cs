@@ -8,13 +8,13 @@ using Swift.Lib;
 /// it.
 /// </summary>
 public class SkillUnlockTipDlg : MonoBehaviour {
-    Text goTitle;
+    Text txtTitle;
     Transform skillList;
     Image imgBg;
 
     void Awake() {
         var c = GetComponent<UICtrlPair>();
-        goTitle = c.GetCtrlComponent<Text>("goTitle");
+        txtTitle = c.GetCtrlComponent<Text>("goTitle");
         skillList = c.GetCtrlComponent<Transform>("skillList");
         imgBg = c.GetCtrlComponent<Image>("imgBg");
 
