@@ -13,7 +13,7 @@ public class StageItemCtrl : MonoBehaviour {
     private Transform trans;
     private GameObject passOb;
     private GameObject lockOb;
-    private GameObject figthOb;
+    private GameObject fightOb;
     private Text stageTxt;
     private Text nameTxt;
 
@@ -26,7 +26,7 @@ public class StageItemCtrl : MonoBehaviour {
 
         passOb = uiPair.GetCtrl("PassOb");
         lockOb = uiPair.GetCtrl("LockOb");
-        figthOb = uiPair.GetCtrl("FightOb");
+        fightOb = uiPair.GetCtrl("FightOb");
 
         stageTxt = uiPair.GetCtrlComponent<Text>("StageTxt");
         nameTxt = uiPair.GetCtrlComponent<Text>("NameTxt");
@@ -35,7 +35,7 @@ public class StageItemCtrl : MonoBehaviour {
 
 
         // Clicks open the stage view only once SetData has supplied a stage.
-        EventTriggerListener.Get(figthOb).onPointerClick.AddListener((PointerEventData d) => { 
+        EventTriggerListener.Get(fightOb).onPointerClick.AddListener((PointerEventData d) => { 
             if(stageInfo != null){
 
                 GameObject go = DlgMgr.Instance.ShowDlg("StageViewDlg", DlgGroup.Middle);
@@ -72,7 +72,7 @@ public class StageItemCtrl : MonoBehaviour {
 
         passOb.SetActive(stageInfo.id < curStage);
         lockOb.SetActive(stageInfo.id > curStage);
-        figthOb.SetActive(stageInfo.id == curStage);
+        fightOb.SetActive(stageInfo.id == curStage);
 
         stageTxt.text = stageInfo.process_desc;
         nameTxt.text = stageInfo.name;
