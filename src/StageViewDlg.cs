@@ -59,8 +59,7 @@ public class StageViewDlg : MonoBehaviour
         this.nameTxt.text = stageInfo.name;
         // Config text stores line breaks as a literal backslash followed by n; this turns them
         // into real newlines.
-        string str = stageInfo.desc.Replace("\\n", "\n");
-        this.descTxt.text = str;
+        this.descTxt.text = stageInfo.desc.Replace("\\n", "\n");
 
        GameObjectUtil.ClearChildren(heroContent);
        // The name and skill lists have fixed children named "0" to "2". Slots past the enemy count
