@@ -76,8 +76,8 @@ public class SwitchItemCtrl : MonoBehaviour {
 
         if (curType == this.type) {
             //计算cd时间
-            long ticks = player.Profile.LotterySwitchTime + 86400000L;
-            cdCtrl.SetData(ticks, (t) => {
+            long endTime = player.Profile.LotterySwitchTime + ProjectS.Lib.TimeUtil.DAY_MILLISECONDS;
+            cdCtrl.SetData(endTime, (t) => {
                 timeTxt.text = DlgHelper.GetTimeDesc(t);
             }, () => { 
                 cdCtrl.Stop();
