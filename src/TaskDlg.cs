@@ -89,7 +89,7 @@ public class TaskDlg : MonoBehaviour
         // removes a row once the state reads 2.
         for (int i = 0; i < profile.TaskList.Length; i++)
         {
-            taskid = (int)i;
+            taskid = i;
             state = profile.TaskList[i];
             info = ConfigMgr.Instance.GetTaskInfo(taskid);
             if (info == null)
@@ -213,19 +213,19 @@ public class TaskDlg : MonoBehaviour
         if(tasktype == 1)
         {
             //设置倒计时，重置
-            long etm = 0;
+            long endTime = 0;
             // Daily tasks reset at 08:00. Before 8 the countdown ends at today's zero time +
             // 28,800,000 ms (8 h); from 8 on it ends tomorrow, with 86,400,000 ms (one day) added.
-            if (TimeUtil.GetHourOfDay(TimeUtil.GetTime()) >= 8)
+            if (TimeUtil.GetHourOfDay(TimeUtil.GetTime()) >= DailyRefreshMgr.RefreshHour)
             {
-                etm = TimeUtil.GetZeroTime(TimeUtil.GetTime()) + 86400000L + 28800000L;
+                endTime = TimeUtil.GetZeroTime(TimeUtil.GetTime()) + ProjectS.Lib.TimeUtil.DAY_MILLISECONDS + 28800000L;
             } else
             {
-                etm = TimeUtil.GetZeroTime(TimeUtil.GetTime()) + 28800000L;
+                endTime = TimeUtil.GetZeroTime(TimeUtil.GetTime()) + 28800000L;
             }
             
             CountDownCtrl cd = this.GetComponent<CountDownCtrl>();
-            cd.SetData(etm, (long t) => {
+            cd.SetData(endTime, (long t) => {
                 this.txtCD.text = string.Format("刷新时间：{0}", DlgHelper.GetTimeDesc(t));
             }, () => {
                 cd.Stop();
