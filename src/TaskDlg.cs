@@ -343,8 +343,8 @@ public class TaskDlg : MonoBehaviour
         int taskid = ctrl.TaskID;
         Dbase arg = new Dbase();
         arg.Add("taskid", taskid);
-        GameSession.Instance.SendAsyn(3300, arg, (Dbase args) => {
-            if (RpcResponseUtil.IsSuccessAll(args))
+        GameSession.Instance.SendAsyn(3300, arg, (Dbase res) => {
+            if (RpcResponseUtil.IsSuccessAll(res))
             {
                 // The row is removed only when the profile now reports state 2 for the task.
                 if (PlayerMgr.Instance.Player.Profile.GetTaskState(taskid) == 2)
@@ -359,7 +359,7 @@ public class TaskDlg : MonoBehaviour
                 }
             } else
             {
-                SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(args), null);
+                SingleInstance<MsgBoxMgr>.Instance.ShowOKMessage(string.Empty, RpcResponseUtil.Desc(res), null);
             }
         }, true, 4000);
     }
