@@ -92,14 +92,14 @@ public class TaskItemCtrl : MonoBehaviour {
         switch (task_state)
         {
             case 0:
-                Game.Config.TaskInfo sinfo = Game.Config.ConfigMgr.Instance.GetTaskInfo(this.taskid);
+                Game.Config.TaskInfo taskInfo = Game.Config.ConfigMgr.Instance.GetTaskInfo(this.taskid);
                 // Progress is a player statistic keyed by the task's effect_para as text.
-                if (PlayerMgr.Instance.Player.GrowProfile.StatisticData.ContainsKey(sinfo.effect_para.ToString()))
+                if (PlayerMgr.Instance.Player.GrowProfile.StatisticData.ContainsKey(taskInfo.effect_para.ToString()))
                 {
-                    this.txtProgress.text = string.Format("{0} / {1}", (PlayerMgr.Instance.Player.GrowProfile.GetStatisticData(sinfo.effect_para.ToString())), sinfo.task_require);
+                    this.txtProgress.text = string.Format("{0} / {1}", (PlayerMgr.Instance.Player.GrowProfile.GetStatisticData(taskInfo.effect_para.ToString())), taskInfo.task_require);
                 }
                 else {
-                    this.txtProgress.text = string.Format("0 / {0}", sinfo.task_require);
+                    this.txtProgress.text = string.Format("0 / {0}", taskInfo.task_require);
                 }
 
                 // The bar stays empty while in progress; it only fills on completion.
@@ -138,11 +138,11 @@ public class TaskItemCtrl : MonoBehaviour {
 			{
 				RewardInfo ri = null;
 				GameObject go = null;
-                GameObject itempObject = ABResMgr.LoadMainAsset<GameObject>("BonusItem");
+                GameObject bonusPrefab = ABResMgr.LoadMainAsset<GameObject>("BonusItem");
 				for (int i = 0; i < lstRewardInfo.Count; i++)
 				{
 					ri = lstRewardInfo[i];
-                    go = GameObjectUtil.CreateItem(itempObject, this.tfRewardList);
+                    go = GameObjectUtil.CreateItem(bonusPrefab, this.tfRewardList);
                     // Shrinks reward icons to 80% to fit the task row.
                     go.transform.localScale = new Vector3(0.8f, 0.8f, 1);
 					if (go != null)
