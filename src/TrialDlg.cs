@@ -22,8 +22,8 @@ public class TrialDlg : MonoBehaviour
     Text qualityTxt;
     Image quality;
 
-    GameObject prop2;
-    GameObject prop3;
+    GameObject probOb2;
+    GameObject probOb3;
     Text probTxt2;
     Text probTxt3;
 
@@ -58,8 +58,8 @@ public class TrialDlg : MonoBehaviour
         probCheck3 = ctrlPair.GetCtrlComponent<Image>("ProbCheck3");
 
 
-        prop2 = ctrlPair.GetCtrl("Prob2");
-        prop3 = ctrlPair.GetCtrl("Prob3");
+        probOb2 = ctrlPair.GetCtrl("Prob2");
+        probOb3 = ctrlPair.GetCtrl("Prob3");
 
         probTxt2 = ctrlPair.GetCtrlComponent<Text>("ProbTxt2");
         probTxt3 = ctrlPair.GetCtrlComponent<Text>("ProbTxt3");
@@ -171,8 +171,8 @@ public class TrialDlg : MonoBehaviour
             }
         }
 
-        prop2.SetActive(info.require_probability_2 > 0);
-        prop3.SetActive(info.require_probability_3 > 0);
+        probOb2.SetActive(info.require_probability_2 > 0);
+        probOb3.SetActive(info.require_probability_3 > 0);
 
         probTxt2.text = $"{(info.require_probability_2 / 100f):F2}%";
         probTxt3.text = $"{(info.require_probability_3 / 100f):F2}%";
