@@ -297,8 +297,8 @@ public class TrialDlg : MonoBehaviour
     /// 挑战次数变化
     /// </summary>
     /// <param name="oldval"></param>
-    /// <param name="newva"></param>
-    private void OnTimesChanged(object oldval, object newva)
+    /// <param name="newval"></param>
+    private void OnTimesChanged(object oldval, object newval)
     {
         ShowChallengeTimes();
     }
