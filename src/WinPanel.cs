@@ -74,12 +74,11 @@ public class WinPanel : MonoBehaviour
         List<Dbase> hlst = new List<Dbase>();
 
         //界面掉落
-        List<Dbase> bonusResult = bonusLst;
         // Old reward items are cleared first so a reused panel does not stack lists.
         GameObjectUtil.ClearChildren(bonusContent);
-        if (bonusResult != null)
+        if (bonusLst != null)
         {
-            foreach (Dbase d in bonusResult)
+            foreach (Dbase d in bonusLst)
             {
                 int type = d.QueryInt("type");
                 int num = d.QueryInt("num");
