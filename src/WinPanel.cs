@@ -89,7 +89,7 @@ public class WinPanel : MonoBehaviour
                 ctrl.SetData(type, num, para);
 
                 // Rewards of type 21 are also shown in a separate BonusDlg once the list is built.
-                if (type == 21)
+                if (type == BonusType.Hero)
                 {
                     hlst.Add(d);
                 }
