@@ -71,7 +71,7 @@ public class WinPanel : MonoBehaviour
 
         nextBtn.gameObject.SetActive(nextStageId != 0);
 
-        List<Dbase> hlst = new List<Dbase>();
+        List<Dbase> heroBonusLst = new List<Dbase>();
 
         //界面掉落
         // Old reward items are cleared first so a reused panel does not stack lists.
@@ -91,15 +91,15 @@ public class WinPanel : MonoBehaviour
                 // Rewards of type 21 are also shown in a separate BonusDlg once the list is built.
                 if (type == BonusType.Hero)
                 {
-                    hlst.Add(d);
+                    heroBonusLst.Add(d);
                 }
             }
         }
-        if (hlst.Count > 0)
+        if (heroBonusLst.Count > 0)
         {
             GameObject goBonusDlg = DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle);
             BonusDlg dlg = goBonusDlg.GetComponent<BonusDlg>();
-            dlg.SetData(hlst, string.Empty);
+            dlg.SetData(heroBonusLst, string.Empty);
         }
 
         //通天塔
