@@ -127,20 +127,20 @@ public class WinPanel : MonoBehaviour
             return;
         }
 
-        List<string> list1 = new List<string>();
-        list1.Add(player.HeroMgr.GetHeroToken());
+        List<string> heroTokens = new List<string>();
+        heroTokens.Add(player.HeroMgr.GetHeroToken());
 
-        List<string> list2 = new List<string>();
+        List<string> npcIds = new List<string>();
         for (int i = 0; i < stageInfo.Npcs.Count; i++)
         {
-            list2.Add(stageInfo.Npcs[i].ToString());
+            npcIds.Add(stageInfo.Npcs[i].ToString());
         }
 
         // The battle is simulated fully on the client, and BattleDlg then plays back its report.
-        Battle bt = BattleMgr.NewBattle(PlayerMgr.Instance.Player, list1, list2, true, true);
-        bt.RunBattle();
+        Battle battle = BattleMgr.NewBattle(PlayerMgr.Instance.Player, heroTokens, npcIds, true, true);
+        battle.RunBattle();
 
-        Dbase data = bt.report.GetData();
+        Dbase data = battle.report.GetData();
         data.Add("stageId", stageInfo.id);
         data.Add("stageType", stageInfo.type);
         LogHelper.Log(data.ToString());
