@@ -71,15 +71,14 @@ public class WinPanel : MonoBehaviour
 
         nextBtn.gameObject.SetActive(nextStageId != 0);
 
-        List<Dbase> hlst = new List<Dbase>();
+        List<Dbase> heroBonusLst = new List<Dbase>();
 
         //界面掉落
-        List<Dbase> bonusResult = bonusLst;
         // Old reward items are cleared first so a reused panel does not stack lists.
         GameObjectUtil.ClearChildren(bonusContent);
-        if (bonusResult != null)
+        if (bonusLst != null)
         {
-            foreach (Dbase d in bonusResult)
+            foreach (Dbase d in bonusLst)
             {
                 int type = d.QueryInt("type");
                 int num = d.QueryInt("num");
@@ -90,17 +89,17 @@ public class WinPanel : MonoBehaviour
                 ctrl.SetData(type, num, para);
 
                 // Rewards of type 21 are also shown in a separate BonusDlg once the list is built.
-                if (type == 21)
+                if (type == BonusType.Hero)
                 {
-                    hlst.Add(d);
+                    heroBonusLst.Add(d);
                 }
             }
         }
-        if (hlst.Count > 0)
+        if (heroBonusLst.Count > 0)
         {
             GameObject goBonusDlg = DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle);
             BonusDlg dlg = goBonusDlg.GetComponent<BonusDlg>();
-            dlg.SetData(hlst, string.Empty);
+            dlg.SetData(heroBonusLst, string.Empty);
         }
 
         //通天塔
@@ -128,20 +127,20 @@ public class WinPanel : MonoBehaviour
             return;
         }
 
-        List<string> list1 = new List<string>();
-        list1.Add(player.HeroMgr.GetHeroToken());
+        List<string> heroTokens = new List<string>();
+        heroTokens.Add(player.HeroMgr.GetHeroToken());
 
-        List<string> list2 = new List<string>();
+        List<string> npcIds = new List<string>();
         for (int i = 0; i < stageInfo.Npcs.Count; i++)
         {
-            list2.Add(stageInfo.Npcs[i].ToString());
+            npcIds.Add(stageInfo.Npcs[i].ToString());
         }
 
         // The battle is simulated fully on the client, and BattleDlg then plays back its report.
-        Battle bt = BattleMgr.NewBattle(PlayerMgr.Instance.Player, list1, list2, true, true);
-        bt.RunBattle();
+        Battle battle = BattleMgr.NewBattle(PlayerMgr.Instance.Player, heroTokens, npcIds, true, true);
+        battle.RunBattle();
 
-        Dbase data = bt.report.GetData();
+        Dbase data = battle.report.GetData();
         data.Add("stageId", stageInfo.id);
         data.Add("stageType", stageInfo.type);
         LogHelper.Log(data.ToString());
