@@ -20,11 +20,11 @@ public class DrugItemDlg : MonoBehaviour
 
     private void Awake()
     {
-        var uiPair = GetComponent<UICtrlPair>();
-        imgIcon = uiPair.GetCtrlComponent<Image>("imgIcon");
-        imgFrame = uiPair.GetCtrlComponent<Image>("imgFrame");
-        txtNum = uiPair.GetCtrlComponent<Text>("txtNum");
-        txtEffect = uiPair.GetCtrlComponent<Text>("txtEffect");
+        var comTemp = GetComponent<UICtrlPair>();
+        imgIcon = comTemp.GetCtrlComponent<Image>("imgIcon");
+        imgFrame = comTemp.GetCtrlComponent<Image>("imgFrame");
+        txtNum = comTemp.GetCtrlComponent<Text>("txtNum");
+        txtEffect = comTemp.GetCtrlComponent<Text>("txtEffect");
 
 
         EventTriggerListener.Get(imgIcon.gameObject).onPointerClick.AddListener(OnIconClick);
