@@ -103,7 +103,7 @@ public class StageViewDlg : MonoBehaviour
             {
                 GameObject bonusItemObj = GameObjectUtil.CreateItem(this.bonusPrefab, this.bonusContent);
                 BonusCtrl bonusCtrl = bonusItemObj.GetComponent<BonusCtrl>();
-                // Each reward entry is {id, count}; the reward type comes from the dictionary key,
+                // Each reward entry is {count, id}; the reward type comes from the dictionary key,
                 // so one key can yield several items.
                 bonusCtrl.SetData(type, idNumLst[j][0], idNumLst[j][1], string.Empty, HeroItemState.Normal);
             }
