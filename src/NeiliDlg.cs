@@ -282,8 +282,8 @@ public class NeiliDlg : MonoBehaviour
             speed = 100.0f / GlobalConst.NeiLiCycle / 10.0f;            
             // Elapsed milliseconds converted to 0.1s ticks. 15s since LastNeiliTime gives 150
             // ticks, and 150 × 0.333 sets the bar at 50 with a cycle of 30.
-            float cycle = (TimeUtil.GetTime() - PlayerMgr.Instance.Player.Profile.LastNeiliTime) / 1000.0f / interval;
-            sdRunning.value = cycle * speed;
+            float ticks = (TimeUtil.GetTime() - PlayerMgr.Instance.Player.Profile.LastNeiliTime) / 1000.0f / interval;
+            sdRunning.value = ticks * speed;
             running = true;
         }        
     }
@@ -291,32 +291,32 @@ public class NeiliDlg : MonoBehaviour
     void ShowInfo()
     {
         int neiliId = PlayerMgr.Instance.Player.Profile.NeiliID;
-        NeiliInfo login = ConfigMgr.Instance.GetNeiliInfo(neiliId);
+        NeiliInfo curNeili = ConfigMgr.Instance.GetNeiliInfo(neiliId);
         // The string "0" in config marks an unused name part, not an empty string.
-        if(login.sub_level_name.Equals("0"))
+        if(curNeili.sub_level_name.Equals("0"))
         {
-            txtLevel.text = login.level_name;
+            txtLevel.text = curNeili.level_name;
         }        
         else
         {
-            txtLevel.text = login.level_name + login.sub_level_name;
+            txtLevel.text = curNeili.level_name + curNeili.sub_level_name;
         }
-        if (login.sub_level_progress_name.Equals("0"))
+        if (curNeili.sub_level_progress_name.Equals("0"))
         {
             txtSubLevel.text = string.Empty;
         }
         else
         {
-            txtSubLevel.text = string.Format("{0}/{1}", login.sub_level_progress_name, ConfigHelper.GetHighestProgressName(neiliId));
+            txtSubLevel.text = string.Format("{0}/{1}", curNeili.sub_level_progress_name, ConfigHelper.GetHighestProgressName(neiliId));
         }
-        if (PlayerMgr.Instance.Player.Profile.NeiliExp >= login.exp * 100)
+        if (PlayerMgr.Instance.Player.Profile.NeiliExp >= curNeili.exp * 100)
         {
             txtEffciency.text = string.Format("修炼速度：{0}/周天", 0);
             txtEffciency.color = Color.red;
         }
         else
         {
-            txtEffciency.text = string.Format("修炼速度：{0}/周天", login.exp_cycle + PlayerMgr.Instance.Player.Profile.NeiliSpeedAdd);
+            txtEffciency.text = string.Format("修炼速度：{0}/周天", curNeili.exp_cycle + PlayerMgr.Instance.Player.Profile.NeiliSpeedAdd);
             txtEffciency.color = Color.white;
         }
     }
@@ -324,14 +324,14 @@ public class NeiliDlg : MonoBehaviour
     void ShowNeiliExp()
     {
         int neiliId = PlayerMgr.Instance.Player.Profile.NeiliID;
-        NeiliInfo login = ConfigMgr.Instance.GetNeiliInfo(neiliId);
+        NeiliInfo curNeili = ConfigMgr.Instance.GetNeiliInfo(neiliId);
         // Ratio of current to required exp, with 1 meaning ready to break through. The 1f forces
         // float division so it is not truncated to 0.
-        float percent = PlayerMgr.Instance.Player.Profile.NeiliExp * 1f / login.exp;
+        float percent = PlayerMgr.Instance.Player.Profile.NeiliExp * 1f / curNeili.exp;
         sdExp.value = percent;
         percent *= 100;
         txtExp.text = string.Format("进度：{0:F1}%",percent);
-        txtPro.text = string.Format("{0} / {1}", PlayerMgr.Instance.Player.Profile.NeiliExp, login.exp);
+        txtPro.text = string.Format("{0} / {1}", PlayerMgr.Instance.Player.Profile.NeiliExp, curNeili.exp);
 
         // 阶段按钮
         btnUpLevel.gameObject.SetActive(false);
@@ -340,11 +340,11 @@ public class NeiliDlg : MonoBehaviour
         // same level_id is a sub-level step. Without a next entry neither shows.
         if (sdExp.value >= 1)
         {
-            NeiliInfo login1 = ConfigHelper.GetNextNeili(neiliId);
-            if (login1 != null)
+            NeiliInfo nextNeili = ConfigHelper.GetNextNeili(neiliId);
+            if (nextNeili != null)
             {
-                btnUpLevel.gameObject.SetActive(login1.level_id != login.level_id);
-                btnUpSubLevel.gameObject.SetActive(login1.level_id == login.level_id);
+                btnUpLevel.gameObject.SetActive(nextNeili.level_id != curNeili.level_id);
+                btnUpSubLevel.gameObject.SetActive(nextNeili.level_id == curNeili.level_id);
             }
         }
 
@@ -355,7 +355,7 @@ public class NeiliDlg : MonoBehaviour
             // Integer division rounds down to whole cycles. 250 missing exp at 100 per cycle gives
             // 2 cycles, so the estimate can be up to one cycle early. The speed includes the bonus
             // that ShowInfo shows.
-            long cycle = (login.exp - PlayerMgr.Instance.Player.Profile.NeiliExp) / (login.exp_cycle + PlayerMgr.Instance.Player.Profile.NeiliSpeedAdd);
+            long cycle = (curNeili.exp - PlayerMgr.Instance.Player.Profile.NeiliExp) / (curNeili.exp_cycle + PlayerMgr.Instance.Player.Profile.NeiliSpeedAdd);
             long target = TimeUtil.GetTime() + cycle * GlobalConst.NeiLiCycle * 1000;
             if (cdCtrl == null)
             {
@@ -385,16 +385,16 @@ public class NeiliDlg : MonoBehaviour
 	void ShowFuncInfo()
 	{
 		int neiliId = PlayerMgr.Instance.Player.Profile.NeiliID;
-        NeiliInfo login = ConfigMgr.Instance.GetNeiliInfo(neiliId);
+        NeiliInfo curNeili = ConfigMgr.Instance.GetNeiliInfo(neiliId);
         var p = PlayerMgr.Instance.Player.Profile;
-        txtCount.text = string.Format("今日服用次数：{0}/{1}", p.DrugTimes, p.DrugTimesAdd + login.drug_limit);
+        txtCount.text = string.Format("今日服用次数：{0}/{1}", p.DrugTimes, p.DrugTimesAdd + curNeili.drug_limit);
 
         var pd = PlayerMgr.Instance.Player;
         List<Stuff> ls = new List<Stuff>();
         foreach (Stuff st in pd.StuffMgr.Values)
         {
             // Only type 6 items at or below the current level_id are offered as pills.
-            if (st.stInfo.type == 6 && st.stInfo.level_id <= login.level_id)
+            if (st.stInfo.type == 6 && st.stInfo.level_id <= curNeili.level_id)
             {
                 ls.Add(st);
             }
@@ -410,8 +410,8 @@ public class NeiliDlg : MonoBehaviour
                 GameObject go = GameObjectUtil.CreateItem(goDrugItem, tfDrugList);
                 if (go != null)
                 {
-                    DrugItemDlg h = go.GetComponent<DrugItemDlg>();
-                    h.SetData(ls[i], OnDrugClick);
+                    DrugItemDlg drugItem = go.GetComponent<DrugItemDlg>();
+                    drugItem.SetData(ls[i], OnDrugClick);
                 }
             }
         }
@@ -420,7 +420,7 @@ public class NeiliDlg : MonoBehaviour
             txtNoDrug.gameObject.SetActive(true);
         }
 
-        txtBreatheCount.text = string.Format("({0}/{1})", p.TiaoxiTimes, p.TiaoxiTimesAdd + login.breath_limit);
+        txtBreatheCount.text = string.Format("({0}/{1})", p.TiaoxiTimes, p.TiaoxiTimesAdd + curNeili.breath_limit);
 
 
         GameObject goText = btnBreathe.transform.Find("Text").gameObject;
