@@ -434,7 +434,7 @@ public class NeiliDlg : MonoBehaviour
             // 28800000ms (8h). From 8:00 on, it is 86400000ms (one day) later.
             if(TimeUtil.GetHourOfDay(time) >= 8)
             {
-                target = TimeUtil.GetZeroTime(TimeUtil.GetTime()) + 86400000L + 28800000L;
+                target = TimeUtil.GetZeroTime(TimeUtil.GetTime()) + ProjectS.Lib.TimeUtil.DAY_MILLISECONDS + 28800000L;
             }
             else
             {

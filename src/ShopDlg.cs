@@ -238,7 +238,7 @@ public class ShopDlg : MonoBehaviour
 		long refresh = refreshTime - TimeUtil.GetTime(System.DateTime.Now);
 		// Under one full day (86,400,000 ms) a live countdown runs; otherwise whole days are
 		// shown, rounded down.
-		int surDay = (int)(refresh / 86400000);
+		int surDay = (int)(refresh / ProjectS.Lib.TimeUtil.DAY_MILLISECONDS);
 		if (surDay < 1)
 		{
 			cdCtrl.SetData(refreshTime, (t) =>
