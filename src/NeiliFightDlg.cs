@@ -110,20 +110,20 @@ public class NeiliFightDlg : MonoBehaviour
         curHP_L = nl;
         HP_L.SetData(nl, nl);
         SetHeroData(id, lvl, false, Hero_L);
-        int tmpNeili = 0;
+        int rightNeili = 0;
         for (int i = 0; i < RHero.Count; i++)
         {
             heroData = RHero[i];
             id = heroData.QueryInt("id");
             lvl = heroData.QueryInt("lvl");
             nl = heroData.QueryInt("nl");
-            tmpNeili += nl;
+            rightNeili += nl;
 
             var rItemHero = GameObjectUtil.CreateItem(Hero_R, tfRHeroList);
             SetHeroData(id, lvl, true, rItemHero);
         }
-        curHP_R = tmpNeili;
-        HP_R.SetData(tmpNeili, tmpNeili);
+        curHP_R = rightNeili;
+        HP_R.SetData(rightNeili, rightNeili);
         BeginFight();
     }
 
