@@ -98,9 +98,9 @@ public class NeiliLevelUpConfirmDlg : MonoBehaviour
             txtNext.text = string.Format("{0}{1}·{2}", next.level_name, next.sub_level_name, next.sub_level_progress_name);
         }
 
-        ItemInfo iif = ConfigMgr.Instance.GetItemInfo(next.item_id);
-        imgIcon.sprite = IconMgr.GetItem(iif.icon.ToString());
-        imgFrame.sprite = IconMgr.GetComFrame(iif.rank.ToString());
+        ItemInfo itemInfo = ConfigMgr.Instance.GetItemInfo(next.item_id);
+        imgIcon.sprite = IconMgr.GetItem(itemInfo.icon.ToString());
+        imgFrame.sprite = IconMgr.GetComFrame(itemInfo.rank.ToString());
 
         int cnt = PlayerMgr.Instance.Player.StuffMgr.GetStuffTotalCount(next.item_id);
         int req = next.item_num;
