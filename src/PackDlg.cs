@@ -192,7 +192,7 @@ public class PackDlg : MonoBehaviour
 
     private void OnUseItem(int id, string itemtag)
     {
-        Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
+        Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
         if (st == null)
             return;
 
@@ -211,7 +211,7 @@ public class PackDlg : MonoBehaviour
 
     private void OnBatchUseItem(int id, string itemtag)
     {
-        Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
+        Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
         if (st == null)
             return;
 
@@ -258,7 +258,7 @@ public class PackDlg : MonoBehaviour
             if (itemdlgObj == null || !itemdlgObj.activeSelf)
                 return;
 
-            Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(st_token);
+            Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(st_token);
             // A null lookup means the stack was used up, so the dialog closes and the row is
             // removed unless a full rebuild is due.
             if (st == null)
@@ -300,7 +300,7 @@ public class PackDlg : MonoBehaviour
             if (lstItems[i].stuffToken == sttoken)
             {
                 lstItems[i].RefreshData();
-                Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(sttoken);
+                Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(sttoken);
                 lstItems[i].SetRedPoint(st.CanUse());
                 return;
             }
