@@ -125,7 +125,7 @@ public class PackDlg : MonoBehaviour
 
         if (result == 0)
         {
-            if (a.stInfo.type != 100)
+            if (a.stInfo.type != (int)EStuffType.Equip)
             {
                 result = a.id.CompareTo(b.id);
             }
@@ -170,7 +170,7 @@ public class PackDlg : MonoBehaviour
         // use and batch-use callbacks.
         ItemInfo info = ConfigMgr.Instance.GetItemInfo(ctrl.stuffID);
 
-        if (info.type == 100)
+        if (info.type == (int)EStuffType.Equip)
         {
             GameObject dlgObj = DlgMgr.Instance.ShowDlg("CommonInfo/DlgEquipInfo", DlgGroup.Middle);
             DlgEquipInfo dlg = dlgObj.GetComponent<DlgEquipInfo>();
@@ -242,7 +242,7 @@ public class PackDlg : MonoBehaviour
             // list is rebuilt instead of one row being patched.
             for (int i = 0; i < resultlst.Count; i++)
             {
-                if (resultlst[i].QueryInt("type") == 22)
+                if (resultlst[i].QueryInt("type") == BonusType.Item)
                 {
                     refresh_list = true;
                     break;
@@ -381,7 +381,7 @@ public class PackDlg : MonoBehaviour
         if (isOn)
         {
             List<int> filters = new List<int>();
-            filters.Add(100);
+            filters.Add((int)EStuffType.Equip);
 
             ShowItemList(filters);
         }
