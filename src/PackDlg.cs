@@ -317,10 +317,10 @@ public class PackDlg : MonoBehaviour
         {
             if (lstItems[i].stuffToken == sttoken)
             {
-                GameObject rmoObj = lstItems[i].gameObject;
+                GameObject rowObj = lstItems[i].gameObject;
                 lstItems.RemoveAt(i);
 
-                GameObject.Destroy(rmoObj);
+                GameObject.Destroy(rowObj);
                 return;
             }
         }
