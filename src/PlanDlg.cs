@@ -205,7 +205,7 @@ public class PlanDlg : MonoBehaviour
 		int compare = 0;
 		// Only two skill courses compare by their skills; of equal sort, other courses come before
 		// skill courses.
-		if(a.category == 7 && b.category == 7)   //是技能
+		if(a.category == (int)CourseType.ProToSkill && b.category == (int)CourseType.ProToSkill)   //是技能
 		{
 			compare = a.sort.CompareTo(b.sort);
 			if(compare == 0)  //如果sort相同
@@ -230,7 +230,7 @@ public class PlanDlg : MonoBehaviour
 			compare = a.sort.CompareTo(b.sort);
 			if(compare == 0)  //如果sort相同
 			{
-				compare = (a.category == 7).CompareTo(b.category == 7);
+				compare = (a.category == (int)CourseType.ProToSkill).CompareTo(b.category == (int)CourseType.ProToSkill);
 				if(compare == 0)
 				{
 					compare = a.id.CompareTo(b.id);
@@ -253,7 +253,7 @@ public class PlanDlg : MonoBehaviour
 			goInfo.SetActive(false);
 			goGetPanel.SetActive(true);
 			btnJumpMain.gameObject.SetActive(PlayerMgr.Instance.Player.Profile.Age >= 10);
-			btnJumpTower.gameObject.SetActive(PlayerMgr.Instance.Player.Profile.MainStage >= 261);
+			btnJumpTower.gameObject.SetActive(PlayerMgr.Instance.Player.Profile.MainStage >= GlobalConst.ForceShowUnlock);
 			btnJumpCardShop.gameObject.SetActive(PlayerMgr.Instance.Player.Profile.Age >= 15);
 		}
 	}
@@ -348,7 +348,7 @@ public class PlanDlg : MonoBehaviour
 	{
         CourseInfo info = ConfigMgr.Instance.GetCourseInfo(cid);
         int rewardId = 0;
-        if(info.category == 7)     
+        if(info.category == (int)CourseType.ProToSkill)     
         {
             Skill skill = PlayerMgr.Instance.Player.SkillMgr.GetSkill_gid(info.para);
             if(skill != null)
@@ -387,7 +387,7 @@ public class PlanDlg : MonoBehaviour
 				count = prop.reward_count;
 				// Reward type 24 gets the player's SkillExpAdd bonus added on top of the
 				// configured amount.
-				if(prop.reward_type == 24)
+				if(prop.reward_type == BonusType.SkillExp)
 				{
 					count += PlayerMgr.Instance.Player.Profile.SkillExpAdd;
 				}
@@ -404,7 +404,7 @@ public class PlanDlg : MonoBehaviour
 			if(goItem != null)
 			{
 				// Fatigue uses type 100 and is shown in red because it is a cost, not a gain.
-				goItem.GetComponent<Text>().text = string.Format("{0} <color=red>+{1}</color>", BonusType.GetBonusName(100), info.add_fatigue);
+				goItem.GetComponent<Text>().text = string.Format("{0} <color=red>+{1}</color>", BonusType.GetBonusName(BonusType.Fatigue), info.add_fatigue);
 			}
 		}
     }
