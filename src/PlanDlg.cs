@@ -135,7 +135,7 @@ public class PlanDlg : MonoBehaviour
 		int cId = 0;
 		CourseInfo info = null;
 
-		int age = (int)PlayerMgr.Instance.Player.Profile.Age;
+		int age = PlayerMgr.Instance.Player.Profile.Age;
 		List<CourseInfo> lst = new List<CourseInfo>();
 		foreach(var kv in db)
 		{
@@ -357,7 +357,7 @@ public class PlanDlg : MonoBehaviour
                 txtType.text = string.Format("{0}级 / {1}级\n（升级还需经验<color=red>{2}</color>）", skill.level, maxLvl, skill.Info.exp - skill.Exp);
                 // Skill courses take their reward by the current skill level, other courses always
                 // by level 1.
-                rewardId = ConfigHelper.GetCourseReward(info.id, (int)skill.level);
+                rewardId = ConfigHelper.GetCourseReward(info.id, skill.level);
                 RankInfo rInfo = ConfigMgr.Instance.GetRankInfo(skill.Info.rank);
                 txtName.text = string.Format("<color=#{0}>{1}</color>", rInfo.color, info.name);
             }
