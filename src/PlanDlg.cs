@@ -555,8 +555,7 @@ public class PlanDlg : MonoBehaviour
             OnBtnClose();
             GameObject goInstance = DlgMgr.Instance.ShowDlg("PlanExecuteDlg", DlgGroup.Middle);
             // "sk" lists the ids of skills that levelled up, passed on for the results screen.
-            List<int> lst = db.QueryList<int>("sk");
-            goInstance.GetComponent<PlanExecuteDlg>().SetData(this.lstCourseIds, lst);
+            goInstance.GetComponent<PlanExecuteDlg>().SetData(this.lstCourseIds, db.QueryList<int>("sk"));
 		}
 		else
 		{
