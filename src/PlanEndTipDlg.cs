@@ -70,7 +70,7 @@ public class PlanEndTipDlg : MonoBehaviour
 				rewardNum = lstReward[j].reward_count;
 				// Type 24 gets SkillExpAdd once per reward row, so it grows with each course that
 				// grants it.
-				if(rewardType == 24)
+				if(rewardType == BonusType.SkillExp)
 				{
 					rewardNum += PlayerMgr.Instance.Player.Profile.SkillExpAdd;
 				}
@@ -86,7 +86,7 @@ public class PlanEndTipDlg : MonoBehaviour
 		}
 		// Add throws if reward type 100 already appears in a reward list, because 100 is kept for
 		// fatigue.
-		dic.Add(100, addFatigue);  //疲劳度加入到总奖励列表当中
+		dic.Add(BonusType.Fatigue, addFatigue);  //疲劳度加入到总奖励列表当中
 
         GameObjectUtil.ClearChildren(tfPropList);
 		foreach(var kv in dic)
@@ -127,7 +127,7 @@ public class PlanEndTipDlg : MonoBehaviour
 		if(goInstance != null)
 		{
             string txt = string.Empty;
-            if (rewardType == 100)
+            if (rewardType == BonusType.Fatigue)
             {
                 txt = "{0} <color=red>+{1}</color>";
             }
