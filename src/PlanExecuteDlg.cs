@@ -164,7 +164,7 @@ public class PlanExecuteDlg : MonoBehaviour
                 int count = rInfo.reward_count;
                 // Reward type 24 adds the player's SkillExpAdd bonus to the shown amount; for
                 // example 50 with a bonus of 10 shows +60.
-                if (rInfo.reward_type == 24)
+                if (rInfo.reward_type == BonusType.SkillExp)
                 {
                     count += PlayerMgr.Instance.Player.Profile.SkillExpAdd;
                 }
@@ -183,7 +183,7 @@ public class PlanExecuteDlg : MonoBehaviour
             GameObject go = GameObjectUtil.CreateItem(goPropItem, tfPropList);
             if (go != null)
             {
-                go.GetComponent<Text>().text = string.Format("{0} <color=red>+{1}</color>", BonusType.GetBonusName(100), cInfo.add_fatigue);
+                go.GetComponent<Text>().text = string.Format("{0} <color=red>+{1}</color>", BonusType.GetBonusName(BonusType.Fatigue), cInfo.add_fatigue);
             }
         }
     }
