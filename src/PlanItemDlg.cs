@@ -81,7 +81,7 @@ public class PlanItemDlg : MonoBehaviour
                     d.Add("gid", cInfo.para);
                     bool red = RedPointMgr.Instance.Perform(3071, d);
                     RedPointInfo info = ConfigMgr.Instance.GetRedPointInfo(3071);
-                    RedPointHelper.Instance.SetRedPointActive(transform, red, new Vector2((float)info.dev_x, (float)info.dev_y));
+                    RedPointHelper.Instance.SetRedPointActive(transform, red, new Vector2(info.dev_x, info.dev_y));
                 }
             }
             else
