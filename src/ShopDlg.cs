@@ -49,7 +49,7 @@ public class ShopDlg : MonoBehaviour
 		Tg2 = ctrlPair.GetCtrlComponent<Toggle>("Tg2");
 
 		EventTriggerListener.Get(gemTxt.transform.parent.gameObject).onPointerClick.AddListener((d) => {
-			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(1);
+			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(BonusType.Gem);
 			if (lInfo == null)
 			{
 				return;
@@ -59,7 +59,7 @@ public class ShopDlg : MonoBehaviour
 			ctrl.SetData(lInfo.name, "描述：" + lInfo.desc, gemTxt.transform);
 		});
 		EventTriggerListener.Get(moneyTxt.transform.parent.gameObject).onPointerClick.AddListener((d) => {
-			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(3);
+			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(BonusType.Money);
 			if (lInfo == null)
 			{
 				return;
@@ -69,7 +69,7 @@ public class ShopDlg : MonoBehaviour
 			ctrl.SetData(lInfo.name, "描述：" + lInfo.desc, moneyTxt.transform);
 		});
 		EventTriggerListener.Get(disbandTxt.transform.parent.gameObject).onPointerClick.AddListener((d) => {
-			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(8);
+			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(BonusType.DisbandCoin);
 			if (lInfo == null)
 			{
 				return;
@@ -154,7 +154,7 @@ public class ShopDlg : MonoBehaviour
         Refresh();
         // Registered under the instance ID so several open dialogs do not clash, and removed in
         // OnDisable.
-        IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString(), OnSyncPlayerData);
         // Subscribed on enable and removed on disable to match, so a hidden dialog does not
         // rebuild on the daily reset.
         DailyRefreshMgr.Instance.onDailyRefresh += Refresh;
@@ -162,7 +162,7 @@ public class ShopDlg : MonoBehaviour
 
     void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString());
         DailyRefreshMgr.Instance.onDailyRefresh -= Refresh;
     }
 
@@ -276,7 +276,7 @@ public class ShopDlg : MonoBehaviour
 			ctrl.SetData(list[i]);
 		}
 		RedPointMgr.Instance.Perform(typeof(ShopDlg).Name, null);
-		RedPointMgr.Instance.Perform(2, null);
+		RedPointMgr.Instance.Perform((int)eRedPoint.Jump_Shop, null);
 	}
 
 	void RequestRefresh()
