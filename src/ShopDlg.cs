@@ -217,8 +217,7 @@ public class ShopDlg : MonoBehaviour
 		if (type == 1)
 		{
 			// The money shop refreshes three hours (10,800,000 ms) after its last refresh.
-			long lastRefresh = player.Profile.LastMoneyShopRefreshTime;
-			refreshTime = lastRefresh + 10800000L;
+			refreshTime = player.Profile.LastMoneyShopRefreshTime + 10800000L;
 		}
 		else
 		{
@@ -261,8 +260,7 @@ public class ShopDlg : MonoBehaviour
 		List<ShopData> list = new List<ShopData>();
 		foreach (Entity entity in c.Values)
 		{
-			ShopData data = (ShopData)entity;
-			list.Add(data);
+			list.Add((ShopData)entity);
 		}
 		// Items are ordered by goods ID ascending; subtraction is used as the comparison.
 		list.Sort((ShopData a, ShopData b) =>
