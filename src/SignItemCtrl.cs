@@ -74,8 +74,8 @@ public class SignItemCtrl : MonoBehaviour {
                 // The bonus dialog is skipped when the server returns an empty reward list.
                 if (bonusLst.Count > 0)
                 {
-                    GameObject go2 = DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle);
-                    BonusDlg dlg = go2.GetComponent<BonusDlg>();
+                    GameObject bonusDlgObj = DlgMgr.Instance.ShowDlg("BonusDlg", DlgGroup.Middle);
+                    BonusDlg dlg = bonusDlgObj.GetComponent<BonusDlg>();
                     dlg.SetData(bonusLst, string.Empty);
                 }
 
@@ -118,9 +118,9 @@ public class SignItemCtrl : MonoBehaviour {
             // count.
             if (diffDays == 1)
             {
-                long ticks = TimeUtil.GetTime(todayDate.Date.AddDays(1));
+                long nextMidnight = TimeUtil.GetTime(todayDate.Date.AddDays(1));
 
-                cdCtrl.SetData(ticks, (t) => { 
+                cdCtrl.SetData(nextMidnight, (t) => { 
                     timeTxt.text = DlgHelper.GetTimeDesc(t);
                 }, () => { 
                     cdCtrl.Stop();
@@ -148,10 +148,10 @@ public class SignItemCtrl : MonoBehaviour {
         if (signInfo != null)
         {
 
-            List<RewardInfo> rewardLst = ConfigHelper.GetRewardList(signInfo.reward_id);
-            for (int i = 0; i < rewardLst.Count; i++)
+            List<RewardInfo> rewards = ConfigHelper.GetRewardList(signInfo.reward_id);
+            for (int i = 0; i < rewards.Count; i++)
             {
-                RewardInfo ri = rewardLst[i];
+                RewardInfo ri = rewards[i];
                 GameObject go = GameObjectUtil.CreateItem(bonusPrefab, this.rewardLst);
                 if (go != null)
                 {
