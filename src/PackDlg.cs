@@ -125,7 +125,7 @@ public class PackDlg : MonoBehaviour
 
         if (result == 0)
         {
-            if (a.stInfo.type != 100)
+            if (a.stInfo.type != (int)EStuffType.Equip)
             {
                 result = a.id.CompareTo(b.id);
             }
@@ -170,7 +170,7 @@ public class PackDlg : MonoBehaviour
         // use and batch-use callbacks.
         ItemInfo info = ConfigMgr.Instance.GetItemInfo(ctrl.stuffID);
 
-        if (info.type == 100)
+        if (info.type == (int)EStuffType.Equip)
         {
             GameObject dlgObj = DlgMgr.Instance.ShowDlg("CommonInfo/DlgEquipInfo", DlgGroup.Middle);
             DlgEquipInfo dlg = dlgObj.GetComponent<DlgEquipInfo>();
@@ -192,7 +192,7 @@ public class PackDlg : MonoBehaviour
 
     private void OnUseItem(int id, string itemtag)
     {
-        Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
+        Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
         if (st == null)
             return;
 
@@ -211,7 +211,7 @@ public class PackDlg : MonoBehaviour
 
     private void OnBatchUseItem(int id, string itemtag)
     {
-        Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
+        Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(itemtag);
         if (st == null)
             return;
 
@@ -242,7 +242,7 @@ public class PackDlg : MonoBehaviour
             // list is rebuilt instead of one row being patched.
             for (int i = 0; i < resultlst.Count; i++)
             {
-                if (resultlst[i].QueryInt("type") == 22)
+                if (resultlst[i].QueryInt("type") == BonusType.Item)
                 {
                     refresh_list = true;
                     break;
@@ -258,7 +258,7 @@ public class PackDlg : MonoBehaviour
             if (itemdlgObj == null || !itemdlgObj.activeSelf)
                 return;
 
-            Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(st_token);
+            Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(st_token);
             // A null lookup means the stack was used up, so the dialog closes and the row is
             // removed unless a full rebuild is due.
             if (st == null)
@@ -300,7 +300,7 @@ public class PackDlg : MonoBehaviour
             if (lstItems[i].stuffToken == sttoken)
             {
                 lstItems[i].RefreshData();
-                Stuff st = (Stuff)PlayerMgr.Instance.Player.StuffMgr.Query(sttoken);
+                Stuff st = PlayerMgr.Instance.Player.StuffMgr.Query(sttoken);
                 lstItems[i].SetRedPoint(st.CanUse());
                 return;
             }
@@ -317,10 +317,10 @@ public class PackDlg : MonoBehaviour
         {
             if (lstItems[i].stuffToken == sttoken)
             {
-                GameObject rmoObj = lstItems[i].gameObject;
+                GameObject rowObj = lstItems[i].gameObject;
                 lstItems.RemoveAt(i);
 
-                GameObject.Destroy(rmoObj);
+                GameObject.Destroy(rowObj);
                 return;
             }
         }
@@ -381,7 +381,7 @@ public class PackDlg : MonoBehaviour
         if (isOn)
         {
             List<int> filters = new List<int>();
-            filters.Add(100);
+            filters.Add((int)EStuffType.Equip);
 
             ShowItemList(filters);
         }

@@ -49,7 +49,7 @@ public class ShopDlg : MonoBehaviour
 		Tg2 = ctrlPair.GetCtrlComponent<Toggle>("Tg2");
 
 		EventTriggerListener.Get(gemTxt.transform.parent.gameObject).onPointerClick.AddListener((d) => {
-			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(1);
+			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(BonusType.Gem);
 			if (lInfo == null)
 			{
 				return;
@@ -59,7 +59,7 @@ public class ShopDlg : MonoBehaviour
 			ctrl.SetData(lInfo.name, "描述：" + lInfo.desc, gemTxt.transform);
 		});
 		EventTriggerListener.Get(moneyTxt.transform.parent.gameObject).onPointerClick.AddListener((d) => {
-			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(3);
+			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(BonusType.Money);
 			if (lInfo == null)
 			{
 				return;
@@ -69,7 +69,7 @@ public class ShopDlg : MonoBehaviour
 			ctrl.SetData(lInfo.name, "描述：" + lInfo.desc, moneyTxt.transform);
 		});
 		EventTriggerListener.Get(disbandTxt.transform.parent.gameObject).onPointerClick.AddListener((d) => {
-			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(8);
+			LootTypeInfo lInfo = Game.Config.ConfigMgr.Instance.GetLootTypeInfo(BonusType.DisbandCoin);
 			if (lInfo == null)
 			{
 				return;
@@ -154,7 +154,7 @@ public class ShopDlg : MonoBehaviour
         Refresh();
         // Registered under the instance ID so several open dialogs do not clash, and removed in
         // OnDisable.
-        IDirtyObject.RegisterSyncRoutine(0, GetInstanceID().ToString(), OnSyncPlayerData);
+        IDirtyObject.RegisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString(), OnSyncPlayerData);
         // Subscribed on enable and removed on disable to match, so a hidden dialog does not
         // rebuild on the daily reset.
         DailyRefreshMgr.Instance.onDailyRefresh += Refresh;
@@ -162,7 +162,7 @@ public class ShopDlg : MonoBehaviour
 
     void OnDisable()
     {
-        IDirtyObject.UnregisterSyncRoutine(0, GetInstanceID().ToString());
+        IDirtyObject.UnregisterSyncRoutine((int)ECComType.ST_ALL, GetInstanceID().ToString());
         DailyRefreshMgr.Instance.onDailyRefresh -= Refresh;
     }
 
@@ -217,8 +217,7 @@ public class ShopDlg : MonoBehaviour
 		if (type == 1)
 		{
 			// The money shop refreshes three hours (10,800,000 ms) after its last refresh.
-			long lastRefresh = player.Profile.LastMoneyShopRefreshTime;
-			refreshTime = lastRefresh + 10800000L;
+			refreshTime = player.Profile.LastMoneyShopRefreshTime + 10800000L;
 		}
 		else
 		{
@@ -238,7 +237,7 @@ public class ShopDlg : MonoBehaviour
 		long refresh = refreshTime - TimeUtil.GetTime(System.DateTime.Now);
 		// Under one full day (86,400,000 ms) a live countdown runs; otherwise whole days are
 		// shown, rounded down.
-		int surDay = (int)(refresh / 86400000);
+		int surDay = (int)(refresh / ProjectS.Lib.TimeUtil.DAY_MILLISECONDS);
 		if (surDay < 1)
 		{
 			cdCtrl.SetData(refreshTime, (t) =>
@@ -261,8 +260,7 @@ public class ShopDlg : MonoBehaviour
 		List<ShopData> list = new List<ShopData>();
 		foreach (Entity entity in c.Values)
 		{
-			ShopData data = (ShopData)entity;
-			list.Add(data);
+			list.Add((ShopData)entity);
 		}
 		// Items are ordered by goods ID ascending; subtraction is used as the comparison.
 		list.Sort((ShopData a, ShopData b) =>
@@ -276,7 +274,7 @@ public class ShopDlg : MonoBehaviour
 			ctrl.SetData(list[i]);
 		}
 		RedPointMgr.Instance.Perform(typeof(ShopDlg).Name, null);
-		RedPointMgr.Instance.Perform(2, null);
+		RedPointMgr.Instance.Perform((int)eRedPoint.Jump_Shop, null);
 	}
 
 	void RequestRefresh()
