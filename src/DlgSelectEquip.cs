@@ -127,7 +127,7 @@ public class DlgSelectEquip : MonoBehaviour
         {
             if (st.Token.Equals(exceptoken)) continue;
 
-            if (st.stInfo.type != (int)EStuffType.Equip) continue;
+            if (st.stInfo.type != ItemTypeDefine.Equip) continue;
 
             if (st.stInfo.sub_type == subtype)
             {

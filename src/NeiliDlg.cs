@@ -394,7 +394,7 @@ public class NeiliDlg : MonoBehaviour
         foreach (Stuff st in pd.StuffMgr.Values)
         {
             // Only type 6 items at or below the current level_id are offered as pills.
-            if (st.stInfo.type == 6 && st.stInfo.level_id <= curNeili.level_id)
+            if (st.stInfo.type == ItemTypeDefine.Drug && st.stInfo.level_id <= curNeili.level_id)
             {
                 ls.Add(st);
             }

@@ -101,7 +101,7 @@ public class PackDlg : MonoBehaviour
             if (st.Count == 0)
                 continue;
 
-            if (st.stInfo.type == 101)
+            if (st.stInfo.type == ItemTypeDefine.RTool)
                 continue;
 
             list.Add(st);
@@ -125,7 +125,7 @@ public class PackDlg : MonoBehaviour
 
         if (result == 0)
         {
-            if (a.stInfo.type != (int)EStuffType.Equip)
+            if (a.stInfo.type != ItemTypeDefine.Equip)
             {
                 result = a.id.CompareTo(b.id);
             }
@@ -170,7 +170,7 @@ public class PackDlg : MonoBehaviour
         // use and batch-use callbacks.
         ItemInfo info = ConfigMgr.Instance.GetItemInfo(ctrl.stuffID);
 
-        if (info.type == (int)EStuffType.Equip)
+        if (info.type == ItemTypeDefine.Equip)
         {
             GameObject dlgObj = DlgMgr.Instance.ShowDlg("CommonInfo/DlgEquipInfo", DlgGroup.Middle);
             DlgEquipInfo dlg = dlgObj.GetComponent<DlgEquipInfo>();
@@ -360,9 +360,9 @@ public class PackDlg : MonoBehaviour
         if (isOn)
         {
             List<int> filters = new List<int>();
-            filters.Add(1);
-            filters.Add(2);
-            filters.Add(3);
+            filters.Add(ItemTypeDefine.EXP);
+            filters.Add(ItemTypeDefine.Consume);
+            filters.Add(ItemTypeDefine.Spirit);
 
             ShowItemList(filters);
         }
@@ -381,7 +381,7 @@ public class PackDlg : MonoBehaviour
         if (isOn)
         {
             List<int> filters = new List<int>();
-            filters.Add((int)EStuffType.Equip);
+            filters.Add(ItemTypeDefine.Equip);
 
             ShowItemList(filters);
         }

@@ -21,14 +21,6 @@ namespace DraroTia
     }
 
     /// <summary>
-    /// Item types as ItemInfo.type holds them.
-    /// </summary>
-    public enum EStuffType
-    {
-        Equip = 100,
-    }
-
-    /// <summary>
     /// Panels of RuleDlg; the practice screen's rules are the ones about starting anew.
     /// </summary>
     public enum RuleType
