@@ -187,7 +187,6 @@ public class DlgBishi : MonoBehaviour {
         // hidden.
         if (!btnTower.gameObject.activeSelf) return;
         PlayerData pdata = PlayerMgr.Instance.Player;
-        int age = pdata.Profile.Age;
         StageInfo info;
         if (pdata.Profile.TowerStage == 0)
         {
@@ -216,7 +215,6 @@ public class DlgBishi : MonoBehaviour {
     {
         if (!btnTrial.gameObject.activeSelf) return;
         PlayerData pdata = PlayerMgr.Instance.Player;
-        int age = pdata.Profile.Age;
         TrialInfo info;
         // Trial 0 falls back to trial 1. The next trial is taken as current + 1, which assumes
         // trial ids are consecutive.
