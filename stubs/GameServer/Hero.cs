@@ -164,7 +164,7 @@ namespace GameServer
                 case ItemTypeDefine.Consume:
                     if (pr.Fatigue <= 0)
                         throw new Refusal("当前没有疲劳");
-                    result.Add(AddReward(p, 100, -Math.Min(pr.Fatigue, info.relation * times), 0));
+                    result.Add(AddReward(p, BonusType.Fatigue, -Math.Min(pr.Fatigue, info.relation * times), 0));
                     break;
                 case ItemTypeDefine.RandomHero:
                     var heroes = new List<int>();
@@ -178,7 +178,7 @@ namespace GameServer
                     {
                         int id = heroes[HeroDraw.Next(heroes.Count)];
                         heroes.Remove(id);
-                        result.Add(AddReward(p, 21, 1, id));
+                        result.Add(AddReward(p, BonusType.Hero, 1, id));
                     }
                     break;
                 case ItemTypeDefine.Drug:

@@ -2,6 +2,7 @@
 // button (CMD.GetPlus) and redeem codes (CMD.CdKey).
 using System.Collections.Generic;
 using DraroTia;
+using Game.Config;
 using Swift.Lib;
 
 namespace GameServer
@@ -71,7 +72,7 @@ namespace GameServer
         [Request((ushort)CMD.GetPlus)]
         private Dbase GetPlus(Account a, Dbase args)
         {
-            return new Dbase("bonusLst", new List<Dbase>() { AddReward(a.Player, 1, PlusGem, 0) });
+            return new Dbase("bonusLst", new List<Dbase>() { AddReward(a.Player, BonusType.Gem, PlusGem, 0) });
         }
 
         [Request((ushort)CMD.CdKey)]

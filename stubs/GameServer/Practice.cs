@@ -37,7 +37,7 @@ namespace GameServer
             {
                 Skill sk = c.category == (int)CourseType.ProToSkill ? p.SkillMgr.GetSkill_gid(c.para) : null;
                 int level = sk == null ? 0 : sk.level;
-                AddReward(p, 100, c.add_fatigue, 0);
+                AddReward(p, BonusType.Fatigue, c.add_fatigue, 0);
                 GrantReward(p, bnCommonHelper.GetCourseReward(p, c), c.para);
                 for (int lv = level + 1; sk != null && lv <= sk.level; lv++)
                     up.Add(ConfigHelper.GetSkillID(c.para, lv));
@@ -64,7 +64,7 @@ namespace GameServer
                     throw new Refusal("当前没有疲劳");
                 TakeItem(p, drug[0], num);
                 int cut = System.Math.Min(p.Profile.Fatigue, num * ConfigMgr.Instance.GetItemInfo(drug[0]).relation);
-                return new Dbase("result", new List<Dbase>() { AddReward(p, 100, -cut, 0) });
+                return new Dbase("result", new List<Dbase>() { AddReward(p, BonusType.Fatigue, -cut, 0) });
             }
             throw new Refusal("没有可用的丹药");
         }

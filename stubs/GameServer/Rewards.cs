@@ -20,13 +20,13 @@ namespace GameServer
             var pr = p.Profile;
             switch (type)
             {
-                case 1: pr.Set("gem", pr.Gem + num); break;
-                case 3: pr.Set("money", pr.Money + num); break;
-                case 8: pr.Set("dCoin", pr.DisbandCoin + num); break;
-                case 21: AddHeroCard(p, para); break;
-                case 22: AddItem(p, para, num); break;
-                case 24: AddSkillExp(p, skillGid, num + pr.SkillExpAdd); break;
-                case 100: pr.Set("fatigue", pr.Fatigue + num); break;
+                case BonusType.Gem: pr.Set("gem", pr.Gem + num); break;
+                case BonusType.Money: pr.Set("money", pr.Money + num); break;
+                case BonusType.DisbandCoin: pr.Set("dCoin", pr.DisbandCoin + num); break;
+                case BonusType.Hero: AddHeroCard(p, para); break;
+                case BonusType.Item: AddItem(p, para, num); break;
+                case BonusType.SkillExp: AddSkillExp(p, skillGid, num + pr.SkillExpAdd); break;
+                case BonusType.Fatigue: pr.Set("fatigue", pr.Fatigue + num); break;
                 default:
                     string field = type > 100 && type <= 106 ? Attributes[type - 101] + "zz"
                         : type > 110 && type <= 116 ? Attributes[type - 111]

@@ -16,7 +16,6 @@ namespace GameServer
         /// Goods a shop holds after a refresh.
         /// </summary>
         private const int ShopSize = 4;
-        private const long DayMs = 86400000L;
         /// <summary>
         /// Last refresh time of each shop type (0 gems, 1 money, 2 name cards).
         /// </summary>
@@ -78,11 +77,11 @@ namespace GameServer
                     FillShop(p, type);
                 }
             }
-            long days = (now - pr.LotterySwitchTime) / DayMs;
+            long days = (now - pr.LotterySwitchTime) / ProjectS.Lib.TimeUtil.DAY_MILLISECONDS;
             if (days > 0)
             {
                 pr.Set("lotType", (int)((pr.LotteryType - 1 + days) % 4) + 1);
-                pr.Set("lotTime", pr.LotterySwitchTime + days * DayMs);
+                pr.Set("lotTime", pr.LotterySwitchTime + days * ProjectS.Lib.TimeUtil.DAY_MILLISECONDS);
             }
         }
 

@@ -44,7 +44,7 @@ namespace DraroTia.Business
         {
             mins = Math.Min((now - pr.AFKLastGetTime) / 1000, GlobalConst.AfkMaxTime) / 60;
             StageInfo main = ConfigMgr.Instance.GetStageInfo(pr.MainStage == 0 ? ConfigMgr.Instance.GetMainNextStage(0) : pr.MainStage);
-            StageInfo tower = pr.MainStage < 261 ? null : ConfigMgr.Instance.GetStageInfo(pr.TowerStage == 0 ? ConfigMgr.Instance.GetTowerNextStage(0) : pr.TowerStage);
+            StageInfo tower = pr.MainStage < GlobalConst.ForceShowUnlock ? null : ConfigMgr.Instance.GetStageInfo(pr.TowerStage == 0 ? ConfigMgr.Instance.GetTowerNextStage(0) : pr.TowerStage);
             TrialInfo trial = pr.TowerStage < 10020 ? null : ConfigMgr.Instance.GetTrialInfo(pr.Trial == 0 ? 1 : pr.Trial);
             float[] rates = { main.product_money, main.product_glod, tower == null ? 0 : tower.product_card, trial == null ? 0 : trial.product_gongfapoint };
             income = new int[rates.Length];
