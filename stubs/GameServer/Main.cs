@@ -14,8 +14,8 @@ namespace GameServer
         /// </summary>
         private static readonly Dictionary<string, int[][]> CdKeys = new Dictionary<string, int[][]>()
         {
-            { "XINSHOU", new[] { new[] { 1, 200, 0 }, new[] { 3, 2000, 0 } } },
-            { "DANYAO", new[] { new[] { 22, 5, 101 }, new[] { 22, 2, 201 } } },
+            { "XINSHOU", new[] { new[] { BonusType.Gem, 200, 0 }, new[] { BonusType.Money, 2000, 0 } } },
+            { "DANYAO", new[] { new[] { BonusType.Item, 5, 101 }, new[] { BonusType.Item, 2, 201 } } },
         };
 
         private const int PlusGem = 100;
