@@ -51,7 +51,7 @@ namespace GameServer
         /// Takes the first fatigue drug the player has, as the drug dialog offers it (one 中还丹, else
         /// up to three 小还丹), and lowers the fatigue by what they remove.
         /// </summary>
-        [Request(3950)]
+        [Request((ushort)GameCmd._3950_OneKeyUse)]
         private Dbase OneKeyUse(Account a, Dbase args)
         {
             PlayerData p = a.Player;
