@@ -37,8 +37,7 @@ namespace UnityEngine
             Siblings().Remove(this);
             m_Parent = p;
             if (p != null) Scene.SetInScene(go, p.go.inScene);
-            List<Transform> list = Siblings();
-            if (p != null || go.inScene) list.Add(this);
+            if (p != null || go.inScene) Siblings().Add(this);
             Scene.Refresh(go);
         }
 
