@@ -38,11 +38,10 @@ public class DlgHeroInfo_Skill : MonoBehaviour
             GameObject go = GameObjectUtil.CreateItem(goItem, tfContainer);
             go.transform.Find("name").GetComponent<Text>().text = sk.Info.name;
             go.transform.Find("level").GetComponent<Text>().text = string.Format("{0}级", sk.level);
-            Skill skill = sk;
             go.GetComponent<Button>().onClick.AddListener(() =>
             {
                 if (onClick != null)
-                    onClick(skill);
+                    onClick(sk);
             });
         }
     }
