@@ -82,13 +82,13 @@ namespace DraroTia.Business
         /// The enhance level a total experience reaches, capped at the equipment's limit, and the
         /// experience left over inside that level.
         /// </summary>
-        public static int EquipLevelCalc(int rank, int levelId, int exp, out int quotient)
+        public static int EquipLevelCalc(int rank, int levelId, int exp, out int leftover)
         {
             int limit = ConfigHelper.GetEquipEnhanceLimit(rank, levelId);
             int level = 0;
             while (level < limit && ConfigHelper.GetEquipEnhanceExp_Total(rank, levelId, level + 1) <= exp)
                 level++;
-            quotient = exp - ConfigHelper.GetEquipEnhanceExp_Total(rank, levelId, level);
+            leftover = exp - ConfigHelper.GetEquipEnhanceExp_Total(rank, levelId, level);
             return level;
         }
 
