@@ -42,7 +42,7 @@ namespace DraroTia.Business
         /// </summary>
         public static float[] CalcAfkIncome(PlayerProfile pr, long now, out long mins, out int[] income)
         {
-            mins = Math.Min((now - pr.AFKLastGetTime) / 1000, GlobalConst.AfkMaxTime) / 60;
+            mins = Math.Min((now - pr.AFKLastGetTime) / ProjectS.Lib.TimeUtil.SECOND_MILLISECONDS, GlobalConst.AfkMaxTime) / 60;
             StageInfo main = ConfigMgr.Instance.GetStageInfo(pr.MainStage == 0 ? ConfigMgr.Instance.GetMainNextStage(0) : pr.MainStage);
             StageInfo tower = pr.MainStage < GlobalConst.ForceShowUnlock ? null : ConfigMgr.Instance.GetStageInfo(pr.TowerStage == 0 ? ConfigMgr.Instance.GetTowerNextStage(0) : pr.TowerStage);
             TrialInfo trial = pr.TowerStage < 10020 ? null : ConfigMgr.Instance.GetTrialInfo(pr.Trial == 0 ? 1 : pr.Trial);
