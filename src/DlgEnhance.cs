@@ -214,10 +214,10 @@ public class DlgEnhance : MonoBehaviour
     private void SetEnhanceInfo(int curexp, int exp_add)
     {
         int exp = curexp + exp_add;
-        int quotients = 0;
-        // This level comes from the previewed total experience, not from st.Level. quotients is
+        int leftover = 0;
+        // This level comes from the previewed total experience, not from st.Level. leftover is
         // the experience left over inside that level, and it drives the bar.
-        int star = bnCommonHelper.EquipLevelCalc(st.stInfo.rank, st.stInfo.level_id,exp,out quotients);
+        int star = bnCommonHelper.EquipLevelCalc(st.stInfo.rank, st.stInfo.level_id,exp,out leftover);
         txtNowLevel.text = string.Format("强化等级：{0}",star);
 
         int limit = ConfigHelper.GetEquipEnhanceLimit(st.stInfo.rank, st.stInfo.level_id);
@@ -239,8 +239,8 @@ public class DlgEnhance : MonoBehaviour
             expnext = ConfigHelper.GetEquipEnhanceExp(st.stInfo.rank, st.stInfo.level_id, levelnext);
             // This is the fraction of the way to the next level. It assumes expnext is non-zero
             // for any level below the cap.
-            sdExp.value = 1f * quotients / expnext;
-            txtProgress.text = string.Format("{0} / {1}", quotients, expnext);
+            sdExp.value = 1f * leftover / expnext;
+            txtProgress.text = string.Format("{0} / {1}", leftover, expnext);
             txtNextlevel.text = string.Format("强化等级：{0}", levelnext);
         }
 

@@ -123,9 +123,9 @@ namespace GameServer
             foreach (Stuff m in mats)
                 p.StuffMgr.Remove(m.Token);
             p.Profile.Set("money", p.Profile.Money - money);
-            int quotient;
+            int leftover;
             st.Set("exp", st.Exp + exp);
-            st.Set("lv", bnCommonHelper.EquipLevelCalc(info.rank, info.level_id, st.Exp, out quotient));
+            st.Set("lv", bnCommonHelper.EquipLevelCalc(info.rank, info.level_id, st.Exp, out leftover));
             AddStatistic(p, "35", 1);
             return null;
         }
