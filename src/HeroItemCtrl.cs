@@ -46,7 +46,7 @@ public class HeroItemCtrl : MonoBehaviour
 
     public void SetData_Ins(string heroToken, Action<string, HeroItemCtrl> onClick)
     {
-        Hero hero = (Hero)PlayerMgr.Instance.Player.HeroMgr.Query(heroToken);
+        Hero hero = PlayerMgr.Instance.Player.HeroMgr.Query(heroToken);
         HeroInfo info = ConfigMgr.Instance.GetHeroInfo(hero.id);
         Show(hero.id, heroToken, info.icon, info.rank, hero.Level);
         onInsClick = onClick;
