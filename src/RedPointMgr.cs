@@ -52,9 +52,9 @@ public class RedPointMgr
             { 401, a => FuncActivateMgr.Instance.IsOpen((int)FuncActivateMgr.Func.Sports) && (!h.CheckKnown("ChallengeKnown") || !h.CheckTime("ChallengeDaily")) },
             { 402, a => Profile.MainStage >= GlobalConst.ForceShowUnlock && (!h.CheckKnown("TowerKnown") || !h.CheckTime("TowerDaily")) },
             { 403, a => Profile.TowerStage >= 10020 && !h.CheckKnown("TrialKnown") },
-            { (int)RedPointType.Incentive_Zhenfa1, a => Comp(4031) },
-            { (int)RedPointType.Incentive_Zhenfa2, a => Comp(4032) },
-            { (int)RedPointType.Incentive_Zhenfa3, a => Comp(4033) },
+            { (int)RedPointType.Incentive_Zhenfa1, a => Comp((int)RedPointType.Incentive_Zhenfa1) },
+            { (int)RedPointType.Incentive_Zhenfa2, a => Comp((int)RedPointType.Incentive_Zhenfa2) },
+            { (int)RedPointType.Incentive_Zhenfa3, a => Comp((int)RedPointType.Incentive_Zhenfa3) },
             { 501, NewStuff },
         };
     }
