@@ -93,27 +93,27 @@ namespace Swift.Lib
 
         private void CallRoutines(ECComType type, Dbase fields)
         {
-            Dictionary<string, SyncRoutine> lst;
-            if (routines.TryGetValue((int)type, out lst))
+            Dictionary<string, SyncRoutine> byKey;
+            if (routines.TryGetValue((int)type, out byKey))
             {
-                foreach (var routine in new List<SyncRoutine>(lst.Values))
+                foreach (var routine in new List<SyncRoutine>(byKey.Values))
                     routine(this, Data, fields);
             }
         }
 
         public static void RegisterSyncRoutine(int type, string key, SyncRoutine cb)
         {
-            Dictionary<string, SyncRoutine> lst;
-            if (!routines.TryGetValue(type, out lst))
-                routines[type] = lst = new Dictionary<string, SyncRoutine>();
-            lst[key] = cb;
+            Dictionary<string, SyncRoutine> byKey;
+            if (!routines.TryGetValue(type, out byKey))
+                routines[type] = byKey = new Dictionary<string, SyncRoutine>();
+            byKey[key] = cb;
         }
 
         public static void UnregisterSyncRoutine(int type, string key)
         {
-            Dictionary<string, SyncRoutine> lst;
-            if (routines.TryGetValue(type, out lst))
-                lst.Remove(key);
+            Dictionary<string, SyncRoutine> byKey;
+            if (routines.TryGetValue(type, out byKey))
+                byKey.Remove(key);
         }
     }
 }
