@@ -271,10 +271,10 @@ public class DlgBishi : MonoBehaviour {
         goOpenTip.SetActive(true);
     }
 
-    private void SetLock(Transform tf, bool isactive)
+    private void SetLock(Transform tf, bool unlocked)
     {
         GameObject goLock = tf.Find("Title/Lock").gameObject;
-        goLock.SetActive(!isactive);
+        goLock.SetActive(!unlocked);
     }
 
     private void SetVisible(GameObject go, bool isactive)
