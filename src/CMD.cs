@@ -29,11 +29,6 @@ public enum GameCmd
     _3950_OneKeyUse = 3950,
 }
 
-public enum GameCode : short
-{
-    Success = 0,
-}
-
 /// <summary>
 /// Kinds of synced objects; a sync routine registered under one of them hears only that kind.
 /// </summary>
