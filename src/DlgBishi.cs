@@ -114,8 +114,7 @@ public class DlgBishi : MonoBehaviour {
         int mainstage = PlayerMgr.Instance.Player.Profile.MainStage;
         int towerstage = PlayerMgr.Instance.Player.Profile.TowerStage;
 
-        // Tower appears once main stage 261 is reached. ShowTowerComing quotes the same stage id,
-        // so both must change together.
+        // Tower appears once main stage 261 is reached; ShowTowerComing quotes the same constant.
         SetVisible(btnTower.gameObject, mainstage >= GlobalConst.ForceShowUnlock);
         // The unlock tip is reset here, before either "coming" check runs. The tower hint sets it
         // first, and the trial hint then yields when it is already shown.
